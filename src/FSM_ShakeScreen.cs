@@ -1,0 +1,39 @@
+using UnityEngine;
+using HutongGames.PlayMaker;
+
+/// <summary>
+/// Sends Shake to the main camera after Delay seconds, then finishes.
+/// </summary>
+[UIHint(UIHint.Variable)]
+[HutongGames.PlayMaker.Tooltip("Custom actions")]
+public class FSM_ShakeScreen : HutongGames.PlayMaker.FsmStateAction
+{
+    public HutongGames.PlayMaker.FsmFloat Delay = new HutongGames.PlayMaker.FsmFloat("Delay");
+
+    public override void Reset()
+    {
+        base.Reset();
+     
+    }
+
+    public override void OnUpdate()
+    {
+        if (Delay.Value>0)
+        {
+            // Counts down the variable itself, so entering the state again shakes at once.
+            Delay.Value -= Time.deltaTime;
+        }
+        else
+        {
+            Camera.main.SendMessage("Shake", SendMessageOptions.DontRequireReceiver);
+            Finish();
+        }
+      
+    }
+
+    public override void OnEnter()
+    {
+        
+    }
+
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace GartaLin.Classes
+{
+    public class GuideAsset : ScriptableObject
+    {
+        public Sprite[] sprites;
+    }
+
+}

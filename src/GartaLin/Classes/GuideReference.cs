@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace GartaLin.Classes
+{
+    public class GuideReference : MonoBehaviour
+    {
+        public GuideAsset asset;
+    }
+
+}

@@ -1,0 +1,26 @@
+using Services;
+using GartaLin.Classes;
+using UnityEngine;
+using Assets.Scripts.DefaultNamespace.Support;
+using DataModel;
+using GartaLin.Classes.Path;
+using uFrame.IOC;
+using uFrame.Kernel;
+using GartaLin.Interfaces;
+using UniRx;
+
+namespace GartaLin.Services
+{
+    /// <summary>
+    /// Command carrying the alchemy building whose screen should be shown.
+    /// </summary>
+    public class ShowUIAlchemyCmd
+    {
+        public AlchemyBuilding target;
+    }
+
+    public class HideUIAlchemyCmd
+    {
+        public AlchemyBuilding target;
+    }
+}

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using GartaLin;
 using GartaLin.Classes;
 using UnityEngine;
-using UnityEngine.AI;
 
 namespace GartaLin
 {

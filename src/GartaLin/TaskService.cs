@@ -8,7 +8,6 @@ using uFrame.IOC;
 using uFrame.Kernel;
 using UniRx;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 namespace GartaLin
 {

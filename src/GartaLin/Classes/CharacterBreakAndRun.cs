@@ -3,7 +3,6 @@ namespace GartaLin.Classes
     using GartaLin;
     using GartaLin.Classes;
     using GartaLin.Classes.CharacterActions;
-    using GartaLin.FluentTaskRunner;
     using UnityEngine;
 
     /// <summary>

@@ -8,7 +8,6 @@ namespace GartaLin.Classes
     using GartaLin.Classes;
     using GartaLin.Classes.CharacterActions;
     using GartaLin.Components;
-    using GartaLin.FluentTaskRunner;
     using UniRx;
     using UnityEngine;
 

@@ -4,7 +4,6 @@ namespace GartaLin.Classes
     using GartaLin;
     using GartaLin.Classes;
     using GartaLin.Classes.CharacterActions;
-    using GartaLin.FluentTaskRunner;
     using UniRx;
     using UnityEngine;
 

@@ -2,7 +2,6 @@ using GartaLin.Classes.CharacterActions;
 using GartaLin.Services;
 using UniRx;
 using uFrame.Kernel;
-using uFrame.MVVM;
 using UnityEngine;
 
 namespace GartaLin.Classes

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GartaLin.FileLoaders;
 using uFrame.Kernel;
 using GartaLin.Services;
 using Object = UnityEngine.Object;

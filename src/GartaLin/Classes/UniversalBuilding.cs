@@ -7,12 +7,9 @@ using System.Linq;
 using UniRx;
 using uFrame.Kernel;
 using GartaLin.Interfaces;
-using UnityStandardAssets.ImageEffects;
-using GartaLin.LevelEditor;
 using UnityEngine.UI;
 using GartaLin.Utils;
 using GartaLin.Services;
-using GartaLin.TMTasks;
 
 namespace GartaLin.Classes
 {

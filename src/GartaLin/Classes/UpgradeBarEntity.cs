@@ -3,12 +3,9 @@ using UnityEngine;
 using UniRx;
 using uFrame.Kernel;
 using GartaLin.Interfaces;
-using UnityStandardAssets.ImageEffects;
-using GartaLin.LevelEditor;
 using UnityEngine.UI;
 using GartaLin.Utils;
 using GartaLin.Services;
-using GartaLin.TMTasks;
 
 namespace GartaLin.Classes
 {

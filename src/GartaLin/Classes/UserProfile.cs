@@ -7,8 +7,6 @@ using System.Security.Cryptography;
 using UniRx;
 using uFrame.Kernel;
 using GartaLin.Interfaces;
-using UnityStandardAssets.ImageEffects;
-using GartaLin.LevelEditor;
 using UnityEngine.UI;
 using GartaLin.Utils;
 

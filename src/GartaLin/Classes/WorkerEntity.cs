@@ -6,7 +6,6 @@ using UnityEngine;
 using UniRx;
 using uFrame.Kernel;
 using GartaLin.Classes.CharacterActions;
-using GartaLin.Classes.WorkerTasks;
 using GartaLin.Services;
 using GartaLin.Components;
 

@@ -6,7 +6,6 @@ using GartaLin.Classes.Goals;
 using System.Linq;
 using UniRx;
 using uFrame.IOC;
-using uFrame.Injections;
 using uFrame.Kernel;
 using GartaLin.Components;
 using GartaLin.Interfaces;

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Reflection;
 using UniRx;
 using uFrame.IOC;
-using uFrame.Injections;
 using uFrame.Kernel;
 using GartaLin.Components;
 using GartaLin.Interfaces;

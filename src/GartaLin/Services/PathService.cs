@@ -3,7 +3,6 @@ using UnityEngine;
 using GartaLin.Classes.Goals;
 using UniRx;
 using uFrame.IOC;
-using uFrame.Injections;
 using uFrame.Kernel;
 using GartaLin.Components;
 using GartaLin.Interfaces;

@@ -1,9 +1,6 @@
-using Services;
 using System.Collections.Generic;
 using GartaLin.Classes;
 using UnityEngine;
-using Assets.Scripts.DefaultNamespace.Support;
-using DataModel;
 using GartaLin.Classes.Path;
 using uFrame.IOC;
 using uFrame.Kernel;

@@ -1,8 +1,5 @@
-using Services;
 using GartaLin.Classes;
 using UnityEngine;
-using Assets.Scripts.DefaultNamespace.Support;
-using DataModel;
 using GartaLin.Classes.Path;
 using uFrame.IOC;
 using uFrame.Kernel;

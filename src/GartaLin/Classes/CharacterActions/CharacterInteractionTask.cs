@@ -1,7 +1,6 @@
 using GartaLin.Classes;
 using GartaLin.Services;
 using UnityEngine;
-using UnityEngine.AI;
 
 namespace GartaLin.Classes.CharacterActions
 {

@@ -1,7 +1,6 @@
 using GartaLin;
 using GartaLin.Classes;
 using UnityEngine;
-using UnityEngine.AI;
 
 namespace GartaLin.Classes.CharacterActions
 {

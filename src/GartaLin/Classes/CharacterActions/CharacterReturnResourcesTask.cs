@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GartaLin.Components;
 using UnityEngine;
-using UnityEngine.AI;
 
 namespace GartaLin.Classes.CharacterActions
 {

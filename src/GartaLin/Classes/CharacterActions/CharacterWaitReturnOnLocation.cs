@@ -1,6 +1,5 @@
 using GartaLin.Services;
 using UnityEngine;
-using UnityEngine.AI;
 
 namespace GartaLin.Classes.CharacterActions
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GartaLin.Properties;
 using GartaLin.Services;
 using GartaLin.Utils;
 using UniRx;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GartaLin.Properties;
 using GartaLin.Services;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using GartaLin.Properties;
 using GartaLin.Services;
 using uFrame.Kernel;
 using UnityEngine;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GartaLin.Classes;
 using GartaLin.Classes.Path;
+using GartaLin.Interfaces;
 using GartaLin.Services;
 using uFrame.IOC;
 using uFrame.Kernel;

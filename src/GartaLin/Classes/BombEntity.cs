@@ -57,7 +57,7 @@ namespace GartaLin.Classes
 
             if (isRunning)
             {
-                Publish(new ShowSimplebarCmd() { target = this });
+                Publish(new ShowTimeBarCmd() { target = this });
             }
 
             UpdateSimpleBar();
@@ -95,7 +95,7 @@ namespace GartaLin.Classes
                 this.isRunning = true;
 
                 bombSound = SoundManager.GetInstance().PlaySound(sound, true, -1);
-                Publish(new ShowSimplebarCmd() { target = this });
+                Publish(new ShowTimeBarCmd() { target = this });
             }
 
         }
@@ -177,7 +177,7 @@ namespace GartaLin.Classes
                         bombSound.Stop();
                     }
 
-                    Publish(new HideSimplebarCmd() {target = this});
+                    Publish(new HideTimeBarCmd() {target = this});
 
                     // LevelUp reloads the config and resets timeout, but the new level is not 0,
                     // so the countdown does not start again.
@@ -210,7 +210,7 @@ namespace GartaLin.Classes
         {
             // This divides by maxTimeout, so a config with restoretime 0 gives a NaN progress
             // value.
-            Publish(new ProgressSimplebarCmd() {target = this, progress = timeout/maxTimeout});
+            Publish(new UpdateTimebarProgressCmd() {target = this, progress = timeout/maxTimeout});
         }
 
         public override void OnTaskStatus(Task.eTaskStatus taskStatus)
@@ -223,11 +223,11 @@ namespace GartaLin.Classes
                 // frozen. Cancelling shows the bar again and resumes the countdown.
                 if (taskStatus == Task.eTaskStatus.PENDING || taskStatus == Task.eTaskStatus.NONE)
                 {
-                    Publish(new HideSimplebarCmd() { target = this });
+                    Publish(new HideTimeBarCmd() { target = this });
                 }
                 else if (taskStatus == Task.eTaskStatus.CANCELLED)
                 {
-                    Publish(new ShowSimplebarCmd() { target = this });
+                    Publish(new ShowTimeBarCmd() { target = this });
                     UpdateSimpleBar();
                 }
 

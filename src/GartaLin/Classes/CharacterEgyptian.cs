@@ -127,11 +127,11 @@ namespace GartaLin.Classes
                             }
                         }
                         this.brain.PushTask(new CharacterTaskWaitForPath(obj2));
-                        ITaskTarget component = obj2.GetComponent<ITaskTarget>();
+                        ITaskTarget taskTarget = obj2.GetComponent<ITaskTarget>();
                         // Each target adds its own pre-task and task steps to this brain, after
                         // the path wait.
-                        component.SetupPreTask(this.brain);
-                        component.SetupTask(this.brain);
+                        taskTarget.SetupPreTask(this.brain);
+                        taskTarget.SetupTask(this.brain);
                     }
                 }
             }

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using GartaLin.Services;
+using GartaLin.Classes.Path;
 using uFrame.Kernel;
 
 namespace GartaLin.Classes

@@ -716,7 +716,7 @@ namespace GartaLin.Classes
                             this.Publish(new PlayFXCmd() { fxName = this.fxProgressSpell, position = this.GetFXPosition(), timeout = this.GetInteractCount(), owner = this });
                         this.Publish(new HideTaskMarkerCmd() { target = this });
                         if (this.GetInteractCount() > 1)
-                            this.Publish(new ShowSimplebarCmd() { target = this });
+                            this.Publish(new ShowTimeBarCmd() { target = this });
 
                         if(fsm != null)
                             fsm.SendEvent("TASK_RUNNING");
@@ -745,7 +745,7 @@ namespace GartaLin.Classes
                             this.Publish(new PlayFXCmd() { fxName = this.fxFinished, position = this.GetFXPosition(), owner = this});
 
 						if (this.GetInteractCount() > 1)
-							this.Publish(new HideSimplebarCmd() { target = this });
+							this.Publish(new HideTimeBarCmd() { target = this });
                         this.OnTaskFinished();
                         break;
                     }
@@ -872,7 +872,7 @@ namespace GartaLin.Classes
         public void OnTaskProgress(float progress)
         {
             if (this.GetInteractCount() > 1)
-                this.Publish(new ProgressSimplebarCmd() { target = this, progress = progress });
+                this.Publish(new UpdateTimebarProgressCmd() { target = this, progress = progress });
         }
 
 

@@ -43,7 +43,7 @@ namespace GartaLin.Classes
                         
                         // GetSaveDirectory ends with a slash, so plain concatenation yields a path
                         // inside the save folder.
-                        string path = GetSaveDirectory() + Path.Combine(GetHash(names[i]), "profile.dat");
+                        string path = GetSaveDirectory() + System.IO.Path.Combine(GetHash(names[i]), "profile.dat");
 
                         if (BinarySerializer.CheckDeserialize(path))
                         {                                               
@@ -85,7 +85,7 @@ namespace GartaLin.Classes
         public static string GetSaveDirectory()
         {
             string userPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
-            userPath = Path.Combine(userPath, "ZentevelStudio/AliciaQuatermain4_SE/");
+            userPath = System.IO.Path.Combine(userPath, "ZentevelStudio/AliciaQuatermain4_SE/");
 
             if (!Directory.Exists(userPath))
             {               
@@ -117,8 +117,8 @@ namespace GartaLin.Classes
         /// </summary>
         public void RemoveProfile(int idx)
         {
-            File.Delete(GetSaveDirectory() + Path.Combine(GetHash(profiles[idx].name), "profile.dat"));
-            Directory.Delete(Path.Combine(GetSaveDirectory(), GetHash(profiles[idx].name)));
+            File.Delete(GetSaveDirectory() + System.IO.Path.Combine(GetHash(profiles[idx].name), "profile.dat"));
+            Directory.Delete(System.IO.Path.Combine(GetSaveDirectory(), GetHash(profiles[idx].name)));
 
             List<UserProfile> list = new List<UserProfile>(profiles);
             list.RemoveAt(idx);
@@ -151,7 +151,7 @@ namespace GartaLin.Classes
 
             for (int i = 0; i < profiles.Length; i++)
             {
-                BinarySerializer.Serialize(GetSaveDirectory() + Path.Combine(GetHash(profiles[i].name), "profile.dat"), profiles[i]);               
+                BinarySerializer.Serialize(GetSaveDirectory() + System.IO.Path.Combine(GetHash(profiles[i].name), "profile.dat"), profiles[i]);               
             }
 
             BinarySerializer.Serialize(GetSaveDirectory() + "settings.dat", storage);
@@ -188,13 +188,13 @@ namespace GartaLin.Classes
         }
 
         /// <summary>
-        /// String.GetHashCode can differ between runtimes, and two names can share a hash and so
-        /// share a folder. Negation keeps the folder name free of a minus sign, e.g. -123 becomes
-        /// "123"; int.MinValue stays negative.
+        /// The hash comes from the name's MD5, so every run finds the same folder; two names can
+        /// share a hash and so share a folder. Negation keeps the folder name free of a minus sign,
+        /// e.g. -123 becomes "123"; int.MinValue stays negative.
         /// </summary>
         public static string GetHash(string profileName)
         {
-            int nameHash = profileName.GetHashCode();
+            int nameHash = BitConverter.ToInt32(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(profileName)), 0);
             return nameHash < 0 ? (-nameHash).ToString() : nameHash.ToString();
         }
 
@@ -211,7 +211,7 @@ namespace GartaLin.Classes
 
                 for (int i = 0; i < names.Length; i++)
                 {
-                    profiles[i] = BinarySerializer.Deserialize(GetSaveDirectory() + Path.Combine(GetHash(names[i]), "profile.dat")) as UserProfile;
+                    profiles[i] = BinarySerializer.Deserialize(GetSaveDirectory() + System.IO.Path.Combine(GetHash(names[i]), "profile.dat")) as UserProfile;
                 }
             }
         }

@@ -33,7 +33,7 @@ namespace GartaLin.Classes
 			bool result = false;
 			try
 			{
-				string text = Path.Combine(Path.GetTempPath(), Path.GetTempFileName() + ".jpg");
+				string text = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetTempFileName() + ".jpg");
 				File.Copy(filePath, text);
 				// The Desktop key values pick the layout: tiling needs TileWallpaper 1, centered
 				// and stretched need 0.

@@ -32,6 +32,7 @@ namespace GartaLin.Classes
             CUSTOM7,
             CUSTOM8,
             CUSTOM9,
+            CITIZEN,
             ALLWORKERS
         }
         public enum eMovingState

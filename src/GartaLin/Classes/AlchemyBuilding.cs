@@ -1,0 +1,6 @@
+namespace GartaLin.Classes
+{
+    public class AlchemyBuilding : BaseBuilding
+    {
+    }
+}

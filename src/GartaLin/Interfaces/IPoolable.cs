@@ -1,0 +1,9 @@
+namespace GartaLin.Interfaces
+{
+    public interface IPoolable
+    {
+        string GetPoolName();
+        void OnPoolFetch();
+        void OnPoolRelease();
+    }
+}

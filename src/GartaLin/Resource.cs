@@ -1,0 +1,30 @@
+namespace GartaLin
+{
+    /// <summary>
+    /// An amount of one resource type.
+    /// </summary>
+    public class Resource
+    {
+        public enum eType
+        {
+            FOOD,
+            GOLD,
+            MATERIALS,
+            SECRET
+        }
+
+        public eType Type;
+        public int Count;
+
+        public Resource(eType type, int count)
+        {
+            Type = type;
+            Count = count;
+        }
+
+        public Resource Clone()
+        {
+            return new Resource(Type, Count);
+        }
+    }
+}

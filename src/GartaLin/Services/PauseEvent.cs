@@ -1,0 +1,7 @@
+namespace GartaLin.Services
+{
+    public class PauseEvent
+    {
+        public bool flag;
+    }
+}

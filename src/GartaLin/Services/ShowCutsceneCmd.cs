@@ -1,0 +1,10 @@
+namespace GartaLin.Services
+{
+    public class ShowCutsceneCmd
+    {
+    }
+
+    public class HideCutsceneCmd
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace GartaLin.Services
+{
+    public class ShowDialogueCmd
+    {
+        public string name;
+    }
+}

@@ -1,0 +1,7 @@
+namespace GartaLin.Services
+{
+    public enum eHintType
+    {
+        NORMAL
+    }
+}

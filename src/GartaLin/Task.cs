@@ -1,0 +1,119 @@
+using GartaLin.Interfaces;
+using uFrame.Kernel;
+
+namespace GartaLin
+{
+    /// <summary>
+    /// One worker's share of a job on a target; every status change is told to the target.
+    /// </summary>
+    public class Task
+    {
+        public enum eTaskStatus
+        {
+            NONE,
+            FREE,
+            PENDING,
+            PREPARING,
+            WAITING_OTHERS,
+            RUNNING,
+            FINISHED,
+            CANCELLED,
+            DONE
+        }
+
+        public ITaskTarget target;
+        public int slotIndex;
+        public Resource[] lockedResources;
+        public eTaskStatus status = eTaskStatus.NONE;
+
+        /// <summary>
+        /// A task that is not pending is an order queued behind blockers: it waits as RUNNING while
+        /// its target shows the order marker (FREE).
+        /// </summary>
+        public Task(ITaskTarget target, int slotIndex, Resource[] resources, bool isPending)
+        {
+            this.target = target;
+            this.slotIndex = slotIndex;
+            lockedResources = resources;
+
+            if (isPending)
+            {
+                Pending();
+            }
+            else
+            {
+                status = eTaskStatus.RUNNING;
+                target.OnTaskStatus(eTaskStatus.FREE);
+            }
+        }
+
+        public void Pending()
+        {
+            SetStatus(eTaskStatus.PENDING);
+        }
+
+        public void Preparing()
+        {
+            SetStatus(eTaskStatus.PREPARING);
+        }
+
+        public void WaitingOthers()
+        {
+            SetStatus(eTaskStatus.WAITING_OTHERS);
+        }
+
+        public void Running()
+        {
+            SetStatus(eTaskStatus.RUNNING);
+        }
+
+        public void Complete()
+        {
+            SetStatus(eTaskStatus.FINISHED);
+            uFrameKernel.Instance.Publish(new EventTaskCompleted() { target = target });
+        }
+
+        public void Cancelled()
+        {
+            SetStatus(eTaskStatus.CANCELLED);
+        }
+
+        private void SetStatus(eTaskStatus newStatus)
+        {
+            status = newStatus;
+            target.OnTaskStatus(newStatus);
+        }
+    }
+
+    public class PushTaskCmd
+    {
+        public ITaskTarget taskTarget;
+        public bool result;
+    }
+
+    public class CancelTaskCmd
+    {
+        public ITaskTarget taskTarget;
+    }
+
+    public class RequestTaskCmd
+    {
+        public ITaskTarget taskTarget;
+        public Task result;
+    }
+
+    public class EventTaskCreated
+    {
+        public ITaskTarget target;
+    }
+
+    public class EventTaskCancelled
+    {
+        public ITaskTarget target;
+    }
+
+    public class EventTaskCompleted
+    {
+        public ITaskTarget target;
+    }
+}

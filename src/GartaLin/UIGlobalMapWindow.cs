@@ -1,0 +1,10 @@
+namespace GartaLin
+{
+    public class UIGlobalMapWindow : UIWindow<UIGlobalMapWindow>
+    {
+        public static string GetMapScene()
+        {
+            return "globalmap";
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace GartaLin
+{
+    public class UIProfileCreateWindow : UIWindow<UIProfileCreateWindow>
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace GartaLin.Utils
+{
+    public static class SpriteDatabase
+    {
+        public static Sprite GetSprite(string path)
+        {
+            return Resources.Load<Sprite>(path);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace GartaLin
+{
+    public enum eAvailableStatus
+    {
+        UNAVAILABLE,
+        PENDING,
+        ORDER
+    }
+}

@@ -1,0 +1,27 @@
+// Stand-in for the Unity engine: Application (quit recorded, level loading by name) and Screen.
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public static class Application
+    {
+        // Set by Quit(); the host reads it.
+        public static bool quitRequested;
+
+        public static string loadedLevelName { get { return SceneManager.GetActiveScene().name; } }
+        public static void LoadLevel(string name) { SceneManager.LoadScene(name); }
+        public static void Quit() { quitRequested = true; }
+
+        internal static void Clear() { quitRequested = false; }
+    }
+
+    // Width and height are set by the host (default 1024x768).
+    public static class Screen
+    {
+        public static int width = 1024;
+        public static int height = 768;
+        public static bool fullScreen;
+
+        internal static void Clear() { width = 1024; height = 768; fullScreen = false; }
+    }
+}

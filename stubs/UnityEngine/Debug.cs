@@ -1,0 +1,21 @@
+// Stand-in for the Unity engine: Debug (messages to the console).
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        // The host may set this to silence Log and LogWarning.
+        public static bool quiet;
+
+        public static void Log(object message) { if (!quiet) Console.WriteLine(message); }
+        public static void LogWarning(object message) { if (!quiet) Console.WriteLine("Warning: " + message); }
+        public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
+
+        public static void LogException(Exception e)
+        {
+            EngineHost.exceptions.Add(e);
+            Console.Error.WriteLine("Exception: " + e);
+        }
+    }
+}

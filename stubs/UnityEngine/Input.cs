@@ -1,0 +1,26 @@
+// Stand-in for the Unity engine: Input (pointer position and buttons, driven by the host through EngineHost.SetPointer/PressPointer/ReleasePointer).
+namespace UnityEngine
+{
+    public static class Input
+    {
+        static readonly bool[] held = new bool[3];
+        static readonly int[] downFrame = new int[3];
+        static readonly int[] upFrame = new int[3];
+
+        public static Vector3 mousePosition { get; internal set; }
+
+        public static bool GetMouseButton(int button) { return held[button]; }
+        public static bool GetMouseButtonDown(int button) { return downFrame[button] == Time.frameCount; }
+        public static bool GetMouseButtonUp(int button) { return upFrame[button] == Time.frameCount; }
+
+        // A press or release counts as "Down"/"Up" during the next frame stepped.
+        internal static void Press(int button) { held[button] = true; downFrame[button] = Time.frameCount + 1; }
+        internal static void Release(int button) { held[button] = false; upFrame[button] = Time.frameCount + 1; }
+
+        internal static void Clear()
+        {
+            mousePosition = Vector3.zero;
+            for (int i = 0; i < 3; i++) { held[i] = false; downFrame[i] = upFrame[i] = -1; }
+        }
+    }
+}

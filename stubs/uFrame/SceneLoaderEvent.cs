@@ -1,0 +1,17 @@
+// Stand-in for the uFrame kernel: the event a scene root publishes as it loads and unloads.
+namespace uFrame.Kernel
+{
+    public enum SceneState
+    {
+        Loading,
+        Loaded,
+        Unloading,
+        Unloaded
+    }
+
+    public class SceneLoaderEvent
+    {
+        public SceneState State;
+        public Scene SceneRoot;
+    }
+}

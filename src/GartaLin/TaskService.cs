@@ -550,8 +550,9 @@ namespace GartaLin
 
             foreach (WorkerEntity w in workers)
             {
-                // Citizens are skipped for buildings with an exit.
-                if (target is UniversalBuildingWithExit && w.workerType == WorkerEntity.eWorkerType.CITIZEN)
+                // Citizens are skipped for buildings with an exit, and workers of the other location
+                // always.
+                if ((target is UniversalBuildingWithExit && w.workerType == WorkerEntity.eWorkerType.CITIZEN) || (w.Location == LocationService.ELocation.AdditionalLocation) != _isDungeon)
                 {
                     continue;
                 }

@@ -1,4 +1,4 @@
-// Stand-in for PlayMaker: NamedVariable, the base of the Fsm* variables (a name and a value).
+// Stand-in for PlayMaker: NamedVariable, the base of the Fsm* variables (their name).
 namespace HutongGames.PlayMaker
 {
     public class NamedVariable

@@ -97,6 +97,12 @@ public class iTween : MonoBehaviour
     void Update()
     {
         if (stopped) return;
+        if (args == null)
+        {
+            // A copy made by Instantiate while a tween ran: the tween itself is not copied.
+            Destroy(this);
+            return;
+        }
         elapsed += Time.deltaTime;
         if (elapsed < delay) return;
         if (!isRunning) Begin();

@@ -14,9 +14,11 @@ namespace uFrame.Kernel
             public UnityEngine.Object owner;
             public Action<object> deliver;
             public EventAggregator aggregator;
+            public bool disposed;
 
             public void Dispose()
             {
+                disposed = true;
                 aggregator.subscriptions.Remove(this);
             }
         }
@@ -45,7 +47,7 @@ namespace uFrame.Kernel
         {
             foreach (var s in subscriptions.ToArray())
             {
-                if (!subscriptions.Contains(s)) continue;
+                if (s.disposed) continue;
                 if (!ReferenceEquals(s.owner, null) && s.owner == null)
                 {
                     s.Dispose();

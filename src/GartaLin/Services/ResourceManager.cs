@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using UniRx;
@@ -37,8 +38,17 @@ namespace GartaLin.Services
             base.Setup();
             this.OnEvent<LevelSettingsServiceLoadedEvent>().Subscribe(x =>
             {
+                // The starting stock is written as "resources = food:5, gold:2"; every type is
+                // announced, so the resource bar starts from the level's stock.
                 stock.Clear();
-                Push(uFrameKernel.Container.Resolve<LevelSettingsService>().levelConfig.GetResources("resources"));
+                foreach (var resource in uFrameKernel.Container.Resolve<LevelSettingsService>().levelConfig.GetResources("resources"))
+                {
+                    stock[resource.Type] = GetCount(resource.Type) + resource.Count;
+                }
+                foreach (Resource.eType type in Enum.GetValues(typeof(Resource.eType)))
+                {
+                    Publish(new EventResourcesChanged() { Type = type, Count = GetCount(type) });
+                }
             });
             this.OnEvent<PushResourcesCmd>().Subscribe(x =>
             {
@@ -117,7 +127,7 @@ namespace GartaLin.Services
         /// </summary>
         public static int SelectIndexByPriorities(float[] priorities)
         {
-            float value = Random.Range(0f, priorities.Sum());
+            float value = UnityEngine.Random.Range(0f, priorities.Sum());
             for (int i = 0; i < priorities.Length; i++)
             {
                 value -= priorities[i];

@@ -1,0 +1,364 @@
+using System;
+using System.Linq;
+using GartaLin;
+using GartaLin.Classes;
+using GartaLin.Classes.Path;
+using GartaLin.Components;
+using GartaLin.Services;
+using uFrame.Kernel;
+using UnityEngine;
+using Xunit;
+using UniRx;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    public class BuildingTests
+    {
+        static T Service<T>() where T : class
+        {
+            return TestWorld.Service<T>();
+        }
+
+        /// <summary>
+        /// A level without goals or starting stock, built by build.
+        /// </summary>
+        static void World(Action build, string scene = "level_0")
+        {
+            TestWorld.Load(build, scene);
+        }
+
+        static T MakeAt<T>(string name, float x, float y, int states = 0) where T : Component
+        {
+            var entity = Make<T>(name, x, states);
+            entity.transform.position = new Vector3(x, y, 0);
+            return entity;
+        }
+
+        static PathPoint Point(float x, float y, params PathPoint[] links)
+        {
+            var p = new GameObject("point").AddComponent<PathPoint>();
+            p.transform.position = new Vector3(x, y, 0);
+            p.links = links;
+            return p;
+        }
+
+        static GameObject WorkerPrefab()
+        {
+            var go = EngineHost.MakePrefab(new GameObject("worker"));
+            go.AddComponent<SpriteRenderer>();
+            go.AddComponent<Animator>();
+            go.AddComponent<WorkerEntity>();
+            return go;
+        }
+
+        /// <summary>
+        /// A map object with the given number of state children (each direct child is a state);
+        /// slots go into the last state.
+        /// </summary>
+        static T Make<T>(string name, float x, int states = 0, int slots = 0) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.position = new Vector3(x, 0, 0);
+            for (int i = 0; i < states; i++)
+            {
+                var state = new GameObject("state" + i);
+                state.transform.parent = go.transform;
+                for (int k = 0; i == states - 1 && k < slots; k++)
+                {
+                    var slot = new GameObject("slot" + k);
+                    slot.transform.parent = state.transform;
+                    slot.AddComponent<SpriteRenderer>();
+                    slot.AddComponent<UIClipSlot>();
+                }
+            }
+            return go.AddComponent<T>();
+        }
+
+        /// <summary>
+        /// Path points along y = 0 at the given x, each linked to the previous one.
+        /// </summary>
+        static void Road(params float[] xs)
+        {
+            PathPoint last = null;
+            foreach (var x in xs)
+            {
+                last = last == null ? Point(x, 0) : Point(x, 0, last);
+            }
+        }
+
+        static MainBuilding Main(GameObject prefab, int level, float x = 0)
+        {
+            var main = Make<MainBuilding>("main", x, level + 2);
+            main.level = level;
+            main.workerPrefab = prefab;
+            return main;
+        }
+
+        static void Work(ITaskTarget target)
+        {
+            var tasks = Service<TaskService>();
+            Assert.True(tasks.TryPushTask(target));
+            Assert.True(EngineHost.RunUntil(() => tasks.GetTaskForTarget(target) == null, 30));
+        }
+
+        static bool[] States(Component entity)
+        {
+            return Enumerable.Range(0, entity.transform.childCount).Select(i => entity.transform.GetChild(i).gameObject.activeSelf).ToArray();
+        }
+
+        [Fact]
+        public void BuildingsSpawnLevelWorkersAndMainTakesPlacedOnes()
+        {
+            WorkerEntity placed = null;
+            MainBuilding main = null;
+            LivingBuilding house = null;
+            World(() =>
+            {
+                Road(0, 2, 4);
+                var prefab = WorkerPrefab();
+                placed = Object.Instantiate(prefab).GetComponent<WorkerEntity>();
+                main = Main(prefab, 1, 2);
+                house = Make<LivingBuilding>("house", 4, 3, 3);
+                house.level = 2;
+                house.workerPrefab = prefab;
+            });
+
+            var workers = Object.FindObjectsOfType<WorkerEntity>();
+            Assert.Equal(3, workers.Length);
+            Assert.Same(main, placed.home);
+            Assert.Equal(2, workers.Count(w => w.home == house));
+            var slots = house.GetComponentsInChildren<UIClipSlot>(true);
+            Assert.Equal(new[] { true, true, false }, slots.Select(s => s.gameObject.activeSelf));
+            Assert.Equal(Color.white, slots[1].GetComponent<SpriteRenderer>().color);
+
+            Assert.True(EngineHost.RunUntil(() => !placed.GetComponent<SpriteRenderer>().enabled, 10));
+            Assert.Equal(3, Service<WorkerManager>().GetAllWorkers().Count);
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void BonusWorkerSpellAddsWorkerUntilItEnds()
+        {
+            World(() =>
+            {
+                Road(0);
+                Main(WorkerPrefab(), 1);
+            });
+            var spells = Service<SpellService>();
+
+            spells.StartSpell(eSpellType.BONUS_WORKER);
+            Assert.True(spells.IsSpellRunning(eSpellType.BONUS_WORKER));
+            Assert.True(UserProfileManager.GetInstance().GetCurrentProfile().GetStorageBool("BONUS_WORKER"));
+            Assert.Equal(2, Service<WorkerManager>().GetAllWorkers().Count);
+
+            EngineHost.RunSeconds(29);
+            Assert.Equal(2, Object.FindObjectsOfType<WorkerEntity>().Length);
+            EngineHost.RunSeconds(1.1f);
+            Assert.False(spells.IsSpellRunning(eSpellType.BONUS_WORKER));
+            Assert.Single(Object.FindObjectsOfType<WorkerEntity>());
+            Assert.Single(Service<WorkerManager>().GetAllWorkers());
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void SpellsSpeedUpWorkersAndFillTheBag()
+        {
+            ResourceMapEntity bush = null;
+            World(() =>
+            {
+                Road(0, 2);
+                Main(WorkerPrefab(), 1);
+                bush = Make<ResourceMapEntity>("berrybush", 2);
+            });
+            var worker = Object.FindObjectOfType<WorkerEntity>();
+            var spells = Service<SpellService>();
+            Assert.Equal(2f, worker.GetRunSpeed());
+            Assert.Equal(1f, worker.GetInteractionSpeed());
+
+            spells.StartSpell(eSpellType.RUN_FAST);
+            spells.StartSpell(eSpellType.WORK_FAST);
+            spells.StartSpell(eSpellType.BAG_BONUS);
+            Assert.Equal(3f, worker.GetRunSpeed());
+            Assert.Equal(2f, worker.GetInteractionSpeed());
+
+            Assert.True(Service<TaskService>().TryPushTask(bush));
+            var resources = Service<ResourceManager>();
+            Assert.True(EngineHost.RunUntil(() => resources.GetCount(Resource.eType.FOOD) > 0, 10));
+            Assert.Equal(3, resources.GetCount(Resource.eType.FOOD));
+
+            spells.StopSpell(eSpellType.RUN_FAST);
+            Assert.Equal(2f, worker.GetRunSpeed());
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        static void Give(params Resource[] resources)
+        {
+            TestWorld.kernel.GetComponent<ResourceManager>().Publish(new PushResourcesCmd { resources = resources });
+        }
+
+        [Fact]
+        public void RepairGoesThroughStatesWithLevelConfigAndFinishesAtLast()
+        {
+            ResourceRepairable well = null;
+            World(() =>
+            {
+                Road(0, 2);
+                Main(WorkerPrefab(), 1);
+                well = Make<ResourceRepairable>("well", 2, 3);
+            });
+            var finished = 0;
+            uFrameKernel.EventAggregator.GetEvent<GoalEventCmd>().Subscribe(x => finished++);
+            Give(new Resource(Resource.eType.MATERIALS, 1), new Resource(Resource.eType.GOLD, 1));
+            Assert.Equal(new[] { true, false, false }, States(well));
+
+            Work(well);
+            Assert.Equal(1, well.level);
+            Assert.Equal(new[] { false, true, false }, States(well));
+            Assert.Equal(Resource.eType.GOLD, well.GetRequire().Single().Type);
+            Assert.Equal(3f, well.GetInteractCount());
+            Assert.Equal(0, finished);
+            Assert.True(well.IsWorkAvailable());
+
+            Work(well);
+            Assert.Equal(new[] { false, false, true }, States(well));
+            Assert.Equal(1, finished);
+            Assert.False(well.IsWorkAvailable());
+            Assert.Empty(well.GetRequire());
+            Assert.Equal(0, Service<ResourceManager>().GetCount(Resource.eType.GOLD));
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void FireWaitsForTheWellAndIronHouseHintsOnceBuilt()
+        {
+            ResourceRepairable well = null;
+            FireEntity fire = null;
+            IronHouse house = null;
+            World(() =>
+            {
+                Road(0, 2, 4, 6);
+                Main(WorkerPrefab(), 1);
+                well = Make<ResourceRepairable>("well", 2, 2);
+                well.gameObject.tag = "Well";
+                fire = Make<FireEntity>("fire", 4, 2);
+                house = Make<IronHouse>("ironhouse", 6, 2);
+            });
+            var hints = 0;
+            uFrameKernel.EventAggregator.GetEvent<ShowHintCmd>().Subscribe(x => hints++);
+            var tasks = Service<TaskService>();
+            Give(new Resource(Resource.eType.MATERIALS, 3));
+
+            fire.OnInputDown();
+            Assert.Null(tasks.GetTaskForTarget(fire));
+            Assert.Equal(1, hints);
+
+            Work(well);
+            EngineHost.RunSeconds(1);
+            fire.OnInputDown();
+            Assert.NotNull(tasks.GetTaskForTarget(fire));
+            Assert.True(EngineHost.RunUntil(() => tasks.GetTaskForTarget(fire) == null, 30));
+            Assert.Equal(new[] { false, true }, States(fire));
+
+            house.OnInputEnter();
+            Assert.Equal(1, hints);
+            Work(house);
+            house.OnInputEnter();
+            Assert.Equal(2, hints);
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void DungeonTripTakesAllWorkersDownAndBack()
+        {
+            DungeonEnter enter = null;
+            DungeonExit exit = null;
+            UniversalBuilding camp = null;
+            ResourceMapEntity bush = null;
+            CanvasGroup fade = null;
+            World(() =>
+            {
+                fade = new GameObject("fade").AddComponent<CanvasGroup>();
+                TestWorld.kernel.GetComponentInChildren<InterfaceCamera>().UiFade = fade.gameObject.AddComponent<UIFade>();
+                Road(0, 2, 4);
+                var prefab = WorkerPrefab();
+                Main(prefab, 2);
+                Make<SimpleExit>("way-out", 2, 2);
+                enter = Make<DungeonEnter>("enter", 4, 3);
+                foreach (var p in new[] { Point(0, -20), Point(2, -20), Point(4, -20) })
+                {
+                    p.links = Object.FindObjectsOfType<PathPoint>().Where(q => q != p && q.transform.position.y < -10).ToArray();
+                }
+                camp = Make<UniversalBuilding>("camp", 0, 1);
+                camp.transform.position = new Vector3(0, -20, 0);
+                camp.workerPrefab = prefab;
+                bush = Make<ResourceMapEntity>("berrybush", 2);
+                bush.transform.position = new Vector3(2, -20, 0);
+                exit = Make<DungeonExit>("exit", 4, 2);
+                exit.transform.position = new Vector3(4, -20, 0);
+            });
+            var location = Service<LocationService>();
+            var workers = Service<WorkerManager>();
+            var camera = Camera.main.transform;
+            var originals = workers.GetAllWorkers();
+
+            enter.OnInputDown();
+            Assert.True(EngineHost.RunUntil(() => location.GetLocation() == LocationService.ELocation.AdditionalLocation, 10));
+            Assert.Equal(1f, fade.alpha);
+            Assert.Equal(-20f, camera.position.y);
+            Assert.True(EngineHost.RunUntil(() => workers.GetAllWorkers().Count == 4, 2));
+            Assert.Equal(2, camp.GetWorkers().Count);
+            Assert.All(originals, w => Assert.False(w.GetComponent<SpriteRenderer>().enabled));
+
+            Work(bush);
+            Assert.True(EngineHost.RunUntil(() => Service<ResourceManager>().GetCount(Resource.eType.FOOD) == 2, 5));
+
+            exit.OnInputDown();
+            Assert.True(EngineHost.RunUntil(() => location.GetLocation() == LocationService.ELocation.ReturnMainLocation, 10));
+            Assert.Equal(0f, camera.position.y);
+            Assert.Empty(camp.GetWorkers());
+            Assert.Equal(originals, workers.GetAllWorkers());
+            Assert.True(EngineHost.RunUntil(() => originals.All(w => w.IsFree()) && States(enter)[2], 10));
+            EngineHost.RunSeconds(2);
+            Assert.Equal(0f, fade.alpha);
+            Assert.False(enter.IsWorkAvailable());
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void CampWithExitOpensWhenItsGoalsAreDoneAndSendsCopiesBack()
+        {
+            UniversalBuildingWithExit camp = null;
+            ResourceMapEntity stones = null;
+            GameObject prefab = null;
+            World(() =>
+            {
+                Road(0);
+                prefab = WorkerPrefab();
+                Main(prefab, 0);
+                var a = Point(0, -20);
+                Point(2, -20, a);
+                camp = MakeAt<UniversalBuildingWithExit>("camp", 0, -20, 2);
+                camp.workerPrefab = prefab;
+                stones = MakeAt<ResourceMapEntity>("stones", 2, -20);
+                stones.guid = "stones-1";
+            }, "level_1");
+            var location = Service<LocationService>();
+            location.GoToAdditionalLocation();
+            camp.Publish(new CopyWorkerCmd { GameObject = prefab });
+            Assert.True(EngineHost.RunUntil(() => Service<WorkerManager>().GetAllWorkers().Count == 1, 2));
+            Assert.False(camp.IsWorkAvailable());
+
+            Give(new Resource(Resource.eType.FOOD, 1));
+            Work(stones);
+            Assert.Equal(1, camp.level);
+            Assert.Equal(new[] { false, true }, States(camp));
+
+            camp.OnInputDown();
+            Assert.True(EngineHost.RunUntil(() => location.GetLocation() == LocationService.ELocation.ReturnMainLocation, 10));
+            Assert.Empty(camp.GetWorkers());
+            Assert.Empty(Service<WorkerManager>().GetAllWorkers());
+            Assert.Empty(EngineHost.exceptions);
+        }
+    }
+}

@@ -1,0 +1,415 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Example;
+using GartaLin;
+using GartaLin.Classes;
+using GartaLin.Classes.Path;
+using GartaLin.Components;
+using GartaLin.Cutscenes;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
+using GartaLin.Services;
+using uFrame.Kernel;
+using UniRx;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    public class LevelFlowTests
+    {
+        static T Service<T>() where T : class
+        {
+            return uFrameKernel.Container.Resolve<T>();
+        }
+
+        static void Publish(object message)
+        {
+            uFrameKernel.EventAggregator.Publish(message);
+        }
+
+        /// <summary>
+        /// Every message of type T published from now on.
+        /// </summary>
+        static List<T> Listen<T>()
+        {
+            var list = new List<T>();
+            uFrameKernel.EventAggregator.GetEvent<T>().Subscribe(x => list.Add(x));
+            return list;
+        }
+
+        /// <summary>
+        /// Loads a level scene of that name: the example's kernel, the objects build makes and a
+        /// GameScene root, then runs until the level has started.
+        /// </summary>
+        static void Load(string scene, Action build)
+        {
+            EngineHost.Reset();
+            EngineHost.RegisterScene(scene, () =>
+            {
+                ExampleLevel.BuildKernel();
+                build();
+                new GameObject("scene").AddComponent<GameScene>();
+            });
+            SceneManager.LoadScene(scene);
+            EngineHost.Step(4);
+        }
+
+        /// <summary>
+        /// Path points along y = 0 at the given x, each linked to the previous one.
+        /// </summary>
+        static PathPoint[] Road(params float[] xs)
+        {
+            var points = new List<PathPoint>();
+            foreach (var x in xs)
+            {
+                var p = new GameObject("point").AddComponent<PathPoint>();
+                p.transform.position = new Vector3(x, 0, 0);
+                p.links = points.Count > 0 ? new[] { points.Last() } : new PathPoint[0];
+                points.Add(p);
+            }
+            return points.ToArray();
+        }
+
+        static T Make<T>(string name, float x, string guid = null, float y = 0) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.position = new Vector3(x, y, 0);
+            go.AddComponent<SpriteRenderer>();
+            go.AddComponent<Animator>();
+            var t = go.AddComponent<T>();
+            var entity = t as Entity;
+            if (entity != null)
+            {
+                entity.guid = guid;
+            }
+            return t;
+        }
+
+        /// <summary>
+        /// A main building at x with the given number of workers from a worker prefab.
+        /// </summary>
+        static MainBuilding Home(float x, int workers)
+        {
+            var prefab = EngineHost.MakePrefab(new GameObject("worker"));
+            prefab.AddComponent<SpriteRenderer>();
+            prefab.AddComponent<Animator>();
+            prefab.AddComponent<WorkerEntity>();
+            var main = new GameObject("main");
+            main.transform.position = new Vector3(x, 0, 0);
+            for (int i = 0; i < workers + 2; i++)
+            {
+                new GameObject("state" + i).transform.SetParent(main.transform);
+            }
+            var building = main.AddComponent<MainBuilding>();
+            building.level = workers;
+            building.workerPrefab = prefab;
+            return building;
+        }
+
+        static FXEntity Fx(string name)
+        {
+            var go = EngineHost.MakePrefab(new GameObject(name));
+            var particles = new GameObject("particles");
+            particles.transform.SetParent(go.transform);
+            particles.AddComponent<ParticleSystem>();
+            particles.AddComponent<ParticleSystemRenderer>();
+            return go.AddComponent<FXEntity>();
+        }
+
+        static string[] Entries()
+        {
+            return Service<GoalService>().currentUIGoals.Select(x => x.GetComponentInChildren<Text>().text).ToArray();
+        }
+
+        [Fact]
+        public void GoalsShowCompleteRevealAndWinTheLevel()
+        {
+            var wins = new List<LevelGameWin>();
+            Load("level_2", () =>
+            {
+                Road(0, 2);
+                Home(0, 0);
+                Make<ResourceMapEntity>("tree", 2, "tree-1");
+            });
+            wins = Listen<LevelGameWin>();
+            Assert.Equal(2, Service<LevelSettingsService>().currentLevel);
+            Assert.Equal(new[] { "Collect food: 0/2", "Give the signal" }, Entries());
+            Assert.False(GameObject.Find("goals-panel").transform.GetChild(0).gameObject.activeSelf);
+
+            // A resource goal fills from the stock; met, its entry goes and its hidden follow-up shows.
+            Publish(new PushResourcesCmd { resources = new[] { new Resource(Resource.eType.FOOD, 1) } });
+            Assert.Equal(new[] { "Collect food: 1/2", "Give the signal" }, Entries());
+            Publish(new PushResourcesCmd { resources = new[] { new Resource(Resource.eType.FOOD, 1) } });
+            Assert.True(EngineHost.RunUntil(() => Entries().Contains("Collect gold: 0/3") && Entries().Length == 2, 10));
+            Assert.Equal("Give the signal", Entries()[0]);
+
+            // An event goal completes from its (case-blind) event and keeps its entry, marked done.
+            Publish(new GoalEventCmd { ev = "SIGNAL", data = new object[0] });
+            var signal = Service<GoalService>().currentUIGoals[0].GetComponentInChildren<Text>();
+            Assert.Equal(Color.green, signal.color);
+            Assert.Empty(wins);
+
+            Publish(new PushResourcesCmd { resources = new[] { new Resource(Resource.eType.GOLD, 3) } });
+            Assert.Single(wins);
+            Assert.Empty(Service<GoalService>().GetIdGoals());
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void FirstGoalTargetsGetAttentionUntilWorkedAndFinishedGuidsCompleteIt()
+        {
+            ResourceMapEntity stones = null;
+            Load("level_1", () =>
+            {
+                Road(0, 2, 4);
+                Home(0, 1);
+                stones = Make<ResourceMapEntity>("stones", 4, "stones-1");
+            });
+            var attention = Service<AttentionService>();
+            Assert.Equal(new[] { stones }, attention.targets);
+
+            Publish(new PushResourcesCmd { resources = new[] { new Resource(Resource.eType.FOOD, 1) } });
+            Assert.True(Service<TaskService>().TryPushTask(stones));
+            Assert.Empty(attention.targets);
+
+            Assert.True(EngineHost.RunUntil(() => !stones.gameObject.activeSelf, 20));
+            Assert.Equal(new[] { "level_1_goal_1" }, Service<GoalService>().GetIdGoals());
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        class Trolley : MonoBehaviour
+        {
+            public List<string> calls = new List<string>();
+            void SetAlicia() { calls.Add("SetAlicia"); }
+            void SetWorker() { calls.Add("SetWorker"); }
+            void StartRun() { calls.Add("StartRun"); }
+        }
+
+        static bool Dancing(WorkerEntity worker)
+        {
+            return worker.GetComponent<Animator>().GetFloat("dancing") > 0;
+        }
+
+        [Theory]
+        [InlineData("none")]
+        [InlineData("delay")]
+        [InlineData("trolley")]
+        public void WinWalksWorkersOutOrRunsTheCutscene(string cutscene)
+        {
+            Trolley trolley = null;
+            Load("level_1", () =>
+            {
+                Road(0, 2, 4, 6);
+                Home(0, 1);
+                Make<WorkerEntity>("hero", 2).workerType = WorkerEntity.eWorkerType.MAINHERO;
+                Make<MapEntity>("exit", 6, "exitmarker");
+                if (cutscene == "delay")
+                {
+                    new GameObject("cutscene").AddComponent<CutsceneDelay>().delay = 1;
+                }
+                if (cutscene == "trolley")
+                {
+                    trolley = new GameObject("vagon").AddComponent<Trolley>();
+                    new GameObject("cutscene").AddComponent<Cutscene25>().vagon = trolley.gameObject;
+                }
+            });
+            EngineHost.RunSeconds(3);
+            var workers = Object.FindObjectsOfType<WorkerEntity>();
+            Assert.Equal(2, workers.Length);
+            var finish = Listen<HeroAnimationWinFinish>();
+
+            Publish(new LevelGameWin());
+            EngineHost.Step(3);
+            Assert.Equal(cutscene == "none", workers.All(Dancing));
+            if (cutscene == "delay")
+            {
+                EngineHost.RunSeconds(0.8f);
+                Assert.Empty(finish);
+            }
+            Assert.True(EngineHost.RunUntil(() => finish.Count == 1, 15));
+            if (cutscene == "none")
+            {
+                Assert.True(EngineHost.RunUntil(() => workers.All(w => w.isLevelWinMode && w.transform.position.x > 5.9f), 10));
+                Assert.False(workers.Any(Dancing));
+            }
+            if (cutscene == "trolley")
+            {
+                Assert.Contains("SetAlicia", trolley.calls);
+                Assert.Contains("SetWorker", trolley.calls);
+                Assert.Equal("StartRun", trolley.calls.Last());
+                Assert.All(workers, w => Assert.False(w.GetComponent<SpriteRenderer>().enabled));
+                Assert.Null(Service<InputService>().GetCurrentFrame());
+            }
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Theory]
+        [InlineData("01")]
+        [InlineData("02")]
+        [InlineData("03")]
+        public void ClickableCutscenesGatherWorkersAndFinishTheirGoal(string scene)
+        {
+            ResourceMapEntity cutscene = null;
+            GameObject[] cups = null;
+            Load("level_1", () =>
+            {
+                var fx = Object.FindObjectOfType<FXService>();
+                fx.originals = fx.originals.Concat(new[] { Fx("fx-flash-big") }).ToArray();
+                Road(0, 2, 4, 6);
+                Home(0, 2);
+                Make<WorkerEntity>("hero", 2).workerType = WorkerEntity.eWorkerType.MAINHERO;
+                if (scene == "03")
+                {
+                    var cutscene03 = Make<Cutscene03>("cutscene", 6, "stones-1");
+                    cups = new[] { "left", "left-throw", "right", "right-throw", "gold" }
+                        .Select(x => Make<ResourceMapEntity>(x, x.StartsWith("left") ? 4 : 6).gameObject).ToArray();
+                    foreach (var i in new[] { 1, 3, 4 })
+                    {
+                        cups[i].SetActive(false);
+                    }
+                    cutscene03.leftCup = cups[0];
+                    cutscene03.leftCupThrow = cups[1];
+                    cutscene03.rightCup = cups[2];
+                    cutscene03.rightCupThrow = cups[3];
+                    cutscene03.gold = cups[4];
+                    cutscene = cutscene03;
+                }
+                else
+                {
+                    var go = new GameObject("cutscene");
+                    go.transform.position = new Vector3(6, 0, 0);
+                    var fsm = go.AddComponent<PlayMakerFSM>().Fsm;
+                    fsm.AddState("idle").AddTransition("ON_RESOURCE_TASK_FINISHED", "done");
+                    fsm.AddState("done");
+                    cutscene = scene == "01" ? go.AddComponent<Cutscene01>() : go.AddComponent<Cutscene02>();
+                    cutscene.guid = "stones-1";
+                }
+            });
+            EngineHost.RunSeconds(3);
+            var hero = Object.FindObjectsOfType<WorkerEntity>().Single(x => x.workerType == WorkerEntity.eWorkerType.MAINHERO);
+            var input = Service<InputService>();
+
+            if (scene == "03")
+            {
+                cutscene.OnInputDown();
+            }
+            else
+            {
+                cutscene.SendMessage("StartScene");
+            }
+            EngineHost.Step();
+            Assert.False(input.enabled);
+            Assert.True(EngineHost.RunUntil(() => !Service<GoalService>().GetIdGoals().Contains("level_1_stones"), 20));
+            Assert.True(input.enabled);
+            if (scene == "03")
+            {
+                Assert.Equal(new[] { false, true, false, true, true }, cups.Select(x => x.activeSelf));
+            }
+            else
+            {
+                Assert.False(hero.GetComponent<SpriteRenderer>().enabled);
+                Assert.Equal(6, hero.transform.position.x, 1);
+                Assert.Equal(scene == "02" ? "done" : "idle", cutscene.GetComponent<PlayMakerFSM>().Fsm.ActiveStateName);
+            }
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        static ResourceRepairable Bridge(float x)
+        {
+            var bridge = Make<ResourceRepairable>("bridge", x);
+            foreach (var state in new[] { "broken", "half", "fixed" })
+            {
+                new GameObject(state).transform.SetParent(bridge.transform);
+            }
+            return bridge;
+        }
+
+        /// <summary>
+        /// One FSM runs every custom action in turn, each state going on when its action finishes;
+        /// FSMEntity starts it with the level and moves it on with the return to the main location.
+        /// </summary>
+        [Fact]
+        public void PlayMakerActionsDoTheirPartInARunningFsm()
+        {
+            CharacterMapEntity actor = null;
+            ResourceMapEntity tree = null;
+            ResourceRepairable[] bridges = null;
+            GameObject target = null;
+            var counter = new FsmInt { Value = 5 };
+            List<GoalEventCmd> goalEvents = null;
+            List<ShowDialogueCmd> dialogues = null;
+            List<ShowFloatText> texts = null;
+            List<GoalUpdateAttentionCmd> updates = null;
+            List<PlayFXCmd> fx = null;
+            Load("level_1", () =>
+            {
+                goalEvents = Listen<GoalEventCmd>();
+                dialogues = Listen<ShowDialogueCmd>();
+                texts = Listen<ShowFloatText>();
+                updates = Listen<GoalUpdateAttentionCmd>();
+                fx = Listen<PlayFXCmd>();
+                Road(0, 2, 4, 6);
+                Home(0, 0);
+                tree = Make<ResourceMapEntity>("tree", 4, "tree-1");
+                tree.isEnabled = false;
+                bridges = new[] { Bridge(-2), Bridge(-4) };
+                target = new GameObject("target");
+                target.transform.position = new Vector3(6, 0, 0);
+                actor = Make<CharacterMapEntity>("actor", 2, "actor-1");
+                actor.gameObject.AddComponent<FSMEntity>();
+                var fsm = actor.gameObject.AddComponent<PlayMakerFSM>().Fsm;
+                var actions = new FsmStateAction[]
+                {
+                    new FSM_SendQuestEvent { ev = new FsmString { Value = "signal" } },
+                    new FSM_ShowDialogue { name = new FsmString { Value = "intro" } },
+                    new FSM_ShowFlyingText { gameObject = new FsmGameObject { Value = tree.gameObject }, text = new FsmString { Value = "goal.signal" }, deltaPosition = new FsmVector2 { Value = new Vector2(1, -1) } },
+                    new FSM_UpdateGoals { Delay = 0.5f },
+                    new FSM_PlayFXByTime { go = new FsmGameObject { Value = tree.gameObject }, time = new FsmFloat { Value = 0.3f }, fxName = new FsmString { Value = "fx-main-building" } },
+                    new FSM_PlaySound { soundName = new FsmString { Value = "bell" } },
+                    new FSM_ShakeScreen { Delay = new FsmFloat { Value = 0.2f } },
+                    new FSM_DisableObjectWithNotification(),
+                    new FSM_EnableObject { gameObject = new FsmGameObject { Value = tree.gameObject } },
+                    new Fsm_ChangeStateByTime { go = new FsmGameObject { Value = bridges[0].gameObject }, time = new FsmFloat { Value = 0.1f }, idx = new FsmInt { Value = 1 } },
+                    new FSM_ChangeStateWithoutCallback { go = new FsmGameObject { Value = bridges[1].gameObject }, idx = new FsmInt { Value = 2 } },
+                    new FSM_MoveCharacter { go = new FsmGameObject { Value = target } },
+                };
+                fsm.AddState("idle", new FSM_ResetGlobalVariable { variable = counter }).AddTransition("ON_GAME_STARTED", "0");
+                for (int i = 0; i < actions.Length; i++)
+                {
+                    fsm.AddState(i.ToString(), actions[i]).AddTransition(Fsm.FinishedEvent, (i + 1).ToString());
+                }
+                fsm.AddState(actions.Length.ToString()).AddTransition("ON_GO_TO_MAIN_LOCATION", "main");
+                fsm.AddState("main");
+            });
+            Assert.Equal(0, counter.Value);
+            var fsmOf = actor.GetComponent<PlayMakerFSM>().Fsm;
+            EngineHost.RunUntil(() => fsmOf.ActiveStateName == "12", 10);
+            Assert.Equal("12", fsmOf.ActiveStateName + string.Join("|", EngineHost.exceptions));
+
+            Assert.Equal("signal", goalEvents[0].ev);
+            Assert.Equal("intro", dialogues.Single().name);
+            Assert.Equal(new Vector3(5, -1, 0), texts.Single().position);
+            Assert.Equal("Give the signal", texts.Single().text);
+            Assert.Equal(new[] { true, false }, updates.Select(x => x.isUpdate));
+            Assert.Equal("fx-main-building", fx.Single().fxName);
+            Assert.Equal(new Vector3(4, 0, 0), fx.Single().position);
+            Assert.Contains(Object.FindObjectsOfType<AudioSource>(), x => x.clip != null && x.clip.name == "bell");
+            Assert.NotNull(Camera.main.GetComponent<iTween>());
+            Assert.False(actor.isEnabled);
+            Assert.True(actor.eventOnDisabled);
+            Assert.True(tree.isEnabled);
+            Assert.Equal(new[] { 1, 2 }, bridges.Select(x => x.level));
+            Assert.Contains(goalEvents, x => x.ev == "TASK_FINISHED");
+            Assert.Equal(6, actor.transform.position.x, 1);
+
+            Publish(new GoToMainLocationCmd());
+            Assert.Equal("main", fsmOf.ActiveStateName);
+            Assert.Empty(EngineHost.exceptions);
+        }
+    }
+}

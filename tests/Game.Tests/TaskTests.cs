@@ -1,0 +1,458 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Example;
+using GartaLin;
+using GartaLin.Classes;
+using GartaLin.Classes.Path;
+using GartaLin.Components;
+using GartaLin.Services;
+using uFrame.Kernel;
+using UniRx;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Clicks through InputService on a row of path points at y = 0; the main building stands at
+    /// x = 0 and every building houses one worker.
+    /// </summary>
+    public class TaskTests
+    {
+        static List<T> Events<T>()
+        {
+            var list = new List<T>();
+            uFrameKernel.EventAggregator.GetEvent<T>().Subscribe(x => list.Add(x));
+            return list;
+        }
+
+        static int Stock(Resource.eType type)
+        {
+            return TestWorld.Service<ResourceManager>().GetCount(type);
+        }
+
+        static void Give(Resource.eType type, int count)
+        {
+            uFrameKernel.EventAggregator.Publish(new PushResourcesCmd { resources = new[] { new Resource(type, count) } });
+        }
+
+        /// <summary>
+        /// The example's kernel in scene "level_1" with path points every 2 units from 0 to 12, and
+        /// whatever build adds, run until the level has started.
+        /// </summary>
+        static void World(Action build)
+        {
+            TestWorld.Load(() =>
+            {
+                PathPoint last = null;
+                for (float x = 0; x <= 12; x += 2)
+                {
+                    last = Point(x, last);
+                }
+                build();
+            });
+        }
+
+        static PathPoint Point(float x, PathPoint link)
+        {
+            var p = new GameObject("point").AddComponent<PathPoint>();
+            p.transform.position = new Vector3(x, 0, 0);
+            p.links = link == null ? new PathPoint[0] : new[] { link };
+            return p;
+        }
+
+        /// <summary>
+        /// Puts a plain object (no task target) on the point at x, blocking routes through it.
+        /// </summary>
+        static GameObject Block(float x)
+        {
+            var rock = new GameObject("rock");
+            rock.transform.position = new Vector3(x, 0.2f, 0);
+            Object.FindObjectsOfType<PathPoint>().Single(p => p.transform.position.x == x).objectLinks = new[] { rock };
+            return rock;
+        }
+
+        static GameObject WorkerPrefab()
+        {
+            var go = EngineHost.MakePrefab(new GameObject("worker"));
+            go.AddComponent<SpriteRenderer>();
+            go.AddComponent<Animator>();
+            go.AddComponent<WorkerEntity>();
+            return go;
+        }
+
+        /// <summary>
+        /// A building with three states at level 1, so it can still be upgraded and is not
+        /// completed on load.
+        /// </summary>
+        static T Building<T>(string name, float x) where T : BaseBuilding
+        {
+            var go = new GameObject(name);
+            go.transform.position = new Vector3(x, 0.5f, 0);
+            new GameObject("state0").transform.parent = go.transform;
+            new GameObject("state1").transform.parent = go.transform;
+            new GameObject("state2").transform.parent = go.transform;
+            var building = go.AddComponent<T>();
+            building.level = 1;
+            if (building is LivingBuilding)
+            {
+                (building as LivingBuilding).workerPrefab = WorkerPrefab();
+            }
+            return building;
+        }
+
+        /// <summary>
+        /// A clickable map object configured by its id in balance.ini.
+        /// </summary>
+        static T Target<T>(string id, float x) where T : ResourceMapEntity
+        {
+            var go = new GameObject(id);
+            go.transform.position = new Vector3(x, 0.5f, 0);
+            go.AddComponent<BoxCollider2D>();
+            var target = go.AddComponent<T>();
+            target.guid = id + "-1";
+            return target;
+        }
+
+        static void Click(Component target)
+        {
+            ExampleLevel.Click(target.gameObject);
+        }
+
+        [Fact]
+        public void ClickTakesCostAndNearestWorkerBringsProduceToNearestDropOff()
+        {
+            LivingBuilding house = null;
+            ResourceMapEntity stones = null;
+            World(() =>
+            {
+                Building<MainBuilding>("main", 0);
+                house = Building<LivingBuilding>("house", 12);
+                Building<StorageBuilding>("storage", 10);
+                stones = Target<ResourceMapEntity>("stones", 8);
+            });
+            Give(Resource.eType.FOOD, 1);
+            var shown = Events<ShowFloatResources>();
+
+            Click(stones);
+
+            var task = TestWorld.Service<TaskService>().GetTaskForTarget(stones);
+            Assert.NotNull(task);
+            Assert.Equal(0, Stock(Resource.eType.FOOD));
+            Assert.Equal("-", shown.Single().prefix);
+            Assert.Contains(Object.FindObjectsOfType<FloatResourceEntity>(), x => x.GetComponentInChildren<Text>().text == "-1");
+
+            Assert.True(EngineHost.RunUntil(() => task.status == Task.eTaskStatus.RUNNING, 10));
+            var worker = TestWorld.Service<WorkerManager>().GetWorkersForTask(task).Single();
+            Assert.Same(house, worker.home);
+            EngineHost.RunSeconds(1.5f);
+            var bar = Object.FindObjectOfType<TimebarEntity>();
+            Assert.Same(stones, bar.target);
+            Assert.InRange(bar.progress, 0.4f, 0.6f);
+
+            Assert.True(EngineHost.RunUntil(() => Stock(Resource.eType.MATERIALS) == 1, 10));
+            Assert.False(stones.gameObject.activeSelf);
+            Assert.Equal(Task.eTaskStatus.FINISHED, task.status);
+            Assert.InRange(worker.transform.position.x, 9.5f, 10.5f);
+            Assert.Null(Object.FindObjectOfType<TimebarEntity>());
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void RefusalsShowTheirHint()
+        {
+            LivingBuilding house = null;
+            ResourceMapEntity stones = null, tree = null;
+            GameObject rock = null;
+            World(() =>
+            {
+                Building<MainBuilding>("main", 0);
+                house = Building<LivingBuilding>("house", 12);
+                stones = Target<ResourceMapEntity>("stones", 2);
+                tree = Target<ResourceMapEntity>("tree", 4);
+                rock = Block(10);
+            });
+            var hints = Events<ShowHintCmd>();
+            var blocked = Events<ShowErrorPathCmd>();
+            var errors = Events<ShowTaskMarkerErrorCmd>();
+            Func<ResourceMapEntity, string> refusal = target =>
+            {
+                hints.Clear();
+                Click(target);
+                Assert.Null(TestWorld.Service<TaskService>().GetTaskForTarget(target));
+                return hints.Last().overrideHeader;
+            };
+
+            Assert.Equal("Not enough resources", refusal(stones));
+            Assert.Equal(Resource.eType.FOOD, hints.Last().overrideRequire.Single().Type);
+            Assert.Same(stones, errors.Last().target);
+
+            tree.transform.position = new Vector3(12, 0.5f, 0);
+            var free = TestWorld.Service<WorkerManager>().GetAllWorkers().Single(w => w.home == house);
+            free.workerStatus = WorkerEntity.eWorkerStatus.BUSY;
+            Assert.Equal("The way is blocked", refusal(tree));
+            Assert.Same(rock, blocked.Single().path.GetBlockerObject());
+
+            tree.transform.position = new Vector3(4, 0.5f, 0);
+            tree.workerType = WorkerEntity.eWorkerType.MAINHERO;
+            Assert.Null(refusal(tree));
+            Assert.True(hints.Last().showRequire);
+            tree.workerType = WorkerEntity.eWorkerType.WORKER;
+            tree.workerCount = 3;
+            Assert.Equal("More workers are needed", refusal(tree));
+
+            tree.workerType = WorkerEntity.eWorkerType.ALLWORKERS;
+            tree.workerCount = 1;
+            Assert.Equal("All workers are busy", refusal(tree));
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void SecondClickAfterAPauseCancelsAndRefunds()
+        {
+            ResourceMapEntity stones = null;
+            World(() =>
+            {
+                Building<MainBuilding>("main", 0);
+                stones = Target<ResourceMapEntity>("stones", 8);
+            });
+            Give(Resource.eType.FOOD, 1);
+
+            Click(stones);
+            Click(stones);
+            var task = TestWorld.Service<TaskService>().GetTaskForTarget(stones);
+            Assert.Equal(Task.eTaskStatus.PREPARING, task.status);
+            Assert.Equal(0, Stock(Resource.eType.FOOD));
+
+            EngineHost.RunSeconds(0.5f);
+            Click(stones);
+            Assert.Equal(Task.eTaskStatus.CANCELLED, task.status);
+            Assert.Equal(1, Stock(Resource.eType.FOOD));
+            Assert.Null(TestWorld.Service<TaskService>().GetTaskForTarget(stones));
+            Assert.Empty(Object.FindObjectsOfType<TaskMarkerEntity>());
+            var worker = TestWorld.Service<WorkerManager>().GetAllWorkers().Single();
+            Assert.True(EngineHost.RunUntil(() => worker.transform.position.x < 0.1f && !worker.mover.IsHaveTarget(), 10));
+            Assert.True(stones.gameObject.activeSelf);
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void JobForTwoWaitsForBothAndDeliversOnce()
+        {
+            ResourceMapEntity tree = null;
+            World(() =>
+            {
+                Building<MainBuilding>("main", 0);
+                Building<LivingBuilding>("house", 12);
+                tree = Target<ResourceMapEntity>("tree", 4);
+            });
+            tree.workerCount = 2;
+
+            Click(tree);
+            var tasks = TestWorld.Service<TaskService>().GetTasksForTarget(tree);
+            Assert.Equal(new[] { 0, 1 }, tasks.Select(t => t.slotIndex));
+            Assert.True(EngineHost.RunUntil(() => tasks.Any(t => t.status == Task.eTaskStatus.WAITING_OTHERS), 10));
+            Assert.Contains(tasks, t => t.status == Task.eTaskStatus.PREPARING);
+            Assert.True(EngineHost.RunUntil(() => tasks.All(t => t.status == Task.eTaskStatus.RUNNING), 10));
+
+            Assert.True(EngineHost.RunUntil(() => Stock(Resource.eType.MATERIALS) > 0, 15));
+            EngineHost.RunSeconds(5);
+            Assert.Equal(2, Stock(Resource.eType.MATERIALS));
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void VeryBigStoneWorkEndsSoonerWithAnotherWorker()
+        {
+            Func<int, float> duration = workers =>
+            {
+                VeryBigStone stone = null;
+                World(() =>
+                {
+                    Building<MainBuilding>("main", 0);
+                    Building<LivingBuilding>("house", 8);
+                    stone = Target<VeryBigStone>("tree", 4);
+                });
+                stone.workerCount = workers;
+                stone.interactCount = 12;
+                Click(stone);
+                var task = TestWorld.Service<TaskService>().GetTaskForTarget(stone);
+                Assert.True(EngineHost.RunUntil(() => task.status == Task.eTaskStatus.RUNNING, 10));
+                var start = Time.time;
+                Assert.True(EngineHost.RunUntil(() => !stone.gameObject.activeSelf, 20));
+                Assert.Empty(EngineHost.exceptions);
+                return Time.time - start;
+            };
+
+            Assert.InRange(duration(1), 11.5f, 13f);
+            Assert.InRange(duration(2), 6.5f, 8f);
+        }
+
+        [Fact]
+        public void RestorableWithoutWorkSendsItsWorkerHome()
+        {
+            ResourceRestoreable bush = null;
+            World(() =>
+            {
+                Building<MainBuilding>("main", 0);
+                bush = Target<ResourceRestoreable>("berrybush", 8);
+            });
+
+            Click(bush);
+            var task = TestWorld.Service<TaskService>().GetTaskForTarget(bush);
+            EngineHost.RunSeconds(1);
+            var worker = TestWorld.Service<WorkerManager>().GetWorkersForTask(task).Single();
+            bush.Disable();
+            EngineHost.Step();
+
+            Assert.Equal(Task.eTaskStatus.CANCELLED, task.status);
+            Assert.Null(worker.GetCurrentTask());
+            Assert.True(EngineHost.RunUntil(() => worker.transform.position.x < 0.1f && !worker.mover.IsHaveTarget(), 10));
+            Assert.True(worker.IsFree());
+            Assert.Equal(0, Stock(Resource.eType.FOOD));
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void ScaredWorkerDropsItsJobAndFleesHome()
+        {
+            ResourceMapEntity stones = null;
+            World(() =>
+            {
+                Building<MainBuilding>("main", 0);
+                stones = Target<ResourceMapEntity>("stones", 8);
+            });
+            Give(Resource.eType.FOOD, 1);
+
+            Click(stones);
+            var task = TestWorld.Service<TaskService>().GetTaskForTarget(stones);
+            EngineHost.RunSeconds(1);
+            var worker = TestWorld.Service<WorkerManager>().GetWorkersForTask(task).Single();
+            worker.StartScary();
+
+            Assert.Equal(Task.eTaskStatus.CANCELLED, task.status);
+            Assert.Equal(1, Stock(Resource.eType.FOOD));
+            Assert.False(worker.IsFree());
+            Assert.False(worker.CanBeScared());
+            Assert.True(EngineHost.RunUntil(() => worker.IsFree(), 10));
+            Assert.InRange(worker.transform.position.x, -0.1f, 0.1f);
+            Assert.True(stones.gameObject.activeSelf);
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void ScoreAndCountersAddUpAndAWinLeavesRecords()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "g5-" + Guid.NewGuid().ToString("N"))).FullName);
+            UserProfileManager.instance = null;
+            ResourceMapEntity bush = null;
+            World(() =>
+            {
+                Building<MainBuilding>("main", 0);
+                bush = Target<ResourceMapEntity>("berrybush", 4);
+            });
+
+            Click(bush);
+            Assert.True(EngineHost.RunUntil(() => !bush.gameObject.activeSelf, 15));
+            uFrameKernel.EventAggregator.Publish(new PushPointsEvent { points = 1000f });
+            uFrameKernel.EventAggregator.Publish(new AchievementCounterEvent { ev = "BOMB_REMOVED" });
+            uFrameKernel.EventAggregator.Publish(new AchievementCounterEvent { ev = "BOMB_REMOVED", count = 2 });
+            Assert.Equal(1010, TestWorld.Service<ScoreService>().score);
+            var profile = UserProfileManager.GetInstance().GetCurrentProfile();
+            Assert.Equal(1, profile.GetCounter("TASK_CREATED"));
+            Assert.Equal(3, profile.GetCounter("BOMB_REMOVED"));
+            Assert.False(profile.IsLevelPassed(1));
+
+            var time = (int)Math.Round(Time.time);
+            uFrameKernel.EventAggregator.Publish(new LevelGameWin());
+
+            profile = new UserProfileManager().GetCurrentProfile();
+            Assert.True(profile.IsLevelPassed(1));
+            Assert.Equal(1010, profile.GetScore(1));
+            Assert.InRange(profile.GetTime(1), time - 1, time);
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void OrderBehindABlockerWaitsWithItsMarkerUntilThePathClears()
+        {
+            ResourceMapEntity stones = null, tree = null;
+            World(() =>
+            {
+                Building<MainBuilding>("main", 0);
+                stones = Target<ResourceMapEntity>("stones", 6);
+                Object.FindObjectsOfType<PathPoint>().Single(p => p.transform.position.x == 6).objectLinks = new[] { stones.gameObject };
+                tree = Target<ResourceMapEntity>("tree", 10);
+            });
+            Give(Resource.eType.FOOD, 1);
+
+            Click(stones);
+            Click(tree);
+            var order = TestWorld.Service<TaskService>().GetTaskForTarget(tree);
+            Assert.Equal(Task.eTaskStatus.RUNNING, order.status);
+            var marker = Object.FindObjectsOfType<TaskMarkerEntity>().Single(m => m.target == tree);
+            Assert.False(marker.isNormal);
+            Assert.Equal(1, marker.index);
+
+            Assert.True(EngineHost.RunUntil(() => order.status == Task.eTaskStatus.PENDING, 15));
+            Assert.False(stones.gameObject.activeSelf);
+            Assert.True(marker.isNormal);
+            Assert.True(EngineHost.RunUntil(() => Stock(Resource.eType.MATERIALS) == 3, 20));
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void StockReportsTotalsShortfallsAndTheMaximum()
+        {
+            World(() => { });
+            var changes = Events<EventResourcesChanged>();
+            var full = Events<EventMaxResourcesReached>();
+            var manager = TestWorld.Service<ResourceManager>();
+            Give(Resource.eType.GOLD, 3);
+            Give(Resource.eType.GOLD, 2);
+            Assert.Equal(5, changes.Last().Count);
+
+            var need = manager.GetNotEnoughResources(new[] { new Resource(Resource.eType.GOLD, 7), new Resource(Resource.eType.FOOD, 0) });
+            Assert.Equal(2, need.Single().Count);
+            Assert.False(manager.HasResources(new[] { new Resource(Resource.eType.GOLD, 6) }));
+
+            Give(Resource.eType.GOLD, manager.maxCount);
+            Assert.Equal(manager.maxCount, Stock(Resource.eType.GOLD));
+            Assert.Equal(Resource.eType.GOLD, full.Single().type);
+        }
+
+        [Fact]
+        public void InputFrameBlocksMapObjectsAndHoverShowsHints()
+        {
+            ResourceMapEntity bush = null;
+            World(() =>
+            {
+                Building<MainBuilding>("main", 0);
+                bush = Target<ResourceMapEntity>("berrybush", 4);
+            });
+            var input = TestWorld.Service<InputService>();
+            var hints = Events<ShowHintCmd>();
+            var hidden = Events<HideHintCmd>();
+
+            input.Push("cutscene");
+            Click(bush);
+            Assert.Null(TestWorld.Service<TaskService>().GetTaskForTarget(bush));
+            Assert.Empty(hints);
+            Assert.Equal("cutscene", input.GetCurrentFrame());
+            input.Pop();
+            Assert.Null(input.GetCurrentFrame());
+
+            Click(bush);
+            Assert.Same(bush, hints.Single().target);
+            Assert.Same(bush.gameObject, input.GetObjectUnderMouse());
+            Assert.NotNull(TestWorld.Service<TaskService>().GetTaskForTarget(bush));
+            hidden.Clear();
+            EngineHost.SetPointer(Camera.main.WorldToScreenPoint(new Vector3(8, 5, 0)));
+            EngineHost.Step();
+            Assert.Same(bush, hidden.Single().target);
+        }
+    }
+}

@@ -7,6 +7,7 @@ using GartaLin.Components;
 using GartaLin.Services;
 using uFrame.Kernel;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using UniRx;
 using Object = UnityEngine.Object;
@@ -20,12 +21,20 @@ namespace Game.Tests
             return TestWorld.Service<T>();
         }
 
+        static CanvasGroup fade;
+
         /// <summary>
-        /// A level without goals or starting stock, built by build.
+        /// A level (by default one without goals or starting stock) built by build, with a screen
+        /// fade for the interface camera.
         /// </summary>
         static void World(Action build, string scene = "level_0")
         {
-            TestWorld.Load(build, scene);
+            TestWorld.Load(() =>
+            {
+                fade = new GameObject("fade").AddComponent<CanvasGroup>();
+                TestWorld.kernel.GetComponentInChildren<InterfaceCamera>().UiFade = fade.gameObject.AddComponent<UIFade>();
+                build();
+            }, scene);
         }
 
         static T MakeAt<T>(string name, float x, float y, int states = 0) where T : Component
@@ -275,11 +284,8 @@ namespace Game.Tests
             DungeonExit exit = null;
             UniversalBuilding camp = null;
             ResourceMapEntity bush = null;
-            CanvasGroup fade = null;
             World(() =>
             {
-                fade = new GameObject("fade").AddComponent<CanvasGroup>();
-                TestWorld.kernel.GetComponentInChildren<InterfaceCamera>().UiFade = fade.gameObject.AddComponent<UIFade>();
                 Road(0, 2, 4);
                 var prefab = WorkerPrefab();
                 Main(prefab, 2);
@@ -358,6 +364,105 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => location.GetLocation() == LocationService.ELocation.ReturnMainLocation, 10));
             Assert.Empty(camp.GetWorkers());
             Assert.Empty(Service<WorkerManager>().GetAllWorkers());
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void BombCountsDownPausesWhileWorkedAndIsSlowerWithSlowBombs()
+        {
+            BombEntity plain = null, worked = null, late = null;
+            World(() =>
+            {
+                Road(0, 2, 4);
+                Main(WorkerPrefab(), 1);
+                plain = Make<BombEntity>("bomb", 2, 2);
+                worked = Make<BombEntity>("bomb", 4, 2);
+                late = Make<BombEntity>("bomb", 6, 2);
+                late.isRunning = false;
+            });
+            EngineHost.RunSeconds(8);
+            Assert.True(Service<TaskService>().TryPushTask(worked));
+            EngineHost.RunSeconds(2.5f);
+            Assert.Equal(new[] { false, true }, States(plain));
+            Assert.Equal(0, worked.level);
+            Assert.True(EngineHost.RunUntil(() => !worked.gameObject.activeSelf, 10));
+            Assert.Equal(0, worked.level);
+
+            Service<EquipmentService>().UnlockEquipment(EquipmentService.eEquipmentType.SLOW_BOMBS, true);
+            late.StartRun();
+            EngineHost.RunSeconds(19);
+            Assert.Equal(0, late.level);
+            EngineHost.RunSeconds(1.5f);
+            Assert.Equal(1, late.level);
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void CatcherTogglesEmptyAndFullThroughItsButton()
+        {
+            CatcherEntity catcher = null;
+            var pictures = new[] { new Sprite(), new Sprite() };
+            World(() =>
+            {
+                var template = new GameObject("interact-button");
+                template.SetActive(false);
+                template.AddComponent<Image>();
+                template.AddComponent<Button>();
+                TestWorld.kernel.AddComponent<InteractButtonService>().original = template.AddComponent<UIInteractButton>();
+                Road(0, 2);
+                Main(WorkerPrefab(), 1);
+                catcher = Make<CatcherEntity>("catcher", 2, 2);
+                catcher.uiStates = pictures;
+            });
+            var button = Object.FindObjectOfType<UIInteractButton>();
+            var tasks = Service<TaskService>();
+            Assert.Same(pictures[0], button.GetComponent<Image>().sprite);
+            Assert.False(button.GetComponent<Button>().interactable);
+            Give(new Resource(Resource.eType.FOOD, 1));
+            Assert.True(button.GetComponent<Button>().interactable);
+
+            button.GetComponent<Button>().onClick.Invoke();
+            Assert.False(button.gameObject.activeSelf);
+            Assert.True(EngineHost.RunUntil(() => tasks.GetTaskForTarget(catcher) == null, 10));
+            Assert.Equal(CatcherEntity.eState.FULL, catcher.currentState);
+            Assert.Equal(new[] { false, true }, States(catcher));
+            Assert.True(button.gameObject.activeSelf);
+            Assert.Same(pictures[1], button.GetComponent<Image>().sprite);
+
+            button.GetComponent<Button>().onClick.Invoke();
+            Assert.True(EngineHost.RunUntil(() => Service<ResourceManager>().GetCount(Resource.eType.FOOD) == 1, 15));
+            Assert.Equal(CatcherEntity.eState.EMPTY, catcher.currentState);
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void PickingUpEquipmentUnlocksAndUsesIt()
+        {
+            EquipmentEntity first = null, second = null;
+            World(() =>
+            {
+                Road(0, 2, 4);
+                Main(WorkerPrefab(), 1);
+                first = Make<EquipmentEntity>("thermometer", 2);
+                second = Make<EquipmentEntity>("thermometer", 4);
+                first.equipmentType = second.equipmentType = EquipmentService.eEquipmentType.THERMOMETER;
+            });
+            UserProfileManager.GetInstance().GetCurrentProfile().storage.Remove("equipment_THERMOMETER");
+            var changes = new System.Collections.Generic.List<ChangeEquipmentEvent>();
+            var points = 0f;
+            uFrameKernel.EventAggregator.GetEvent<ChangeEquipmentEvent>().Subscribe(changes.Add);
+            uFrameKernel.EventAggregator.GetEvent<PushPointsEvent>().Subscribe(x => points += x.points);
+            var equipment = Service<EquipmentService>();
+
+            Work(first);
+            Assert.True(equipment.IsEquipmentUnlocked(EquipmentService.eEquipmentType.THERMOMETER));
+            Assert.Equal(EquipmentService.eEquipmentType.THERMOMETER, equipment.GetCurrentEquipment());
+            Assert.True(changes.Single().isNew);
+            Assert.Equal(1000f, points);
+            Assert.True(EngineHost.RunUntil(() => !first.gameObject.activeSelf, 1));
+
+            Work(second);
+            Assert.False(changes.Last().isNew);
             Assert.Empty(EngineHost.exceptions);
         }
     }

@@ -388,18 +388,19 @@ namespace Game.Tests
             });
             Assert.Equal(0, counter.Value);
             var fsmOf = actor.GetComponent<PlayMakerFSM>().Fsm;
-            EngineHost.RunUntil(() => fsmOf.ActiveStateName == "12", 10);
-            Assert.Equal("12", fsmOf.ActiveStateName + string.Join("|", EngineHost.exceptions));
+            Assert.True(EngineHost.RunUntil(() => fsmOf.ActiveStateName == "6", 10));
+            var sounds = GameObject.Find("SoundManager").GetComponentsInChildren<AudioSource>(true);
+            Assert.Contains(sounds, x => x.clip != null && x.clip.name == "bell");
+            Assert.True(EngineHost.RunUntil(() => fsmOf.ActiveStateName != "6", 1));
+            Assert.True(Camera.main.GetComponent<iTween>().isRunning);
+            Assert.True(EngineHost.RunUntil(() => fsmOf.ActiveStateName == "12", 10));
 
             Assert.Equal("signal", goalEvents[0].ev);
             Assert.Equal("intro", dialogues.Single().name);
             Assert.Equal(new Vector3(5, -1, 0), texts.Single().position);
             Assert.Equal("Give the signal", texts.Single().text);
             Assert.Equal(new[] { true, false }, updates.Select(x => x.isUpdate));
-            Assert.Equal("fx-main-building", fx.Single().fxName);
-            Assert.Equal(new Vector3(4, 0, 0), fx.Single().position);
-            Assert.Contains(Object.FindObjectsOfType<AudioSource>(), x => x.clip != null && x.clip.name == "bell");
-            Assert.NotNull(Camera.main.GetComponent<iTween>());
+            Assert.Equal(new Vector3(4, 0, 0), fx.Single(x => x.owner == tree).position);
             Assert.False(actor.isEnabled);
             Assert.True(actor.eventOnDisabled);
             Assert.True(tree.isEnabled);

@@ -101,6 +101,7 @@ namespace Game.Tests
             var go = new GameObject(id);
             go.transform.position = new Vector3(x, 0.5f, 0);
             go.AddComponent<BoxCollider2D>();
+            go.AddComponent<Animator>();
             var target = go.AddComponent<T>();
             target.guid = id + "-1";
             return target;
@@ -268,6 +269,7 @@ namespace Game.Tests
                 dog.idleTimerMin = dog.idleTimerMax = 0.2f;
                 dog = Object.Instantiate(prefab, new Vector3(4, 0.5f, 0), Quaternion.identity).GetComponent<DogEntity>();
             });
+            UnityEngine.Random.InitState(4);
             var service = TestWorld.Service<PathService>();
             var points = Enumerable.Range(0, 40).Select(i => service.GetRandomDogPoint(new Vector3(0, 0.5f, 0))).Distinct();
             Assert.Equal(new[] { PointAt(2).gameObject, PointAt(4).gameObject }, points.OrderBy(p => p.transform.position.x));
@@ -306,8 +308,7 @@ namespace Game.Tests
             Assert.True(service.PathIsValidAndUnblocked(thief.gameObject, blocked));
             Assert.False(service.PathIsValidAndUnblockedInclusive(thief.gameObject, blocked));
 
-            EngineHost.RunSeconds(6);
-            Assert.Fail(thief.transform.position + " " + thief.mover.IsHaveTarget() + typeof(CharacterObstacle).GetField("state", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(thief) + string.Join(";", EngineHost.exceptions.Take(2)));
+            Assert.True(EngineHost.RunUntil(() => Vector2.Distance(thief.transform.position, free.transform.position) < 0.1f && !thief.mover.IsHaveTarget(), 10));
             Assert.Empty(EngineHost.exceptions);
         }
 

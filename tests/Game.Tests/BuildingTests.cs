@@ -5,6 +5,8 @@ using GartaLin.Classes;
 using GartaLin.Classes.Path;
 using GartaLin.Components;
 using GartaLin.Services;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
 using uFrame.Kernel;
 using UnityEngine;
 using UnityEngine.UI;
@@ -44,6 +46,23 @@ namespace Game.Tests
             return entity;
         }
 
+        /// <summary>
+        /// Adds effects by name to the kernel's FXService (before the kernel starts).
+        /// </summary>
+        static void Effects(params string[] names)
+        {
+            var fx = TestWorld.kernel.GetComponent<FXService>();
+            fx.originals = fx.originals.Concat(names.Select(name =>
+            {
+                var go = EngineHost.MakePrefab(new GameObject(name));
+                var particles = new GameObject("particles");
+                particles.transform.SetParent(go.transform);
+                particles.AddComponent<ParticleSystem>();
+                particles.AddComponent<ParticleSystemRenderer>();
+                return go.AddComponent<FXEntity>();
+            })).ToArray();
+        }
+
         static PathPoint Point(float x, float y, params PathPoint[] links)
         {
             var p = new GameObject("point").AddComponent<PathPoint>();
@@ -62,8 +81,8 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A map object with the given number of state children (each direct child is a state);
-        /// slots go into the last state.
+        /// A map object with a sprite and the given number of state children (each direct child is
+        /// a state); slots go into the last state.
         /// </summary>
         static T Make<T>(string name, float x, int states = 0, int slots = 0) where T : Component
         {
@@ -81,6 +100,7 @@ namespace Game.Tests
                     slot.AddComponent<UIClipSlot>();
                 }
             }
+            go.AddComponent<SpriteRenderer>();
             return go.AddComponent<T>();
         }
 
@@ -441,6 +461,7 @@ namespace Game.Tests
             EquipmentEntity first = null, second = null;
             World(() =>
             {
+                Effects("fx-resources-gold");
                 Road(0, 2, 4);
                 Main(WorkerPrefab(), 1);
                 first = Make<EquipmentEntity>("thermometer", 2);
@@ -463,6 +484,87 @@ namespace Game.Tests
 
             Work(second);
             Assert.False(changes.Last().isNew);
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void FoundationsSpawnResourcePrefabSizedByCount()
+        {
+            Foundation plain = null;
+            IronFoundation iron = null;
+            World(() =>
+            {
+                Effects("fx-barrier-small-fin");
+                foreach (var name in new[] { "gold", "gold_middle", "gold_very_big" })
+                {
+                    var prefab = EngineHost.MakePrefab(new GameObject(name));
+                    prefab.AddComponent<SpriteRenderer>();
+                    prefab.AddComponent<ResourceMapEntity>().id = "goldpile";
+                    EngineHost.AddResource("SimpleResources/" + name, prefab);
+                }
+                Road(0);
+                Main(WorkerPrefab(), 0);
+                plain = Make<Foundation>("foundation", 3);
+                iron = Make<IronFoundation>("ironfoundation", 5);
+                plain.states = iron.states = new Transform[0];
+            });
+
+            var spawned = plain.Spawn(Resource.eType.GOLD, 2);
+            Assert.Equal("gold_middle(Clone)", spawned.name);
+            Assert.Equal(plain.transform.position, spawned.transform.position);
+            Assert.Equal(3, spawned.GetComponent<ResourceMapEntity>().GetProduce().Single().Count);
+            Assert.Equal("gold(Clone)", iron.Spawn(Resource.eType.GOLD, 2).name);
+            Assert.Equal("gold_middle(Clone)", iron.Spawn(Resource.eType.GOLD, 4).name);
+            Assert.Equal("gold_very_big(Clone)", iron.Spawn(Resource.eType.GOLD, 3).name);
+            EngineHost.Step(2);
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void RoofsAreRemovedAndTheLightBlinks()
+        {
+            GameObject roof = null, plain = null, shed = null;
+            World(() =>
+            {
+                var blink = EngineHost.MakePrefab(new GameObject("fx-lightblink"));
+                new GameObject("particles").AddComponent<ParticleSystemRenderer>().transform.SetParent(blink.transform);
+                var fx = TestWorld.kernel.GetComponent<FXService>();
+                fx.originals = fx.originals.Append(blink.AddComponent<FXLightblink>()).ToArray();
+                Road(0);
+                Main(WorkerPrefab(), 0);
+                new GameObject("support").AddComponent<LightBlinkSupport>();
+                roof = new GameObject("roof");
+                roof.AddComponent<SpriteRenderer>();
+                roof.AddComponent<RoofEntity>();
+                plain = new GameObject("plain");
+                shed = new GameObject("shed");
+                shed.AddComponent<SpriteRenderer>();
+                var fsm = new GameObject("rules").AddComponent<PlayMakerFSM>().Fsm;
+                fsm.AddState("idle").AddTransition("GO", "roof");
+                fsm.AddState("roof", new FSM_RemoveRoof { go = roof }).AddTransition(Fsm.FinishedEvent, "plain");
+                fsm.AddState("plain", new FSM_RemoveRoof { go = plain }).AddTransition(Fsm.FinishedEvent, "shed");
+                fsm.AddState("shed", new FSM_RemoveRoofByTime { fsmGameObject = shed, maxWaitTimeout = 1f, maxTimeout = 2f }).AddTransition(Fsm.FinishedEvent, "light");
+                fsm.AddState("light", new FSM_SwitchElectricity());
+            });
+            var light = Camera.main.GetComponent<LightBlinkEffect>();
+            Assert.Equal(0f, light.intensity);
+
+            GameObject.Find("rules").GetComponent<PlayMakerFSM>().SendEvent("GO");
+            EngineHost.Step(6);
+            Assert.False(plain.activeSelf);
+            Assert.InRange(roof.GetComponent<SpriteRenderer>().color.a, 0.01f, 0.99f);
+            Assert.Equal(1f, shed.GetComponent<SpriteRenderer>().color.a);
+            Assert.True(light.intensity > 0f);
+            EngineHost.RunSeconds(1.5f);
+            Assert.False(roof.activeSelf);
+            Assert.Equal(0f, light.intensity);
+            Assert.InRange(shed.GetComponent<SpriteRenderer>().color.a, 0.01f, 0.99f);
+            EngineHost.RunSeconds(1.6f);
+            Assert.False(shed.activeSelf);
+
+            TestWorld.kernel.GetComponent<FXService>().Play("fx-lightblink", Vector3.zero);
+            EngineHost.Step();
+            Assert.True(light.intensity > 0f);
             Assert.Empty(EngineHost.exceptions);
         }
     }

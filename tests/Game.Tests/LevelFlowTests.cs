@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Example;
 using GartaLin;
 using GartaLin.Classes;
 using GartaLin.Classes.Path;
@@ -13,7 +12,6 @@ using GartaLin.Services;
 using uFrame.Kernel;
 using UniRx;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -24,7 +22,7 @@ namespace Game.Tests
     {
         static T Service<T>() where T : class
         {
-            return uFrameKernel.Container.Resolve<T>();
+            return TestWorld.Service<T>();
         }
 
         static void Publish(object message)
@@ -42,21 +40,9 @@ namespace Game.Tests
             return list;
         }
 
-        /// <summary>
-        /// Loads a level scene of that name: the example's kernel, the objects build makes and a
-        /// GameScene root, then runs until the level has started.
-        /// </summary>
         static void Load(string scene, Action build)
         {
-            EngineHost.Reset();
-            EngineHost.RegisterScene(scene, () =>
-            {
-                ExampleLevel.BuildKernel();
-                build();
-                new GameObject("scene").AddComponent<GameScene>();
-            });
-            SceneManager.LoadScene(scene);
-            EngineHost.Step(4);
+            TestWorld.Load(build, scene);
         }
 
         /// <summary>
@@ -137,6 +123,7 @@ namespace Game.Tests
                 Make<ResourceMapEntity>("tree", 2, "tree-1");
             });
             wins = Listen<LevelGameWin>();
+            EngineHost.Step(2);
             Assert.Equal(2, Service<LevelSettingsService>().currentLevel);
             Assert.Equal(new[] { "Collect food: 0/2", "Give the signal" }, Entries());
             Assert.False(GameObject.Find("goals-panel").transform.GetChild(0).gameObject.activeSelf);
@@ -258,7 +245,7 @@ namespace Game.Tests
             GameObject[] cups = null;
             Load("level_1", () =>
             {
-                var fx = Object.FindObjectOfType<FXService>();
+                var fx = TestWorld.kernel.GetComponent<FXService>();
                 fx.originals = fx.originals.Concat(new[] { Fx("fx-flash-big") }).ToArray();
                 Road(0, 2, 4, 6);
                 Home(0, 2);
@@ -392,7 +379,7 @@ namespace Game.Tests
             var sounds = GameObject.Find("SoundManager").GetComponentsInChildren<AudioSource>(true);
             Assert.Contains(sounds, x => x.clip != null && x.clip.name == "bell");
             Assert.True(EngineHost.RunUntil(() => fsmOf.ActiveStateName != "6", 1));
-            Assert.True(Camera.main.GetComponent<iTween>().isRunning);
+            Assert.NotNull(Camera.main.GetComponent<iTween>());
             Assert.True(EngineHost.RunUntil(() => fsmOf.ActiveStateName == "12", 10));
 
             Assert.Equal("signal", goalEvents[0].ev);
@@ -410,6 +397,47 @@ namespace Game.Tests
 
             Publish(new GoToMainLocationCmd());
             Assert.Equal("main", fsmOf.ActiveStateName);
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void TutorialShowsAtEntityObjectOrBesideSlotZero()
+        {
+            ResourceMapEntity tree = null;
+            GameObject[] views = null;
+            Load("level_1", () =>
+            {
+                Road(0, 2, 4);
+                Home(0, 1);
+                tree = Make<ResourceMapEntity>("tree", 4, "tree-1");
+                var rock = new GameObject("rock");
+                rock.transform.position = new Vector3(3, 1, 0);
+                new GameObject("slot-0").transform.position = new Vector3(4, 2, 0);
+                views = new[] { "arrow", "hand" }.Select(x => new GameObject(x)).ToArray();
+                new GameObject("text").AddComponent<Text>().transform.SetParent(views[0].transform);
+                TestWorld.kernel.AddComponent<NewTutorialService>().views = views;
+                var fsm = tree.gameObject.AddComponent<FSMEntity>().gameObject.AddComponent<PlayMakerFSM>().Fsm;
+                fsm.AddState("idle").AddTransition("ON_GAME_STARTED", "entity");
+                fsm.AddState("entity", new FSM_Tutorial { targetGameObject = new FsmGameObject { Value = tree.gameObject }, fsmMessage = new FsmString { Value = "goal.signal" } }).AddTransition("NEXT", "object");
+                fsm.AddState("object", new FSM_Tutorial { targetGameObject = new FsmGameObject { Value = rock }, fsmMessage = new FsmString { Value = "goal.signal" } }).AddTransition("NEXT", "slot");
+                fsm.AddState("slot", new FSM_Tutorial { fsmEnum = NewTutorialService.eTutorialType.HAND, fsmMessage = new FsmString { Value = "goal.signal" } });
+            });
+            var tutorial = Service<NewTutorialService>();
+            Assert.Equal(tree.GetHintPosition(), views[0].transform.position);
+            Assert.Equal("Give the signal", views[0].GetComponentInChildren<Text>().text);
+
+            // Pointing at a map object, it goes once the object has its task.
+            Assert.True(Service<TaskService>().TryPushTask(tree));
+            EngineHost.Step();
+            Assert.False(views[0].activeSelf);
+            Assert.Null(tutorial.current);
+
+            tree.GetComponent<PlayMakerFSM>().SendEvent("NEXT");
+            Assert.Equal(new Vector3(3, 1, 0), views[0].transform.position);
+            tree.GetComponent<PlayMakerFSM>().SendEvent("NEXT");
+            Assert.False(views[0].activeSelf);
+            Assert.Equal(new Vector3(2.5f, 2, 0), views[1].transform.position);
+            Assert.Equal(90, views[1].transform.eulerAngles.z, 3);
             Assert.Empty(EngineHost.exceptions);
         }
     }

@@ -160,6 +160,37 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RouteGoesRoundABlockerWhenItCanAndOtherwiseNamesIt()
+        {
+            PathPoint detour = null;
+            GameObject rock = null;
+            World(() =>
+            {
+                rock = Block(4);
+                detour = Point(4, 2, PointAt(2), PointAt(6));
+            });
+            Func<Path> request = () =>
+            {
+                var ev = new PathRequestEvent { from = new Vector3(0, 0.5f, 0), to = new Vector3(8, 0.5f, 0) };
+                uFrameKernel.EventAggregator.Publish(ev);
+                return ev.result;
+            };
+
+            var path = request();
+            Assert.False(path.IsBlocked());
+            Assert.Equal(new[] { 0f, 2f, 4f, 6f, 8f }, path.walkPoints.Select(p => p.x));
+            Assert.Equal(2f, path.walkPoints[2].y);
+            Assert.InRange(path.GetLength(), 9.65f, 9.67f);
+
+            detour.links = new PathPoint[0];
+            path = request();
+            Assert.True(path.IsValid());
+            Assert.Same(rock, path.GetBlockerObject());
+            Assert.Equal(0f, path.walkPoints[2].y);
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
         public void ClickBehindBlockersPointsAtTheNearestAndQueuesOnceEachHasATask()
         {
             ResourceMapEntity near = null, far = null, tree = null;

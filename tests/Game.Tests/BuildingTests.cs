@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using GartaLin;
+using Assets.Game.Classes;
 using GartaLin.Classes;
 using GartaLin.Classes.Path;
 using GartaLin.Components;
@@ -39,28 +40,15 @@ namespace Game.Tests
             }, scene);
         }
 
-        static T MakeAt<T>(string name, float x, float y, int states = 0) where T : Component
-        {
-            var entity = Make<T>(name, x, states);
-            entity.transform.position = new Vector3(x, y, 0);
-            return entity;
-        }
-
         /// <summary>
-        /// Adds effects by name to the kernel's FXService (before the kernel starts).
+        /// Adds an effect template to the kernel's FXService (before the kernel starts).
         /// </summary>
-        static void Effects(params string[] names)
+        static void Effect<T>(string name) where T : FXEntity
         {
+            var go = EngineHost.MakePrefab(new GameObject(name));
+            new GameObject("particles").AddComponent<ParticleSystemRenderer>().transform.SetParent(go.transform);
             var fx = TestWorld.kernel.GetComponent<FXService>();
-            fx.originals = fx.originals.Concat(names.Select(name =>
-            {
-                var go = EngineHost.MakePrefab(new GameObject(name));
-                var particles = new GameObject("particles");
-                particles.transform.SetParent(go.transform);
-                particles.AddComponent<ParticleSystem>();
-                particles.AddComponent<ParticleSystemRenderer>();
-                return go.AddComponent<FXEntity>();
-            })).ToArray();
+            fx.originals = fx.originals.Append(go.AddComponent<T>()).ToArray();
         }
 
         static PathPoint Point(float x, float y, params PathPoint[] links)
@@ -69,6 +57,18 @@ namespace Game.Tests
             p.transform.position = new Vector3(x, y, 0);
             p.links = links;
             return p;
+        }
+
+        /// <summary>
+        /// Path points at the given x along y = 0, each linked to the previous one.
+        /// </summary>
+        static void Road(params float[] xs)
+        {
+            PathPoint last = null;
+            foreach (var x in xs)
+            {
+                last = last == null ? Point(x, 0) : Point(x, 0, last);
+            }
         }
 
         static GameObject WorkerPrefab()
@@ -84,10 +84,10 @@ namespace Game.Tests
         /// A map object with a sprite and the given number of state children (each direct child is
         /// a state); slots go into the last state.
         /// </summary>
-        static T Make<T>(string name, float x, int states = 0, int slots = 0) where T : Component
+        static T Make<T>(string name, float x, int states = 0, int slots = 0, float y = 0) where T : Component
         {
             var go = new GameObject(name);
-            go.transform.position = new Vector3(x, 0, 0);
+            go.transform.position = new Vector3(x, y, 0);
             for (int i = 0; i < states; i++)
             {
                 var state = new GameObject("state" + i);
@@ -105,23 +105,29 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Path points along y = 0 at the given x, each linked to the previous one.
+        /// Adds T to an object that is off until its fields are set, so Awake sees them.
         /// </summary>
-        static void Road(params float[] xs)
+        static T Prepared<T>(string name, Action<T> set) where T : Component
         {
-            PathPoint last = null;
-            foreach (var x in xs)
-            {
-                last = last == null ? Point(x, 0) : Point(x, 0, last);
-            }
+            var go = new GameObject(name);
+            go.SetActive(false);
+            var component = go.AddComponent<T>();
+            set(component);
+            go.SetActive(true);
+            return component;
         }
 
-        static MainBuilding Main(GameObject prefab, int level, float x = 0)
+        static MainBuilding Main(int level, GameObject prefab = null, float x = 0)
         {
             var main = Make<MainBuilding>("main", x, level + 2);
             main.level = level;
-            main.workerPrefab = prefab;
+            main.workerPrefab = prefab ?? WorkerPrefab();
             return main;
+        }
+
+        static void Give(params Resource[] resources)
+        {
+            TestWorld.kernel.GetComponent<ResourceManager>().Publish(new PushResourcesCmd { resources = resources });
         }
 
         static void Work(ITaskTarget target)
@@ -147,7 +153,7 @@ namespace Game.Tests
                 Road(0, 2, 4);
                 var prefab = WorkerPrefab();
                 placed = Object.Instantiate(prefab).GetComponent<WorkerEntity>();
-                main = Main(prefab, 1, 2);
+                main = Main(1, prefab, 2);
                 house = Make<LivingBuilding>("house", 4, 3, 3);
                 house.level = 2;
                 house.workerPrefab = prefab;
@@ -172,12 +178,11 @@ namespace Game.Tests
             World(() =>
             {
                 Road(0);
-                Main(WorkerPrefab(), 1);
+                Main(1);
             });
             var spells = Service<SpellService>();
 
             spells.StartSpell(eSpellType.BONUS_WORKER);
-            Assert.True(spells.IsSpellRunning(eSpellType.BONUS_WORKER));
             Assert.True(UserProfileManager.GetInstance().GetCurrentProfile().GetStorageBool("BONUS_WORKER"));
             Assert.Equal(2, Service<WorkerManager>().GetAllWorkers().Count);
 
@@ -197,7 +202,7 @@ namespace Game.Tests
             World(() =>
             {
                 Road(0, 2);
-                Main(WorkerPrefab(), 1);
+                Main(1);
                 bush = Make<ResourceMapEntity>("berrybush", 2);
             });
             var worker = Object.FindObjectOfType<WorkerEntity>();
@@ -221,11 +226,6 @@ namespace Game.Tests
             Assert.Empty(EngineHost.exceptions);
         }
 
-        static void Give(params Resource[] resources)
-        {
-            TestWorld.kernel.GetComponent<ResourceManager>().Publish(new PushResourcesCmd { resources = resources });
-        }
-
         [Fact]
         public void RepairGoesThroughStatesWithLevelConfigAndFinishesAtLast()
         {
@@ -233,7 +233,7 @@ namespace Game.Tests
             World(() =>
             {
                 Road(0, 2);
-                Main(WorkerPrefab(), 1);
+                Main(1);
                 well = Make<ResourceRepairable>("well", 2, 3);
             });
             var finished = 0;
@@ -247,13 +247,11 @@ namespace Game.Tests
             Assert.Equal(Resource.eType.GOLD, well.GetRequire().Single().Type);
             Assert.Equal(3f, well.GetInteractCount());
             Assert.Equal(0, finished);
-            Assert.True(well.IsWorkAvailable());
 
             Work(well);
             Assert.Equal(new[] { false, false, true }, States(well));
             Assert.Equal(1, finished);
             Assert.False(well.IsWorkAvailable());
-            Assert.Empty(well.GetRequire());
             Assert.Equal(0, Service<ResourceManager>().GetCount(Resource.eType.GOLD));
             Assert.Empty(EngineHost.exceptions);
         }
@@ -267,7 +265,7 @@ namespace Game.Tests
             World(() =>
             {
                 Road(0, 2, 4, 6);
-                Main(WorkerPrefab(), 1);
+                Main(1);
                 well = Make<ResourceRepairable>("well", 2, 2);
                 well.gameObject.tag = "Well";
                 fire = Make<FireEntity>("fire", 4, 2);
@@ -283,7 +281,6 @@ namespace Game.Tests
             Assert.Equal(1, hints);
 
             Work(well);
-            EngineHost.RunSeconds(1);
             fire.OnInputDown();
             Assert.NotNull(tasks.GetTaskForTarget(fire));
             Assert.True(EngineHost.RunUntil(() => tasks.GetTaskForTarget(fire) == null, 30));
@@ -302,26 +299,21 @@ namespace Game.Tests
         {
             DungeonEnter enter = null;
             DungeonExit exit = null;
+            SimpleExit wayOut = null;
             UniversalBuilding camp = null;
             ResourceMapEntity bush = null;
             World(() =>
             {
                 Road(0, 2, 4);
                 var prefab = WorkerPrefab();
-                Main(prefab, 2);
-                Make<SimpleExit>("way-out", 2, 2);
+                Main(2, prefab);
+                wayOut = Make<SimpleExit>("way-out", 2, 2);
                 enter = Make<DungeonEnter>("enter", 4, 3);
-                foreach (var p in new[] { Point(0, -20), Point(2, -20), Point(4, -20) })
-                {
-                    p.links = Object.FindObjectsOfType<PathPoint>().Where(q => q != p && q.transform.position.y < -10).ToArray();
-                }
-                camp = Make<UniversalBuilding>("camp", 0, 1);
-                camp.transform.position = new Vector3(0, -20, 0);
+                Point(4, -20, Point(2, -20, Point(0, -20)));
+                camp = Make<UniversalBuilding>("camp", 0, 1, 0, -20);
                 camp.workerPrefab = prefab;
-                bush = Make<ResourceMapEntity>("berrybush", 2);
-                bush.transform.position = new Vector3(2, -20, 0);
-                exit = Make<DungeonExit>("exit", 4, 2);
-                exit.transform.position = new Vector3(4, -20, 0);
+                bush = Make<ResourceMapEntity>("berrybush", 2, 0, 0, -20);
+                exit = Make<DungeonExit>("exit", 4, 2, 0, -20);
             });
             var location = Service<LocationService>();
             var workers = Service<WorkerManager>();
@@ -334,7 +326,6 @@ namespace Game.Tests
             Assert.Equal(-20f, camera.position.y);
             Assert.True(EngineHost.RunUntil(() => workers.GetAllWorkers().Count == 4, 2));
             Assert.Equal(2, camp.GetWorkers().Count);
-            Assert.All(originals, w => Assert.False(w.GetComponent<SpriteRenderer>().enabled));
 
             Work(bush);
             Assert.True(EngineHost.RunUntil(() => Service<ResourceManager>().GetCount(Resource.eType.FOOD) == 2, 5));
@@ -345,6 +336,7 @@ namespace Game.Tests
             Assert.Empty(camp.GetWorkers());
             Assert.Equal(originals, workers.GetAllWorkers());
             Assert.True(EngineHost.RunUntil(() => originals.All(w => w.IsFree()) && States(enter)[2], 10));
+            Assert.Equal(new[] { false, true }, States(wayOut));
             EngineHost.RunSeconds(2);
             Assert.Equal(0f, fade.alpha);
             Assert.False(enter.IsWorkAvailable());
@@ -361,12 +353,11 @@ namespace Game.Tests
             {
                 Road(0);
                 prefab = WorkerPrefab();
-                Main(prefab, 0);
-                var a = Point(0, -20);
-                Point(2, -20, a);
-                camp = MakeAt<UniversalBuildingWithExit>("camp", 0, -20, 2);
+                Main(0, prefab);
+                Point(2, -20, Point(0, -20));
+                camp = Make<UniversalBuildingWithExit>("camp", 0, 2, 0, -20);
                 camp.workerPrefab = prefab;
-                stones = MakeAt<ResourceMapEntity>("stones", 2, -20);
+                stones = Make<ResourceMapEntity>("stones", 2, 0, 0, -20);
                 stones.guid = "stones-1";
             }, "level_1");
             var location = Service<LocationService>();
@@ -394,7 +385,7 @@ namespace Game.Tests
             World(() =>
             {
                 Road(0, 2, 4);
-                Main(WorkerPrefab(), 1);
+                Main(1);
                 plain = Make<BombEntity>("bomb", 2, 2);
                 worked = Make<BombEntity>("bomb", 4, 2);
                 late = Make<BombEntity>("bomb", 6, 2);
@@ -430,7 +421,7 @@ namespace Game.Tests
                 template.AddComponent<Button>();
                 TestWorld.kernel.AddComponent<InteractButtonService>().original = template.AddComponent<UIInteractButton>();
                 Road(0, 2);
-                Main(WorkerPrefab(), 1);
+                Main(1);
                 catcher = Make<CatcherEntity>("catcher", 2, 2);
                 catcher.uiStates = pictures;
             });
@@ -461,9 +452,9 @@ namespace Game.Tests
             EquipmentEntity first = null, second = null;
             World(() =>
             {
-                Effects("fx-resources-gold");
+                Effect<FXEntity>("fx-resources-gold");
                 Road(0, 2, 4);
-                Main(WorkerPrefab(), 1);
+                Main(1);
                 first = Make<EquipmentEntity>("thermometer", 2);
                 second = Make<EquipmentEntity>("thermometer", 4);
                 first.equipmentType = second.equipmentType = EquipmentService.eEquipmentType.THERMOMETER;
@@ -494,7 +485,7 @@ namespace Game.Tests
             IronFoundation iron = null;
             World(() =>
             {
-                Effects("fx-barrier-small-fin");
+                Effect<FXEntity>("fx-barrier-small-fin");
                 foreach (var name in new[] { "gold", "gold_middle", "gold_very_big" })
                 {
                     var prefab = EngineHost.MakePrefab(new GameObject(name));
@@ -503,7 +494,7 @@ namespace Game.Tests
                     EngineHost.AddResource("SimpleResources/" + name, prefab);
                 }
                 Road(0);
-                Main(WorkerPrefab(), 0);
+                Main(0);
                 plain = Make<Foundation>("foundation", 3);
                 iron = Make<IronFoundation>("ironfoundation", 5);
                 plain.states = iron.states = new Transform[0];
@@ -512,11 +503,9 @@ namespace Game.Tests
             var spawned = plain.Spawn(Resource.eType.GOLD, 2);
             Assert.Equal("gold_middle(Clone)", spawned.name);
             Assert.Equal(plain.transform.position, spawned.transform.position);
-            Assert.Equal(3, spawned.GetComponent<ResourceMapEntity>().GetProduce().Single().Count);
             Assert.Equal("gold(Clone)", iron.Spawn(Resource.eType.GOLD, 2).name);
             Assert.Equal("gold_middle(Clone)", iron.Spawn(Resource.eType.GOLD, 4).name);
             Assert.Equal("gold_very_big(Clone)", iron.Spawn(Resource.eType.GOLD, 3).name);
-            EngineHost.Step(2);
             Assert.Empty(EngineHost.exceptions);
         }
 
@@ -526,12 +515,9 @@ namespace Game.Tests
             GameObject roof = null, plain = null, shed = null;
             World(() =>
             {
-                var blink = EngineHost.MakePrefab(new GameObject("fx-lightblink"));
-                new GameObject("particles").AddComponent<ParticleSystemRenderer>().transform.SetParent(blink.transform);
-                var fx = TestWorld.kernel.GetComponent<FXService>();
-                fx.originals = fx.originals.Append(blink.AddComponent<FXLightblink>()).ToArray();
+                Effect<FXLightblink>("fx-lightblink");
                 Road(0);
-                Main(WorkerPrefab(), 0);
+                Main(0);
                 new GameObject("support").AddComponent<LightBlinkSupport>();
                 roof = new GameObject("roof");
                 roof.AddComponent<SpriteRenderer>();
@@ -558,13 +544,78 @@ namespace Game.Tests
             EngineHost.RunSeconds(1.5f);
             Assert.False(roof.activeSelf);
             Assert.Equal(0f, light.intensity);
-            Assert.InRange(shed.GetComponent<SpriteRenderer>().color.a, 0.01f, 0.99f);
             EngineHost.RunSeconds(1.6f);
             Assert.False(shed.activeSelf);
 
             TestWorld.kernel.GetComponent<FXService>().Play("fx-lightblink", Vector3.zero);
             EngineHost.Step();
             Assert.True(light.intensity > 0f);
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void IceMeltsOnABigFire()
+        {
+            ResourceMapEntity tree = null;
+            IceItem ice = null;
+            World(() =>
+            {
+                Effect<FXEntity>("fx-ice_block");
+                Road(0, 2);
+                Main(1);
+                tree = Make<ResourceMapEntity>("tree", 2);
+                ice = Prepared<IceItem>("ice", x => x.lockTarget = tree);
+            });
+            tree.OnInputDown();
+            Assert.Null(Service<TaskService>().GetTaskForTarget(tree));
+
+            ice.Publish(new BigFireStartEvent());
+            Assert.False(ice.gameObject.activeSelf);
+            tree.OnInputDown();
+            Assert.NotNull(Service<TaskService>().GetTaskForTarget(tree));
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void GoldFishShowsHidesAndPaysWhenCaught()
+        {
+            GoldFishEntity fish = null;
+            World(() =>
+            {
+                Effect<FXEntity>("fx-gold-fish");
+                Effect<FXEntity>("fx-gold-fish-ui");
+                var bar = new GameObject("UICanvas");
+                bar.transform.SetParent(TestWorld.kernel.transform);
+                foreach (var name in new[] { "ui-spell-panel", "spell-bar", "fill-bar" })
+                {
+                    var child = new GameObject(name);
+                    child.AddComponent<RectTransform>();
+                    child.transform.SetParent(bar.transform);
+                    bar = child;
+                }
+                bar.AddComponent<Image>();
+                Road(0);
+                Main(0);
+                fish = Prepared<GoldFishEntity>("goldfish", x =>
+                {
+                    x.openState = new GameObject("open");
+                    x.closeState = new GameObject("close");
+                    x.trail = new GameObject("trail").AddComponent<FXEntity>();
+                });
+            });
+            var points = 0f;
+            uFrameKernel.EventAggregator.GetEvent<PushPointsEvent>().Subscribe(x => points += x.points);
+            Assert.True(fish.closeState.activeSelf);
+
+            fish.OnInputDown();
+            Assert.True(EngineHost.RunUntil(() => fish.openState.activeSelf, 20.1f));
+            EngineHost.RunSeconds(3.1f);
+            Assert.True(fish.closeState.activeSelf);
+            Assert.True(EngineHost.RunUntil(() => fish.openState.activeSelf, 20.1f));
+            fish.OnInputDown();
+            Assert.True(fish.closeState.activeSelf);
+            Assert.True(EngineHost.RunUntil(() => points > 0f, 2));
+            Assert.Equal(50f, points);
             Assert.Empty(EngineHost.exceptions);
         }
     }

@@ -97,6 +97,12 @@ namespace Game.Tests
             return building;
         }
 
+        static void AddFx(params string[] names)
+        {
+            var service = TestWorld.kernel.GetComponent<FXService>();
+            service.originals = service.originals.Concat(names.Select(Fx)).ToArray();
+        }
+
         static FXEntity Fx(string name)
         {
             var go = EngineHost.MakePrefab(new GameObject(name));
@@ -112,39 +118,64 @@ namespace Game.Tests
             return Service<GoalService>().currentUIGoals.Select(x => x.GetComponentInChildren<Text>().text).ToArray();
         }
 
-        [Fact]
-        public void GoalsShowCompleteRevealAndWinTheLevel()
+        static void Push(Resource.eType type, int count)
         {
-            var wins = new List<LevelGameWin>();
+            Publish(new PushResourcesCmd { resources = new[] { new Resource(type, count) } });
+        }
+
+        static void Finished(string guid)
+        {
+            Publish(new GoalEventCmd { ev = "TASK_FINISHED", data = new object[] { guid } });
+        }
+
+        static void LoadLevel2()
+        {
             Load("level_2", () =>
             {
                 Road(0, 2);
                 Home(0, 0);
-                Make<ResourceMapEntity>("tree", 2, "tree-1");
             });
-            wins = Listen<LevelGameWin>();
             EngineHost.Step(2);
+        }
+
+        [Fact]
+        public void GoalsShowCompleteRevealAndWinTheLevel()
+        {
+            LoadLevel2();
+            var wins = Listen<LevelGameWin>();
             Assert.Equal(2, Service<LevelSettingsService>().currentLevel);
             Assert.Equal(new[] { "Collect food: 0/2", "Give the signal" }, Entries());
             Assert.False(GameObject.Find("goals-panel").transform.GetChild(0).gameObject.activeSelf);
 
             // A resource goal fills from the stock; met, its entry goes and its hidden follow-up shows.
-            Publish(new PushResourcesCmd { resources = new[] { new Resource(Resource.eType.FOOD, 1) } });
+            Push(Resource.eType.FOOD, 1);
             Assert.Equal(new[] { "Collect food: 1/2", "Give the signal" }, Entries());
-            Publish(new PushResourcesCmd { resources = new[] { new Resource(Resource.eType.FOOD, 1) } });
-            Assert.True(EngineHost.RunUntil(() => Entries().Contains("Collect gold: 0/3") && Entries().Length == 2, 10));
-            Assert.Equal("Give the signal", Entries()[0]);
+            Push(Resource.eType.FOOD, 1);
+            Assert.True(EngineHost.RunUntil(() => Entries().SequenceEqual(new[] { "Give the signal", "Collect gold: 0/3" }), 10));
 
             // An event goal completes from its (case-blind) event and keeps its entry, marked done.
             Publish(new GoalEventCmd { ev = "SIGNAL", data = new object[0] });
-            var signal = Service<GoalService>().currentUIGoals[0].GetComponentInChildren<Text>();
-            Assert.Equal(Color.green, signal.color);
-            Assert.Empty(wins);
+            Assert.Equal(Color.green, Service<GoalService>().currentUIGoals[0].GetComponentInChildren<Text>().color);
+            Push(Resource.eType.GOLD, 3);
+            Assert.True(EngineHost.RunUntil(() => Entries().Contains("Clear the way"), 10));
 
-            Publish(new PushResourcesCmd { resources = new[] { new Resource(Resource.eType.GOLD, 3) } });
+            // Each listed guid counts once, however often it finishes; the last goal wins the level.
+            Finished("tree-1");
+            Finished("tree-1");
+            Assert.Empty(wins);
+            Finished("bush-1");
             Assert.Single(wins);
             Assert.Empty(Service<GoalService>().GetIdGoals());
             Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void HiddenGoalMetBeforeItShowsStillRevealsItsFollowUp()
+        {
+            LoadLevel2();
+            Push(Resource.eType.GOLD, 3);
+            Assert.True(EngineHost.RunUntil(() => Entries().Contains("Clear the way"), 10));
+            Assert.Equal(new[] { "Collect food: 0/2", "Give the signal", "Clear the way" }, Entries());
         }
 
         [Fact]
@@ -245,8 +276,7 @@ namespace Game.Tests
             GameObject[] cups = null;
             Load("level_1", () =>
             {
-                var fx = TestWorld.kernel.GetComponent<FXService>();
-                fx.originals = fx.originals.Concat(new[] { Fx("fx-flash-big") }).ToArray();
+                AddFx("fx-flash-big");
                 Road(0, 2, 4, 6);
                 Home(0, 2);
                 Make<WorkerEntity>("hero", 2).workerType = WorkerEntity.eWorkerType.MAINHERO;
@@ -438,6 +468,181 @@ namespace Game.Tests
             Assert.False(views[0].activeSelf);
             Assert.Equal(new Vector3(2.5f, 2, 0), views[1].transform.position);
             Assert.Equal(90, views[1].transform.eulerAngles.z, 3);
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        /// <summary>
+        /// A scripted character of that class (some are internal) at x, its fields set from
+        /// fields' properties before it wakes.
+        /// </summary>
+        static Component Character(string type, float x, object fields, float y = 0)
+        {
+            return Character(type, x, fields.GetType().GetProperties().ToDictionary(p => p.Name, p => p.GetValue(fields)), y);
+        }
+
+        static Component Character(string type, float x, Dictionary<string, object> fields, float y = 0)
+        {
+            var go = new GameObject(type);
+            go.SetActive(false);
+            go.transform.position = new Vector3(x, y, 0);
+            go.AddComponent<SpriteRenderer>();
+            go.AddComponent<Animator>();
+            var c = go.AddComponent(typeof(Entity).Assembly.GetType("GartaLin.Classes." + type));
+            foreach (var field in fields)
+            {
+                c.GetType().GetField(field.Key).SetValue(c, field.Value);
+            }
+            go.SetActive(true);
+            return c;
+        }
+
+        static GameObject Spot(string name, float x, float y = 0)
+        {
+            var go = new GameObject(name);
+            go.transform.position = new Vector3(x, y, 0);
+            return go;
+        }
+
+        static float X(Component c)
+        {
+            return c.transform.position.x;
+        }
+
+        [Fact]
+        public void ScriptedCharactersWalkTheirRoutes()
+        {
+            var c = new Dictionary<string, Component>();
+            GameObject gate = null, patrolGate = null, fire = null, door = null;
+            ResourceMapEntity tree = null, bush = null;
+            ResourceRepairable bridge = null;
+            ProducingBuilding farm = null;
+            List<GoalEventCmd> goalEvents = null;
+            List<AchievementCounterEvent> achievements = null;
+            Load("level_1", () =>
+            {
+                goalEvents = Listen<GoalEventCmd>();
+                achievements = Listen<AchievementCounterEvent>();
+                AddFx("fx-barrier-big-hit", "fx-barrier-big-fin");
+                Road(0, 2, 4, 6, 8, 10, 12);
+                Home(0, 0);
+                gate = Spot("gate", 20);
+                patrolGate = Spot("patrol-gate", 22);
+                fire = Spot("fire", 6);
+                fire.SetActive(false);
+                door = Spot("door", 24);
+                door.AddComponent<Animator>();
+                tree = Make<ResourceMapEntity>("tree", 4, "tree-1");
+                bush = Make<ResourceMapEntity>("berrybush", 20, "bush-1");
+                bridge = Bridge(26);
+                bridge.level = 1;
+                farm = Make<ProducingBuilding>("farm", 10);
+                var follower = Character("CharacterPathFollower", 2, new { targets = new[] { Spot("a", 6) }, questEventOnFinish = "signal" });
+                var fsm = follower.gameObject.AddComponent<PlayMakerFSM>().Fsm;
+                fsm.AddState("idle").AddTransition("PATH_REACHED", "reached");
+                fsm.AddState("reached");
+                c["follower"] = follower;
+                c["runaway"] = Character("CharacterPathRunaway", 2, new { targets = new[] { Spot("b", 8) }, trigger = gate, Hide = true });
+                c["taker"] = Character("CharacterPathTakeAndFollower", 2, new { interactionTarget = tree.gameObject, targets = new[] { Spot("c", 10) } });
+                c["spawner"] = Character("CharacterSpawner", 2, new { activationTarget = fire, exitTarget = Spot("d", 12), useGatheringAnimation = true });
+                c["indian"] = Character("CharacterIndian", 4, new { });
+                c["deer"] = Character("CharacterDeer", 2, new { target = Spot("e", 8) });
+                c["egyptian"] = Character("CharacterEgyptian", 2, new { triggerTarget = bush, targets = new List<GameObject> { farm.gameObject } });
+                c["breaker"] = Character("CharacterBreakAndRun", 4, new { targets = new[] { bridge.gameObject }, doors = new[] { door }, exitTarget = Spot("f", 12) });
+                c["patrol"] = Character("CharacterPatrolRunaway", 2, new { patrolTargets = new[] { Spot("g", 2), Spot("h", 6) }, exitTarget = Spot("i", 12), trigger = patrolGate, patrolTimeout = 1f });
+                c["obstacle"] = Character("CharacterObstacle", 12, new { target = Spot("j", 8), waitTimeMin = 0.5f, waitTimeMax = 0.5f });
+            });
+            var farmLevel = farm.level;
+            EngineHost.RunSeconds(5);
+            Assert.Equal(2, X(c["runaway"]));
+            Assert.Equal(2, X(c["egyptian"]));
+            Assert.Equal(8, X(c["obstacle"]), 0);
+            Assert.InRange(X(c["patrol"]), 2, 6);
+
+            gate.SetActive(false);
+            patrolGate.SetActive(false);
+            Publish(new EventTaskCompleted { target = bush });
+            Assert.True(EngineHost.RunUntil(() => c.Values.Count(x => x.gameObject.activeSelf) == 4, 20));
+            Publish(new LevelGameWin());
+            Assert.True(EngineHost.RunUntil(() => X(c["obstacle"]) > 11.9f, 6));
+
+            Assert.Equal(6, X(c["follower"]), 0);
+            Assert.Contains(goalEvents, x => x.ev == "signal");
+            Assert.Equal("reached", c["follower"].GetComponent<PlayMakerFSM>().Fsm.ActiveStateName);
+            Assert.Equal(8, X(c["runaway"]), 0);
+            Assert.False(tree.gameObject.activeSelf);
+            Assert.Equal(10, X(c["taker"]), 0);
+            Assert.True(fire.activeSelf);
+            Assert.Equal(0, X(c["indian"]), 0);
+            Assert.Equal(2, achievements.Count(x => x.ev == "MAN_FREE"));
+            Assert.Equal(8, X(c["deer"]), 0);
+            Assert.Equal(1, c["deer"].GetComponent<Animator>().GetFloat("action"));
+            Assert.Equal(farmLevel + 1, farm.level);
+            Assert.Equal(0, bridge.level);
+            Assert.True(door.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Close"));
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        /// <summary>
+        /// Each cleaner has its own road (0..6 at its own y) with a stones blocker at x 4 between
+        /// it and its target at x 6, and works the blocker until its own release comes.
+        /// </summary>
+        [Fact]
+        public void PathCleanersWorkTheirBlockersUntilReleased()
+        {
+            var c = new Dictionary<string, Component>();
+            var blockers = new List<ResourceMapEntity>();
+            ResourceMapEntity messageTrigger = null, iceTrigger = null;
+            GameObject cap = null;
+            Load("level_1", () =>
+            {
+                AddFx("fx-barrier-big-hit");
+                Road(0, 2);
+                Home(0, 0);
+                messageTrigger = Make<ResourceMapEntity>("tree", 40, "tree-1", 40);
+                iceTrigger = Make<ResourceMapEntity>("berrybush", 50, "bush-1", 50);
+                iceTrigger.gameObject.SetActive(false);
+                cap = Spot("cap", 0, 30);
+                var lanes = new object[]
+                {
+                    new { },
+                    new { skipTriggers = new[] { messageTrigger.gameObject } },
+                    new { cap = cap },
+                    new { skipTriggers = new[] { iceTrigger.gameObject }, deactivateOnStop = new FXEntity[0] },
+                };
+                var types = new[] { "CharacterPathCleaner", "CharacterPathCleanerByMessage", "CharacterKnight15", "IceBoat" };
+                for (int i = 0; i < types.Length; i++)
+                {
+                    float y = 10 * (i + 1);
+                    var points = new List<PathPoint>();
+                    foreach (var x in new[] { 0, 2, 4, 6 })
+                    {
+                        var p = Spot("point", x, y).AddComponent<PathPoint>();
+                        p.links = points.Count > 0 ? new[] { points.Last() } : new PathPoint[0];
+                        points.Add(p);
+                    }
+                    var stones = Make<ResourceMapEntity>("stones", 4, null, y);
+                    points[2].objectLinks = new[] { stones.gameObject };
+                    blockers.Add(stones);
+                    var fields = lanes[i].GetType().GetProperties().ToDictionary(p => p.Name, p => p.GetValue(lanes[i]));
+                    fields["targets"] = new[] { Spot("target", 6, y) };
+                    c[types[i]] = Character(types[i], 0, fields, y);
+                }
+            });
+            EngineHost.RunSeconds(7);
+            Assert.False(cap.activeSelf);
+            Assert.True(iceTrigger.gameObject.activeSelf);
+            Assert.All(c.Values, x => Assert.Equal(4, X(x), 0));
+            Assert.All(blockers, x => Assert.True(x.gameObject.activeSelf));
+
+            Publish(new EventTaskCreated { target = messageTrigger });
+            c["CharacterKnight15"].SendMessage("Skip");
+            Publish(new EventTaskCompleted { target = iceTrigger });
+            EngineHost.RunSeconds(3);
+            Assert.Equal(new[] { true, false, false, false }, blockers.Select(x => x.gameObject.activeSelf));
+
+            // The plain cleaner works three times the blocker's action time, 9 s.
+            Assert.True(EngineHost.RunUntil(() => c.Values.All(x => X(x) > 5.9f), 10));
+            Assert.False(blockers[0].gameObject.activeSelf);
             Assert.Empty(EngineHost.exceptions);
         }
     }

@@ -483,8 +483,6 @@ namespace GartaLin.Services
 
         public IEnumerator _HideCoroutine()
         {
-            // If no panel entry exists for the goal, completeFlag is never set and this command
-            // keeps blocking the sequencer.
             UIGoalEntity uiGoal = service.GetUIGoalFor(goal);
             if (uiGoal != null)
             {
@@ -513,9 +511,9 @@ namespace GartaLin.Services
                 // visible at its normal size.
                 layoutElement.preferredWidth = -1;
                 canvasGroup.alpha = 1;
-                completeFlag = true;
 
             }
+            completeFlag = true;
             yield return null;
 
         }

@@ -43,10 +43,8 @@ namespace GartaLin.Classes.Goals
             if (this.ev == ev.ToLower())
             {
                 // The guid comes from data[0]; other payloads are ignored.
-                if (data.Length > 0 && data[0] is string && System.Array.IndexOf(guids, data[0]) > -1)
+                if (data.Length > 0 && data[0] is string && dGuids.Contains(data[0] as string))
                 {
-                    // A guid repeated in the event stream decrements count again, because guids
-                    // itself is never pruned.
                     count--;
                     dGuids.Remove(data[0] as string);
                 }

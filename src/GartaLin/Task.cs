@@ -4,7 +4,9 @@ using uFrame.Kernel;
 namespace GartaLin
 {
     /// <summary>
-    /// One worker's share of a job on a target; every status change is told to the target.
+    /// One worker's share of a job on a target. Only the job's lead (slot 0, or a task pushed
+    /// alone) tells the target its status changes and publishes the completion, so a job for
+    /// several workers reports once.
     /// </summary>
     public class Task
     {
@@ -25,16 +27,18 @@ namespace GartaLin
         public int slotIndex;
         public Resource[] lockedResources;
         public eTaskStatus status = eTaskStatus.NONE;
+        public bool isLead;
 
         /// <summary>
         /// A task that is not pending is an order queued behind blockers: it waits as RUNNING while
         /// its target shows the order marker (FREE).
         /// </summary>
-        public Task(ITaskTarget target, int slotIndex, Resource[] resources, bool isPending)
+        public Task(ITaskTarget target, int slotIndex, Resource[] resources, bool isPending, bool isAlone = false)
         {
             this.target = target;
             this.slotIndex = slotIndex;
             lockedResources = resources;
+            isLead = slotIndex == 0 || isAlone;
 
             if (isPending)
             {
@@ -43,7 +47,10 @@ namespace GartaLin
             else
             {
                 status = eTaskStatus.RUNNING;
-                target.OnTaskStatus(eTaskStatus.FREE);
+                if (isLead)
+                {
+                    target.OnTaskStatus(eTaskStatus.FREE);
+                }
             }
         }
 
@@ -70,7 +77,10 @@ namespace GartaLin
         public void Complete()
         {
             SetStatus(eTaskStatus.FINISHED);
-            uFrameKernel.Instance.Publish(new EventTaskCompleted() { target = target });
+            if (isLead)
+            {
+                uFrameKernel.Instance.Publish(new EventTaskCompleted() { target = target });
+            }
         }
 
         public void Cancelled()
@@ -81,7 +91,10 @@ namespace GartaLin
         private void SetStatus(eTaskStatus newStatus)
         {
             status = newStatus;
-            target.OnTaskStatus(newStatus);
+            if (isLead)
+            {
+                target.OnTaskStatus(newStatus);
+            }
         }
     }
 

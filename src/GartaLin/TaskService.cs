@@ -423,7 +423,7 @@ namespace GartaLin
         {
             SoundManager.GetInstance().PlaySound("assign");
             
-            Task currentTask = new Task(taskTarget, 1, taskTarget.GetRequire(), isPending);
+            Task currentTask = new Task(taskTarget, 1, taskTarget.GetRequire(), isPending, true);
             taskList.Add(currentTask);
             currentTask.Pending();
         }

@@ -1,14 +1,12 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using GartaLin;
 using GartaLin.Classes;
 using GartaLin.Classes.Path;
-using GartaLin.Components;
 using GartaLin.Cutscenes;
+using GartaLin.Services;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
-using GartaLin.Services;
 using uFrame.Kernel;
 using UniRx;
 using UnityEngine;
@@ -40,44 +38,48 @@ namespace Game.Tests
             return list;
         }
 
-        static void Load(string scene, Action build)
+        static GameObject Spot(string name, float x, float y = 0)
         {
-            TestWorld.Load(build, scene);
-        }
-
-        /// <summary>
-        /// Path points along y = 0 at the given x, each linked to the previous one.
-        /// </summary>
-        static PathPoint[] Road(params float[] xs)
-        {
-            var points = new List<PathPoint>();
-            foreach (var x in xs)
-            {
-                var p = new GameObject("point").AddComponent<PathPoint>();
-                p.transform.position = new Vector3(x, 0, 0);
-                p.links = points.Count > 0 ? new[] { points.Last() } : new PathPoint[0];
-                points.Add(p);
-            }
-            return points.ToArray();
+            var go = new GameObject(name);
+            go.transform.position = new Vector3(x, y, 0);
+            return go;
         }
 
         static T Make<T>(string name, float x, string guid = null, float y = 0) where T : Component
         {
-            var go = new GameObject(name);
-            go.transform.position = new Vector3(x, y, 0);
+            var go = Spot(name, x, y);
             go.AddComponent<SpriteRenderer>();
             go.AddComponent<Animator>();
             var t = go.AddComponent<T>();
-            var entity = t as Entity;
-            if (entity != null)
+            if (t is Entity)
             {
-                entity.guid = guid;
+                (t as Entity).guid = guid;
             }
             return t;
         }
 
         /// <summary>
-        /// A main building at x with the given number of workers from a worker prefab.
+        /// Path points at the given x on the line y, each linked to the previous one.
+        /// </summary>
+        static PathPoint[] Lane(float y, params float[] xs)
+        {
+            var points = new List<PathPoint>();
+            foreach (var x in xs)
+            {
+                var p = Spot("point", x, y).AddComponent<PathPoint>();
+                p.links = points.Take(points.Count > 0 ? 1 : 0).Select(_ => points.Last()).ToArray();
+                points.Add(p);
+            }
+            return points.ToArray();
+        }
+
+        static void Road(params float[] xs)
+        {
+            Lane(0, xs);
+        }
+
+        /// <summary>
+        /// A main building at x whose level spawns that many workers.
         /// </summary>
         static MainBuilding Home(float x, int workers)
         {
@@ -85,8 +87,7 @@ namespace Game.Tests
             prefab.AddComponent<SpriteRenderer>();
             prefab.AddComponent<Animator>();
             prefab.AddComponent<WorkerEntity>();
-            var main = new GameObject("main");
-            main.transform.position = new Vector3(x, 0, 0);
+            var main = Spot("main", x);
             for (int i = 0; i < workers + 2; i++)
             {
                 new GameObject("state" + i).transform.SetParent(main.transform);
@@ -97,20 +98,52 @@ namespace Game.Tests
             return building;
         }
 
+        static ResourceRepairable Bridge(float x)
+        {
+            var bridge = Make<ResourceRepairable>("bridge", x);
+            foreach (var state in new[] { "broken", "half", "fixed" })
+            {
+                new GameObject(state).transform.SetParent(bridge.transform);
+            }
+            return bridge;
+        }
+
         static void AddFx(params string[] names)
         {
             var service = TestWorld.kernel.GetComponent<FXService>();
-            service.originals = service.originals.Concat(names.Select(Fx)).ToArray();
+            service.originals = service.originals.Concat(names.Select(name =>
+            {
+                var go = EngineHost.MakePrefab(new GameObject(name));
+                var particles = new GameObject("particles");
+                particles.transform.SetParent(go.transform);
+                particles.AddComponent<ParticleSystem>();
+                particles.AddComponent<ParticleSystemRenderer>();
+                return go.AddComponent<FXEntity>();
+            })).ToArray();
         }
 
-        static FXEntity Fx(string name)
+        /// <summary>
+        /// A scripted character of that class (some are internal) at (x, y), its fields set from
+        /// the properties of fields before it wakes.
+        /// </summary>
+        static Component Character(string type, float x, object fields, float y = 0)
         {
-            var go = EngineHost.MakePrefab(new GameObject(name));
-            var particles = new GameObject("particles");
-            particles.transform.SetParent(go.transform);
-            particles.AddComponent<ParticleSystem>();
-            particles.AddComponent<ParticleSystemRenderer>();
-            return go.AddComponent<FXEntity>();
+            var go = Spot(type, x, y);
+            go.SetActive(false);
+            go.AddComponent<SpriteRenderer>();
+            go.AddComponent<Animator>();
+            var c = go.AddComponent(typeof(Entity).Assembly.GetType("GartaLin.Classes." + type));
+            foreach (var p in fields.GetType().GetProperties())
+            {
+                c.GetType().GetField(p.Name).SetValue(c, p.GetValue(fields));
+            }
+            go.SetActive(true);
+            return c;
+        }
+
+        static float X(Component c)
+        {
+            return c.transform.position.x;
         }
 
         static string[] Entries()
@@ -130,11 +163,11 @@ namespace Game.Tests
 
         static void LoadLevel2()
         {
-            Load("level_2", () =>
+            TestWorld.Load(() =>
             {
                 Road(0, 2);
                 Home(0, 0);
-            });
+            }, "level_2");
             EngineHost.Step(2);
         }
 
@@ -182,7 +215,7 @@ namespace Game.Tests
         public void FirstGoalTargetsGetAttentionUntilWorkedAndFinishedGuidsCompleteIt()
         {
             ResourceMapEntity stones = null;
-            Load("level_1", () =>
+            TestWorld.Load(() =>
             {
                 Road(0, 2, 4);
                 Home(0, 1);
@@ -191,7 +224,7 @@ namespace Game.Tests
             var attention = Service<AttentionService>();
             Assert.Equal(new[] { stones }, attention.targets);
 
-            Publish(new PushResourcesCmd { resources = new[] { new Resource(Resource.eType.FOOD, 1) } });
+            Push(Resource.eType.FOOD, 1);
             Assert.True(Service<TaskService>().TryPushTask(stones));
             Assert.Empty(attention.targets);
 
@@ -220,19 +253,19 @@ namespace Game.Tests
         public void WinWalksWorkersOutOrRunsTheCutscene(string cutscene)
         {
             Trolley trolley = null;
-            Load("level_1", () =>
+            TestWorld.Load(() =>
             {
                 Road(0, 2, 4, 6);
                 Home(0, 1);
                 Make<WorkerEntity>("hero", 2).workerType = WorkerEntity.eWorkerType.MAINHERO;
                 Make<MapEntity>("exit", 6, "exitmarker");
+                trolley = Spot("vagon", 10).AddComponent<Trolley>();
                 if (cutscene == "delay")
                 {
                     new GameObject("cutscene").AddComponent<CutsceneDelay>().delay = 1;
                 }
                 if (cutscene == "trolley")
                 {
-                    trolley = new GameObject("vagon").AddComponent<Trolley>();
                     new GameObject("cutscene").AddComponent<Cutscene25>().vagon = trolley.gameObject;
                 }
             });
@@ -252,13 +285,12 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => finish.Count == 1, 15));
             if (cutscene == "none")
             {
-                Assert.True(EngineHost.RunUntil(() => workers.All(w => w.isLevelWinMode && w.transform.position.x > 5.9f), 10));
+                Assert.True(EngineHost.RunUntil(() => workers.All(w => w.isLevelWinMode && X(w) > 5.9f), 10));
                 Assert.False(workers.Any(Dancing));
             }
             if (cutscene == "trolley")
             {
-                Assert.Contains("SetAlicia", trolley.calls);
-                Assert.Contains("SetWorker", trolley.calls);
+                Assert.Equal(new[] { "SetAlicia", "SetWorker", "StartRun" }, trolley.calls.Distinct().OrderBy(x => x));
                 Assert.Equal("StartRun", trolley.calls.Last());
                 Assert.All(workers, w => Assert.False(w.GetComponent<SpriteRenderer>().enabled));
                 Assert.Null(Service<InputService>().GetCurrentFrame());
@@ -274,7 +306,7 @@ namespace Game.Tests
         {
             ResourceMapEntity cutscene = null;
             GameObject[] cups = null;
-            Load("level_1", () =>
+            TestWorld.Load(() =>
             {
                 AddFx("fx-flash-big");
                 Road(0, 2, 4, 6);
@@ -298,8 +330,7 @@ namespace Game.Tests
                 }
                 else
                 {
-                    var go = new GameObject("cutscene");
-                    go.transform.position = new Vector3(6, 0, 0);
+                    var go = Spot("cutscene", 6);
                     var fsm = go.AddComponent<PlayMakerFSM>().Fsm;
                     fsm.AddState("idle").AddTransition("ON_RESOURCE_TASK_FINISHED", "done");
                     fsm.AddState("done");
@@ -330,20 +361,10 @@ namespace Game.Tests
             else
             {
                 Assert.False(hero.GetComponent<SpriteRenderer>().enabled);
-                Assert.Equal(6, hero.transform.position.x, 1);
+                Assert.Equal(6, X(hero), 1);
                 Assert.Equal(scene == "02" ? "done" : "idle", cutscene.GetComponent<PlayMakerFSM>().Fsm.ActiveStateName);
             }
             Assert.Empty(EngineHost.exceptions);
-        }
-
-        static ResourceRepairable Bridge(float x)
-        {
-            var bridge = Make<ResourceRepairable>("bridge", x);
-            foreach (var state in new[] { "broken", "half", "fixed" })
-            {
-                new GameObject(state).transform.SetParent(bridge.transform);
-            }
-            return bridge;
         }
 
         /// <summary>
@@ -356,14 +377,13 @@ namespace Game.Tests
             CharacterMapEntity actor = null;
             ResourceMapEntity tree = null;
             ResourceRepairable[] bridges = null;
-            GameObject target = null;
-            var counter = new FsmInt { Value = 5 };
+            FsmInt counter = 5;
             List<GoalEventCmd> goalEvents = null;
             List<ShowDialogueCmd> dialogues = null;
             List<ShowFloatText> texts = null;
             List<GoalUpdateAttentionCmd> updates = null;
             List<PlayFXCmd> fx = null;
-            Load("level_1", () =>
+            TestWorld.Load(() =>
             {
                 goalEvents = Listen<GoalEventCmd>();
                 dialogues = Listen<ShowDialogueCmd>();
@@ -375,42 +395,40 @@ namespace Game.Tests
                 tree = Make<ResourceMapEntity>("tree", 4, "tree-1");
                 tree.isEnabled = false;
                 bridges = new[] { Bridge(-2), Bridge(-4) };
-                target = new GameObject("target");
-                target.transform.position = new Vector3(6, 0, 0);
                 actor = Make<CharacterMapEntity>("actor", 2, "actor-1");
                 actor.gameObject.AddComponent<FSMEntity>();
                 var fsm = actor.gameObject.AddComponent<PlayMakerFSM>().Fsm;
                 var actions = new FsmStateAction[]
                 {
-                    new FSM_SendQuestEvent { ev = new FsmString { Value = "signal" } },
-                    new FSM_ShowDialogue { name = new FsmString { Value = "intro" } },
-                    new FSM_ShowFlyingText { gameObject = new FsmGameObject { Value = tree.gameObject }, text = new FsmString { Value = "goal.signal" }, deltaPosition = new FsmVector2 { Value = new Vector2(1, -1) } },
+                    new FSM_SendQuestEvent { ev = "signal" },
+                    new FSM_ShowDialogue { name = "intro" },
+                    new FSM_ShowFlyingText { gameObject = tree.gameObject, text = "goal.signal", deltaPosition = new Vector2(1, -1) },
                     new FSM_UpdateGoals { Delay = 0.5f },
-                    new FSM_PlayFXByTime { go = new FsmGameObject { Value = tree.gameObject }, time = new FsmFloat { Value = 0.3f }, fxName = new FsmString { Value = "fx-main-building" } },
-                    new FSM_PlaySound { soundName = new FsmString { Value = "bell" } },
-                    new FSM_ShakeScreen { Delay = new FsmFloat { Value = 0.2f } },
+                    new FSM_PlayFXByTime { go = tree.gameObject, time = 0.3f, fxName = "fx-main-building" },
+                    new FSM_PlaySound { soundName = "bell" },
+                    new FSM_ShakeScreen { Delay = 0.2f },
                     new FSM_DisableObjectWithNotification(),
-                    new FSM_EnableObject { gameObject = new FsmGameObject { Value = tree.gameObject } },
-                    new Fsm_ChangeStateByTime { go = new FsmGameObject { Value = bridges[0].gameObject }, time = new FsmFloat { Value = 0.1f }, idx = new FsmInt { Value = 1 } },
-                    new FSM_ChangeStateWithoutCallback { go = new FsmGameObject { Value = bridges[1].gameObject }, idx = new FsmInt { Value = 2 } },
-                    new FSM_MoveCharacter { go = new FsmGameObject { Value = target } },
+                    new FSM_EnableObject { gameObject = tree.gameObject },
+                    new Fsm_ChangeStateByTime { go = bridges[0].gameObject, time = 0.1f, idx = 1 },
+                    new FSM_ChangeStateWithoutCallback { go = bridges[1].gameObject, idx = 2 },
+                    new FSM_MoveCharacter { go = Spot("target", 6) },
                 };
                 fsm.AddState("idle", new FSM_ResetGlobalVariable { variable = counter }).AddTransition("ON_GAME_STARTED", "0");
                 for (int i = 0; i < actions.Length; i++)
                 {
                     fsm.AddState(i.ToString(), actions[i]).AddTransition(Fsm.FinishedEvent, (i + 1).ToString());
                 }
-                fsm.AddState(actions.Length.ToString()).AddTransition("ON_GO_TO_MAIN_LOCATION", "main");
+                fsm.AddState("12").AddTransition("ON_GO_TO_MAIN_LOCATION", "main");
                 fsm.AddState("main");
             });
             Assert.Equal(0, counter.Value);
-            var fsmOf = actor.GetComponent<PlayMakerFSM>().Fsm;
-            Assert.True(EngineHost.RunUntil(() => fsmOf.ActiveStateName == "6", 10));
+            var state = actor.GetComponent<PlayMakerFSM>().Fsm;
+            Assert.True(EngineHost.RunUntil(() => state.ActiveStateName == "6", 10));
             var sounds = GameObject.Find("SoundManager").GetComponentsInChildren<AudioSource>(true);
             Assert.Contains(sounds, x => x.clip != null && x.clip.name == "bell");
-            Assert.True(EngineHost.RunUntil(() => fsmOf.ActiveStateName != "6", 1));
+            Assert.True(EngineHost.RunUntil(() => state.ActiveStateName != "6", 1));
             Assert.NotNull(Camera.main.GetComponent<iTween>());
-            Assert.True(EngineHost.RunUntil(() => fsmOf.ActiveStateName == "12", 10));
+            Assert.True(EngineHost.RunUntil(() => state.ActiveStateName == "12", 10));
 
             Assert.Equal("signal", goalEvents[0].ev);
             Assert.Equal("intro", dialogues.Single().name);
@@ -423,10 +441,10 @@ namespace Game.Tests
             Assert.True(tree.isEnabled);
             Assert.Equal(new[] { 1, 2 }, bridges.Select(x => x.level));
             Assert.Contains(goalEvents, x => x.ev == "TASK_FINISHED");
-            Assert.Equal(6, actor.transform.position.x, 1);
+            Assert.Equal(6, X(actor), 1);
 
             Publish(new GoToMainLocationCmd());
-            Assert.Equal("main", fsmOf.ActiveStateName);
+            Assert.Equal("main", state.ActiveStateName);
             Assert.Empty(EngineHost.exceptions);
         }
 
@@ -435,24 +453,21 @@ namespace Game.Tests
         {
             ResourceMapEntity tree = null;
             GameObject[] views = null;
-            Load("level_1", () =>
+            TestWorld.Load(() =>
             {
                 Road(0, 2, 4);
                 Home(0, 1);
                 tree = Make<ResourceMapEntity>("tree", 4, "tree-1");
-                var rock = new GameObject("rock");
-                rock.transform.position = new Vector3(3, 1, 0);
-                new GameObject("slot-0").transform.position = new Vector3(4, 2, 0);
-                views = new[] { "arrow", "hand" }.Select(x => new GameObject(x)).ToArray();
+                Spot("slot-0", 4, 2);
+                views = new[] { Spot("arrow", 0), Spot("hand", 0) };
                 new GameObject("text").AddComponent<Text>().transform.SetParent(views[0].transform);
                 TestWorld.kernel.AddComponent<NewTutorialService>().views = views;
                 var fsm = tree.gameObject.AddComponent<FSMEntity>().gameObject.AddComponent<PlayMakerFSM>().Fsm;
                 fsm.AddState("idle").AddTransition("ON_GAME_STARTED", "entity");
-                fsm.AddState("entity", new FSM_Tutorial { targetGameObject = new FsmGameObject { Value = tree.gameObject }, fsmMessage = new FsmString { Value = "goal.signal" } }).AddTransition("NEXT", "object");
-                fsm.AddState("object", new FSM_Tutorial { targetGameObject = new FsmGameObject { Value = rock }, fsmMessage = new FsmString { Value = "goal.signal" } }).AddTransition("NEXT", "slot");
-                fsm.AddState("slot", new FSM_Tutorial { fsmEnum = NewTutorialService.eTutorialType.HAND, fsmMessage = new FsmString { Value = "goal.signal" } });
+                fsm.AddState("entity", new FSM_Tutorial { targetGameObject = tree.gameObject, fsmMessage = "goal.signal" }).AddTransition("NEXT", "object");
+                fsm.AddState("object", new FSM_Tutorial { targetGameObject = Spot("rock", 3, 1), fsmMessage = "" }).AddTransition("NEXT", "slot");
+                fsm.AddState("slot", new FSM_Tutorial { fsmEnum = NewTutorialService.eTutorialType.HAND, fsmMessage = "" });
             });
-            var tutorial = Service<NewTutorialService>();
             Assert.Equal(tree.GetHintPosition(), views[0].transform.position);
             Assert.Equal("Give the signal", views[0].GetComponentInChildren<Text>().text);
 
@@ -460,7 +475,7 @@ namespace Game.Tests
             Assert.True(Service<TaskService>().TryPushTask(tree));
             EngineHost.Step();
             Assert.False(views[0].activeSelf);
-            Assert.Null(tutorial.current);
+            Assert.Null(Service<NewTutorialService>().current);
 
             tree.GetComponent<PlayMakerFSM>().SendEvent("NEXT");
             Assert.Equal(new Vector3(3, 1, 0), views[0].transform.position);
@@ -469,43 +484,6 @@ namespace Game.Tests
             Assert.Equal(new Vector3(2.5f, 2, 0), views[1].transform.position);
             Assert.Equal(90, views[1].transform.eulerAngles.z, 3);
             Assert.Empty(EngineHost.exceptions);
-        }
-
-        /// <summary>
-        /// A scripted character of that class (some are internal) at x, its fields set from
-        /// fields' properties before it wakes.
-        /// </summary>
-        static Component Character(string type, float x, object fields, float y = 0)
-        {
-            return Character(type, x, fields.GetType().GetProperties().ToDictionary(p => p.Name, p => p.GetValue(fields)), y);
-        }
-
-        static Component Character(string type, float x, Dictionary<string, object> fields, float y = 0)
-        {
-            var go = new GameObject(type);
-            go.SetActive(false);
-            go.transform.position = new Vector3(x, y, 0);
-            go.AddComponent<SpriteRenderer>();
-            go.AddComponent<Animator>();
-            var c = go.AddComponent(typeof(Entity).Assembly.GetType("GartaLin.Classes." + type));
-            foreach (var field in fields)
-            {
-                c.GetType().GetField(field.Key).SetValue(c, field.Value);
-            }
-            go.SetActive(true);
-            return c;
-        }
-
-        static GameObject Spot(string name, float x, float y = 0)
-        {
-            var go = new GameObject(name);
-            go.transform.position = new Vector3(x, y, 0);
-            return go;
-        }
-
-        static float X(Component c)
-        {
-            return c.transform.position.x;
         }
 
         [Fact]
@@ -518,7 +496,7 @@ namespace Game.Tests
             ProducingBuilding farm = null;
             List<GoalEventCmd> goalEvents = null;
             List<AchievementCounterEvent> achievements = null;
-            Load("level_1", () =>
+            TestWorld.Load(() =>
             {
                 goalEvents = Listen<GoalEventCmd>();
                 achievements = Listen<AchievementCounterEvent>();
@@ -536,11 +514,10 @@ namespace Game.Tests
                 bridge = Bridge(26);
                 bridge.level = 1;
                 farm = Make<ProducingBuilding>("farm", 10);
-                var follower = Character("CharacterPathFollower", 2, new { targets = new[] { Spot("a", 6) }, questEventOnFinish = "signal" });
-                var fsm = follower.gameObject.AddComponent<PlayMakerFSM>().Fsm;
+                c["follower"] = Character("CharacterPathFollower", 2, new { targets = new[] { Spot("a", 6) }, questEventOnFinish = "signal" });
+                var fsm = c["follower"].gameObject.AddComponent<PlayMakerFSM>().Fsm;
                 fsm.AddState("idle").AddTransition("PATH_REACHED", "reached");
                 fsm.AddState("reached");
-                c["follower"] = follower;
                 c["runaway"] = Character("CharacterPathRunaway", 2, new { targets = new[] { Spot("b", 8) }, trigger = gate, Hide = true });
                 c["taker"] = Character("CharacterPathTakeAndFollower", 2, new { interactionTarget = tree.gameObject, targets = new[] { Spot("c", 10) } });
                 c["spawner"] = Character("CharacterSpawner", 2, new { activationTarget = fire, exitTarget = Spot("d", 12), useGatheringAnimation = true });
@@ -558,6 +535,7 @@ namespace Game.Tests
             Assert.Equal(8, X(c["obstacle"]), 0);
             Assert.InRange(X(c["patrol"]), 2, 6);
 
+            // Released by their triggers, all but four walk their last leg and leave.
             gate.SetActive(false);
             patrolGate.SetActive(false);
             Publish(new EventTaskCompleted { target = bush });
@@ -583,8 +561,8 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Each cleaner has its own road (0..6 at its own y) with a stones blocker at x 4 between
-        /// it and its target at x 6, and works the blocker until its own release comes.
+        /// Each cleaner has its own lane (x 0..6 at its own y) with a stones blocker at x 4 before
+        /// its target at x 6, and works the blocker until its own release comes.
         /// </summary>
         [Fact]
         public void PathCleanersWorkTheirBlockersUntilReleased()
@@ -593,7 +571,7 @@ namespace Game.Tests
             var blockers = new List<ResourceMapEntity>();
             ResourceMapEntity messageTrigger = null, iceTrigger = null;
             GameObject cap = null;
-            Load("level_1", () =>
+            TestWorld.Load(() =>
             {
                 AddFx("fx-barrier-big-hit");
                 Road(0, 2);
@@ -602,30 +580,22 @@ namespace Game.Tests
                 iceTrigger = Make<ResourceMapEntity>("berrybush", 50, "bush-1", 50);
                 iceTrigger.gameObject.SetActive(false);
                 cap = Spot("cap", 0, 30);
-                var lanes = new object[]
-                {
-                    new { },
-                    new { skipTriggers = new[] { messageTrigger.gameObject } },
-                    new { cap = cap },
-                    new { skipTriggers = new[] { iceTrigger.gameObject }, deactivateOnStop = new FXEntity[0] },
-                };
                 var types = new[] { "CharacterPathCleaner", "CharacterPathCleanerByMessage", "CharacterKnight15", "IceBoat" };
                 for (int i = 0; i < types.Length; i++)
                 {
                     float y = 10 * (i + 1);
-                    var points = new List<PathPoint>();
-                    foreach (var x in new[] { 0, 2, 4, 6 })
-                    {
-                        var p = Spot("point", x, y).AddComponent<PathPoint>();
-                        p.links = points.Count > 0 ? new[] { points.Last() } : new PathPoint[0];
-                        points.Add(p);
-                    }
                     var stones = Make<ResourceMapEntity>("stones", 4, null, y);
-                    points[2].objectLinks = new[] { stones.gameObject };
+                    Lane(y, 0, 2, 4, 6)[2].objectLinks = new[] { stones.gameObject };
                     blockers.Add(stones);
-                    var fields = lanes[i].GetType().GetProperties().ToDictionary(p => p.Name, p => p.GetValue(lanes[i]));
-                    fields["targets"] = new[] { Spot("target", 6, y) };
-                    c[types[i]] = Character(types[i], 0, fields, y);
+                    var targets = new[] { Spot("target", 6, y) };
+                    var fields = new object[]
+                    {
+                        new { targets },
+                        new { targets, skipTriggers = new[] { messageTrigger.gameObject } },
+                        new { targets, cap },
+                        new { targets, skipTriggers = new[] { iceTrigger.gameObject }, deactivateOnStop = new FXEntity[0] },
+                    };
+                    c[types[i]] = Character(types[i], 0, fields[i], y);
                 }
             });
             EngineHost.RunSeconds(7);

@@ -240,14 +240,21 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void JobForTwoWaitsForBothAndDeliversOnce()
+        public void JobForTwoWaitsForBothAndDeliversAndRepairsOnce()
         {
             ResourceMapEntity tree = null;
+            ResourceRepairable bridge = null;
             World(() =>
             {
                 Building<MainBuilding>("main", 0);
                 Building<LivingBuilding>("house", 12);
                 tree = Target<ResourceMapEntity>("tree", 4);
+                bridge = Target<ResourceRepairable>("bridge", 6);
+                bridge.level = 1;
+                for (int i = 0; i < 3; i++)
+                {
+                    new GameObject("state").transform.parent = bridge.transform;
+                }
             });
             tree.workerCount = 2;
 
@@ -261,6 +268,15 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => Stock(Resource.eType.MATERIALS) > 0, 15));
             EngineHost.RunSeconds(5);
             Assert.Equal(2, Stock(Resource.eType.MATERIALS));
+
+            var scores = Events<PushScoreCmd>();
+            Give(Resource.eType.MATERIALS, 1);
+            Give(Resource.eType.GOLD, 1);
+            Click(bridge);
+            Assert.Equal(2, bridge.GetWorkerCount());
+            Assert.True(EngineHost.RunUntil(() => TestWorld.Service<TaskService>().GetTaskForTarget(bridge) == null, 20));
+            Assert.Equal(2, bridge.level);
+            Assert.Single(scores);
             Assert.Empty(EngineHost.exceptions);
         }
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using GartaLin.Services;
 using UniRx;
-using UnityEngine;
 
 namespace GartaLin.Components
 {

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Linq;
 using UniRx;
 using uFrame.Kernel;
-using UnityEngine;
 using UnityEngine.SceneManagement;
 
 namespace GartaLin.Services

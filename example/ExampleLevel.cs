@@ -38,23 +38,30 @@ namespace Example
             var stones = Point(1, bush);
             Point(4, stones);
 
-            var worker = EngineHost.MakePrefab(new GameObject("worker"));
-            worker.AddComponent<SpriteRenderer>();
-            worker.AddComponent<Animator>();
-            worker.AddComponent<WorkerEntity>().id = "worker";
-
             var building = new GameObject("mainbuilding");
             building.transform.position = new Vector3(-5, 1, 0);
             Child(building, "ruin");
             Child(building, "built");
             var main = building.AddComponent<MainBuilding>();
             main.level = 1;
-            main.workerPrefab = worker;
+            main.workerPrefab = WorkerPrefab();
             main.enterPoints = new[] { new Vector3(0, -1, 0) };
 
             MapObject("berrybush", -2);
             stones.objectLinks = new[] { MapObject("stones", 1).gameObject };
             MapObject("goldpile", 4);
+        }
+
+        /// <summary>
+        /// The template the main building spawns its workers from.
+        /// </summary>
+        public static GameObject WorkerPrefab()
+        {
+            var worker = EngineHost.MakePrefab(new GameObject("worker"));
+            worker.AddComponent<SpriteRenderer>();
+            worker.AddComponent<Animator>();
+            worker.AddComponent<WorkerEntity>().id = "worker";
+            return worker;
         }
 
         /// <summary>
@@ -72,7 +79,7 @@ namespace Example
             return entity;
         }
 
-        static PathPoint Point(float x, params PathPoint[] links)
+        public static PathPoint Point(float x, params PathPoint[] links)
         {
             var point = new GameObject("point").AddComponent<PathPoint>();
             point.transform.position = new Vector3(x, 0, 0);
@@ -143,7 +150,7 @@ namespace Example
             return kernel;
         }
 
-        static GameObject Child(GameObject parent, string name)
+        public static GameObject Child(GameObject parent, string name)
         {
             var go = new GameObject(name);
             go.transform.SetParent(parent.transform);
@@ -174,7 +181,7 @@ namespace Example
             return go.AddComponent<FloatResourceEntity>();
         }
 
-        static FXEntity Fx(string name)
+        public static FXEntity Fx(string name)
         {
             var go = EngineHost.MakePrefab(new GameObject(name));
             var particles = Child(go, "particles");

@@ -3,9 +3,6 @@ using UnityEngine;
 
 namespace GartaLin
 {
-    /// <summary>
-    /// A map object that workers can be sent to work on.
-    /// </summary>
     public interface ITaskTarget
     {
         GameObject GetGameObject();

@@ -1,8 +1,5 @@
 namespace GartaLin
 {
-    /// <summary>
-    /// An amount of one resource type.
-    /// </summary>
     public class Resource
     {
         public enum eType

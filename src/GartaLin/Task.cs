@@ -1,4 +1,3 @@
-using GartaLin.Interfaces;
 using uFrame.Kernel;
 
 namespace GartaLin

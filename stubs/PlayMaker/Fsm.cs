@@ -10,19 +10,16 @@ namespace HutongGames.PlayMaker
         public const string FinishedEvent = "FINISHED";
 
         readonly List<FsmState> states = new List<FsmState>();
+        readonly PlayMakerFSM owner;
         FsmState active;
         bool finishedSent;
 
-        public string Name;
-        public string StartState;
-
         public Fsm(PlayMakerFSM owner)
         {
-            Owner = owner;
+            this.owner = owner;
         }
 
-        public PlayMakerFSM Owner { get; private set; }
-        public GameObject GameObject { get { return Owner.gameObject; } }
+        public GameObject GameObject { get { return owner.gameObject; } }
         public string ActiveStateName { get { return active == null ? null : active.Name; } }
 
         public FsmState AddState(string name, params FsmStateAction[] actions)
@@ -40,8 +37,7 @@ namespace HutongGames.PlayMaker
         internal void Start()
         {
             foreach (var action in states.SelectMany(s => s.Actions)) action.Awake();
-            var start = states.FirstOrDefault(s => s.Name == StartState) ?? states.FirstOrDefault();
-            if (start != null) Enter(start);
+            if (states.Count > 0) Enter(states[0]);
         }
 
         public void Event(string eventName)

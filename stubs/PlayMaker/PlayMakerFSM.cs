@@ -2,12 +2,10 @@
 //
 // Building an FSM in code (host):
 //   var fsm = go.AddComponent<PlayMakerFSM>();
-//   fsm.FsmName = "roof";
 //   fsm.Fsm.AddState("Idle").AddTransition("ON_GAME_STARTED", "Remove");
 //   fsm.Fsm.AddState("Remove", new FSM_RemoveRoof { go = roof }).AddTransition(Fsm.FinishedEvent, "Done");
 //   fsm.Fsm.AddState("Done");
-//   fsm.Fsm.StartState = "Idle";   // optional: the first state added is the start state
-// On Start every action gets Awake(), then the start state is entered: its actions get OnEnter(), then OnUpdate()
+// On Start every action gets Awake(), then the first state added is entered: its actions get OnEnter(), then OnUpdate()
 // each frame until they call Finish(); once all of a state's actions have finished the FSM sends "FINISHED".
 // SendEvent(name) / Fsm.Event(name) follow the active state's transition for that event (other events are
 // ignored), calling OnExit() on the old state's actions and entering the new state.
@@ -21,12 +19,6 @@ public class PlayMakerFSM : MonoBehaviour
     public Fsm Fsm
     {
         get { return fsm ?? (fsm = new Fsm(this)); }
-    }
-
-    public string FsmName
-    {
-        get { return Fsm.Name; }
-        set { Fsm.Name = value; }
     }
 
     public void SendEvent(string eventName)

@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine: Animator (parameters, layers with weights, named states entered by Play/CrossFade;
-// no state machine runs: a state's normalizedTime grows by speed * deltaTime / length).
+// Stand-in for the Unity engine: Animator (parameters, layers with weights, named states entered by Play/CrossFade).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,6 +13,7 @@ namespace UnityEngine
         public bool IsTag(string t) { return tag == t; }
     }
 
+    // No state machine runs: a state's normalizedTime grows by speed * deltaTime / length.
     public class Animator : Behaviour, ITick
     {
         // A state the host defines with AddState (or one entered by name, length 1, no tag).
@@ -75,7 +75,6 @@ namespace UnityEngine
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { Play(NameOf(stateNameHash), layer, normalizedTime); }
         public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = 0f) { Play(stateName, layer, normalizedTime); }
         public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1) { Play(stateName, layer); }
-        public void CrossFade(int stateNameHash, float transitionDuration, int layer = -1, float normalizedTime = 0f) { Play(stateNameHash, layer, normalizedTime); }
 
         State Current(int layer)
         {

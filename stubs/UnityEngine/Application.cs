@@ -20,8 +20,7 @@ namespace UnityEngine
     {
         public static int width = 1024;
         public static int height = 768;
-        public static bool fullScreen;
 
-        internal static void Clear() { width = 1024; height = 768; fullScreen = false; }
+        internal static void Clear() { width = 1024; height = 768; }
     }
 }

@@ -5,11 +5,8 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        // The host may set this to silence Log and LogWarning.
-        public static bool quiet;
-
-        public static void Log(object message) { if (!quiet) Console.WriteLine(message); }
-        public static void LogWarning(object message) { if (!quiet) Console.WriteLine("Warning: " + message); }
+        public static void Log(object message) { Console.WriteLine(message); }
+        public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
 
         public static void LogException(Exception e)

@@ -10,7 +10,7 @@
 // template's activeSelf) whose Awake/OnEnable run at once. Resources.Load gives blank templates for unknown
 // paths; AddResource(path, asset) puts the host's own asset (a prefab, a sprite) at a path.
 // Pointer: SetPointer(screen position), PressPointer(button)/ReleasePointer(button) drive Input.mousePosition
-// and GetMouseButton/Down/Up (Down/Up hold during the next frame stepped). Screen.width/height are settable.
+// and GetMouseButton/Down (Down holds during the next frame stepped). Screen.width/height are settable.
 // Scenes: RegisterScene(name, build); SceneManager.LoadScene(name) destroys the current scene's root objects
 // (not DontDestroyOnLoad ones, not templates), sets the active scene name, then runs build.
 // Exceptions thrown by engine callbacks (Awake, Update, coroutines, SendMessage...) are logged and kept in

@@ -17,9 +17,6 @@ namespace UnityEngine
         Transform tr;
 
         public string tag = "Untagged";
-        public int layer;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name, params Type[] components)
         {
@@ -69,10 +66,7 @@ namespace UnityEngine
             }
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                {
-                    if (req != null && GetComponent(req) == null) AddComponent(req);
-                }
+                if (GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
             }
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
@@ -100,18 +94,7 @@ namespace UnityEngine
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
 
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            foreach (var t in tr.SelfAndDescendants())
-            {
-                if (!includeInactive && !t.go.activeInHierarchy) continue;
-                var c = t.go.GetComponent(type);
-                if (c != null) return c;
-            }
-            return null;
-        }
+        public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
@@ -144,18 +127,6 @@ namespace UnityEngine
         {
             if (!Messages.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
-        }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = false;
-            foreach (var go in tr.SelfAndDescendants().Select(t => t.gameObject).ToList())
-            {
-                if (go.activeInHierarchy) any |= Messages.Send(go, methodName, parameter);
-            }
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver on " + name);
         }
 
         public static GameObject Find(string name)

@@ -5,22 +5,20 @@ namespace UnityEngine
     {
         static readonly bool[] held = new bool[3];
         static readonly int[] downFrame = new int[3];
-        static readonly int[] upFrame = new int[3];
 
         public static Vector3 mousePosition { get; internal set; }
 
         public static bool GetMouseButton(int button) { return held[button]; }
         public static bool GetMouseButtonDown(int button) { return downFrame[button] == Time.frameCount; }
-        public static bool GetMouseButtonUp(int button) { return upFrame[button] == Time.frameCount; }
 
-        // A press or release counts as "Down"/"Up" during the next frame stepped.
+        // A press counts as "Down" during the next frame stepped.
         internal static void Press(int button) { held[button] = true; downFrame[button] = Time.frameCount + 1; }
-        internal static void Release(int button) { held[button] = false; upFrame[button] = Time.frameCount + 1; }
+        internal static void Release(int button) { held[button] = false; }
 
         internal static void Clear()
         {
             mousePosition = Vector3.zero;
-            for (int i = 0; i < 3; i++) { held[i] = false; downFrame[i] = upFrame[i] = -1; }
+            for (int i = 0; i < 3; i++) { held[i] = false; downFrame[i] = -1; }
         }
     }
 }

@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
@@ -10,7 +9,7 @@ namespace UnityEngine
 {
     static class Cloner
     {
-        internal static Object Clone(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
+        internal static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation)
         {
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
@@ -30,11 +29,8 @@ namespace UnityEngine
             var t = root.transform;
             if (parent != null)
             {
-                var pos = t.position;
-                var rot = t.rotation;
                 t.parentTr = parent;
                 parent.children.Add(t);
-                if (worldPositionStays) { t.position = pos; t.rotation = rot; }
             }
             if (position.HasValue) t.position = position.Value;
             if (rotation.HasValue) t.rotation = rotation.Value;
@@ -46,7 +42,6 @@ namespace UnityEngine
         {
             var g = new GameObject(src.name, (Transform)Create(src.GetType()));
             g.tag = src.gameObject.tag;
-            g.layer = src.gameObject.layer;
             g.active = src.gameObject.active;
             map[src.gameObject] = g;
             foreach (var c in src.gameObject.components)

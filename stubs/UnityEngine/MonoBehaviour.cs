@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: MonoBehaviour (coroutines and Invoke; the lifecycle runs in World).
-using System;
 using System.Collections;
 using System.Linq;
 
@@ -22,13 +21,8 @@ namespace UnityEngine
             return c;
         }
 
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine) { foreach (var c in World.coroutines.Where(c => c.owner == this && c.Runs(routine))) c.done = true; }
         public void StopAllCoroutines() { foreach (var c in World.coroutines.Where(c => c.owner == this)) c.done = true; }
 
         public void Invoke(string methodName, float time) { World.invokes.Add(new World.Invocation { owner = this, method = methodName, due = Time.time + time }); }
-        public void CancelInvoke() { World.invokes.RemoveAll(i => i.owner == this); }
-        public void CancelInvoke(string methodName) { World.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-        public bool IsInvoking(string methodName) { return World.invokes.Any(i => i.owner == this && i.method == methodName); }
     }
 }

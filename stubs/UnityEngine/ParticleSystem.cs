@@ -6,8 +6,8 @@ namespace UnityEngine
 {
     public class ParticleSystemRenderer : Renderer { }
 
-    // Emits emission.rateOverTime particles a second while playing and emission is enabled (for main.duration
-    // seconds unless main.loop); each lives main.startLifetime seconds. Stop ends emitting; Clear removes particles.
+    // Emits rate particles a second while playing and emission is enabled (for main.duration
+    // seconds unless main.loop); each lives startLifetime seconds. Stop ends emitting; Clear removes particles.
     public class ParticleSystem : Component, ITick
     {
         [SerializeField] bool emissionEnabled = true;
@@ -29,13 +29,10 @@ namespace UnityEngine
             internal ParticleSystem ps;
             public float duration { get { return ps.duration; } set { ps.duration = value; } }
             public bool loop { get { return ps.loop; } set { ps.loop = value; } }
-            public float startLifetime { get { return ps.startLifetime; } set { ps.startLifetime = value; } }
-            public bool playOnAwake { get { return ps.playOnAwake; } set { ps.playOnAwake = value; } }
         }
 
         public EmissionModule emission { get { return new EmissionModule { ps = this }; } }
         public MainModule main { get { return new MainModule { ps = this }; } }
-        public bool isPlaying { get { return playing; } }
         public int particleCount { get { return deaths.Count(d => d > Time.time); } }
 
         IEnumerable<ParticleSystem> Systems(bool withChildren)

@@ -3,13 +3,11 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public class Collider2D : Behaviour
+    public abstract class Collider2D : Behaviour
     {
-        public Vector2 offset;
+        public abstract Bounds bounds { get; }
 
-        public virtual Bounds bounds { get { return new Bounds(transform.TransformPoint(offset), Vector3.zero); } }
-
-        public virtual bool OverlapPoint(Vector2 point)
+        public bool OverlapPoint(Vector2 point)
         {
             var b = bounds;
             return point.x >= b.min.x && point.x <= b.max.x && point.y >= b.min.y && point.y <= b.max.y;
@@ -25,7 +23,7 @@ namespace UnityEngine
             get
             {
                 var s = transform.lossyScale;
-                return new Bounds(transform.TransformPoint(offset), new Vector3(System.Math.Abs(size.x * s.x), System.Math.Abs(size.y * s.y), 0f));
+                return new Bounds(transform.position, new Vector3(System.Math.Abs(size.x * s.x), System.Math.Abs(size.y * s.y), 0f));
             }
         }
     }

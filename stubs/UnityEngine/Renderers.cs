@@ -13,28 +13,19 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture = new Texture2D(1, 1);
-        public Rect rect = new Rect(0, 0, 1, 1);
         public Rect textureRect = new Rect(0, 0, 1, 1);
         public Bounds bounds = new Bounds(Vector3.zero, new Vector3(0.01f, 0.01f, 0f));
     }
 
-    // Properties by name; floats are kept as the x of a Vector4. HasProperty: the property has been set.
+    // HasProperty: the property has been set (nothing reads the values back).
     public class Material : Object
     {
         [SerializeField] List<string> names = new List<string>();
-        [SerializeField] List<Vector4> values = new List<Vector4>();
 
         public bool HasProperty(string name) { return names.Contains(name); }
-        public void SetFloat(string name, float value) { SetVector(name, new Vector4(value, 0, 0, 0)); }
-        public float GetFloat(string name) { return GetVector(name).x; }
-
-        public void SetVector(string name, Vector4 value)
-        {
-            int i = names.IndexOf(name);
-            if (i < 0) { names.Add(name); values.Add(value); } else values[i] = value;
-        }
-
-        public Vector4 GetVector(string name) { int i = names.IndexOf(name); return i < 0 ? Vector4.zero : values[i]; }
+        public void SetFloat(string name, float value) { Set(name); }
+        public void SetVector(string name, Vector4 value) { Set(name); }
+        void Set(string name) { if (!names.Contains(name)) names.Add(name); }
     }
 
     public class Renderer : Component
@@ -57,24 +48,11 @@ namespace UnityEngine
             }
             set { sharedMaterial = value; ownMaterial = true; }
         }
-
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
         public Color color = Color.white;
-
-        public override Bounds bounds
-        {
-            get
-            {
-                if (sprite == null) return base.bounds;
-                var s = transform.lossyScale;
-                var b = sprite.bounds;
-                return new Bounds(transform.TransformPoint(b.center), Vector3.Scale(b.size, new Vector3(System.Math.Abs(s.x), System.Math.Abs(s.y), System.Math.Abs(s.z))));
-            }
-        }
     }
 }

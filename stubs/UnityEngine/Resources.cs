@@ -9,9 +9,7 @@ namespace UnityEngine
 {
     public class TextAsset : Object
     {
-        public string text { get { return Encoding.UTF8.GetString(bytes); } }
-        public byte[] bytes { get; internal set; }
-        public override string ToString() { return text; }
+        public string text { get; internal set; }
     }
 
     public class ScriptableObject : Object { }
@@ -55,7 +53,7 @@ namespace UnityEngine
             if (!Directory.Exists(dir)) return null;
             var file = Directory.GetFiles(dir, Path.GetFileName(full) + ".*").OrderBy(f => f).FirstOrDefault();
             if (file == null) return null;
-            return new TextAsset { name = Path.GetFileName(path), bytes = File.ReadAllBytes(file) };
+            return new TextAsset { name = Path.GetFileName(path), text = Encoding.UTF8.GetString(File.ReadAllBytes(file)) };
         }
 
         internal static void Clear() { assets.Clear(); }

@@ -5,12 +5,12 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float realtimeSinceStartup { get; private set; }
+        public static float realtimeSinceStartup { get { return time; } }
         public static int frameCount { get; private set; }
 
         internal static void Clear()
         {
-            time = deltaTime = realtimeSinceStartup = 0f;
+            time = deltaTime = 0f;
             frameCount = 0;
         }
 
@@ -19,7 +19,6 @@ namespace UnityEngine
             frameCount++;
             deltaTime = dt;
             time += dt;
-            realtimeSinceStartup += dt;
         }
     }
 }

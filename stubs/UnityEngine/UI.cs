@@ -58,27 +58,22 @@ namespace UnityEngine.UI
         }
     }
 
-    public class MaskableGraphic : Graphic { }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         public Sprite sprite;
         public float fillAmount = 1f;
     }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         public string text = "";
     }
 
-    public class Selectable : MonoBehaviour
+    // The host clicks with onClick.Invoke().
+    public class Button : MonoBehaviour
     {
         public bool interactable = true;
-    }
 
-    // The host clicks with onClick.Invoke().
-    public class Button : Selectable
-    {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
 
@@ -92,8 +87,8 @@ namespace UnityEngine.UI
 
     public class CanvasScaler : MonoBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
+        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize }
+        public enum ScreenMatchMode { MatchWidthOrHeight }
 
         public ScaleMode uiScaleMode;
         public ScreenMatchMode screenMatchMode;

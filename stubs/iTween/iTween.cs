@@ -5,7 +5,7 @@ using UnityEngine;
 
 // Each call adds one iTween component to the target. After "delay" seconds it takes its start values and runs
 // for "time" seconds (default 1) with "easetype" ("linear", "easeInCirc", default easeOutExpo); punch and shake
-// end back where they began. ValueTo sends "onupdate" with the current value each frame. At the end the
+// end back where they began. ValueTo sends "onupdate" with the current color each frame. At the end the
 // component removes itself and sends "oncomplete" with "oncompleteparams" to "oncompletetarget" (default: the
 // animated object). A tween that begins stops a running tween of the same kind on the object.
 public class iTween : MonoBehaviour
@@ -146,7 +146,7 @@ public class iTween : MonoBehaviour
                 break;
             case "valueto":
                 var onupdate = args["onupdate"] as string;
-                if (onupdate != null) gameObject.SendMessage(onupdate, Value(args["from"], args["to"], e), SendMessageOptions.DontRequireReceiver);
+                if (onupdate != null) gameObject.SendMessage(onupdate, Color.Lerp((Color)args["from"], (Color)args["to"], e), SendMessageOptions.DontRequireReceiver);
                 break;
         }
     }
@@ -183,13 +183,5 @@ public class iTween : MonoBehaviour
             left -= d;
         }
         return path[path.Length - 1];
-    }
-
-    static object Value(object from, object to, float t)
-    {
-        if (from is Color c) return Color.Lerp(c, (Color)to, t);
-        if (from is Vector3 v3) return Vector3.Lerp(v3, (Vector3)to, t);
-        if (from is Vector2 v2) return Vector2.Lerp(v2, (Vector2)to, t);
-        return Mathf.Lerp(Convert.ToSingle(from), Convert.ToSingle(to), t);
     }
 }

@@ -3,9 +3,9 @@ using System.Collections;
 
 namespace uFrame.Kernel
 {
-    // Once the kernel is loaded it publishes Loading, waits one frame (so every object started with the scene
-    // has had KernelLoaded), joins SceneManagementService.LoadedScenes and publishes Loaded; when destroyed it
-    // leaves the list and publishes Unloading and Unloaded.
+    // Once the kernel is loaded it waits one frame (so every object started with the scene has had
+    // KernelLoaded), joins SceneManagementService.LoadedScenes and publishes Loaded; when destroyed it
+    // leaves the list and publishes Unloaded.
     public class Scene : uFrameComponent
     {
         bool loaded;
@@ -13,7 +13,6 @@ namespace uFrame.Kernel
         public override void KernelLoaded()
         {
             base.KernelLoaded();
-            Publish(new SceneLoaderEvent { State = SceneState.Loading, SceneRoot = this });
             StartCoroutine(Load());
         }
 
@@ -29,7 +28,6 @@ namespace uFrame.Kernel
         {
             if (!loaded) return;
             loaded = false;
-            Publish(new SceneLoaderEvent { State = SceneState.Unloading, SceneRoot = this });
             var service = uFrameKernel.Container.Resolve<SceneManagementService>();
             if (service != null) service.LoadedScenes.Remove(this);
             Publish(new SceneLoaderEvent { State = SceneState.Unloaded, SceneRoot = this });

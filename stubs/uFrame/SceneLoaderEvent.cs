@@ -3,9 +3,7 @@ namespace uFrame.Kernel
 {
     public enum SceneState
     {
-        Loading,
         Loaded,
-        Unloading,
         Unloaded
     }
 

@@ -1,38 +1,30 @@
-// Stand-in for uFrame's IOC container: registered instances by type (and optional name), resolving and [Inject].
+// Stand-in for uFrame's IOC container: registered instances by type, resolving and [Inject].
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace uFrame.IOC
 {
     public class UFrameContainer
     {
-        readonly Dictionary<(Type, string), object> instances = new Dictionary<(Type, string), object>();
+        readonly Dictionary<Type, object> instances = new Dictionary<Type, object>();
 
-        public void RegisterInstance(Type type, object instance, string name = null)
+        public void RegisterInstance(Type type, object instance)
         {
-            instances[(type, name)] = instance;
-        }
-
-        public void RegisterInstance<T>(T instance, string name = null)
-        {
-            RegisterInstance(typeof(T), instance, name);
+            instances[type] = instance;
         }
 
         // An instance registered for exactly this type, else the first one assignable to it; null if none.
-        public object Resolve(Type type, string name = null, bool requireInstance = false)
+        public object Resolve(Type type)
         {
-            if (instances.TryGetValue((type, name), out var found)) return found;
-            foreach (var entry in instances)
-            {
-                if (entry.Key.Item2 == name && type.IsInstanceOfType(entry.Value)) return entry.Value;
-            }
-            return null;
+            return instances.TryGetValue(type, out var found) ? found : instances.Values.FirstOrDefault(type.IsInstanceOfType);
         }
 
+        // Instances are registered without a name (the kernel's services), and the callers ask for none.
         public T Resolve<T>(string name = null, bool requireInstance = false)
         {
-            return (T)Resolve(typeof(T), name, requireInstance);
+            return (T)Resolve(typeof(T));
         }
 
         public void Inject(object target)

@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
+using Example;
 using GartaLin;
 using Assets.Game.Classes;
 using GartaLin.Classes;
-using GartaLin.Classes.Path;
 using GartaLin.Components;
 using GartaLin.Services;
 using HutongGames.PlayMaker;
@@ -14,16 +14,12 @@ using UnityEngine.UI;
 using Xunit;
 using UniRx;
 using Object = UnityEngine.Object;
+using static Game.Tests.TestWorld;
 
 namespace Game.Tests
 {
     public class BuildingTests
     {
-        static T Service<T>() where T : class
-        {
-            return TestWorld.Service<T>();
-        }
-
         static CanvasGroup fade;
 
         /// <summary>
@@ -46,38 +42,8 @@ namespace Game.Tests
         static void Effect<T>(string name) where T : FXEntity
         {
             var go = EngineHost.MakePrefab(new GameObject(name));
-            new GameObject("particles").AddComponent<ParticleSystemRenderer>().transform.SetParent(go.transform);
-            var fx = TestWorld.kernel.GetComponent<FXService>();
-            fx.originals = fx.originals.Append(go.AddComponent<T>()).ToArray();
-        }
-
-        static PathPoint Point(float x, float y, params PathPoint[] links)
-        {
-            var p = new GameObject("point").AddComponent<PathPoint>();
-            p.transform.position = new Vector3(x, y, 0);
-            p.links = links;
-            return p;
-        }
-
-        /// <summary>
-        /// Path points at the given x along y = 0, each linked to the previous one.
-        /// </summary>
-        static void Road(params float[] xs)
-        {
-            PathPoint last = null;
-            foreach (var x in xs)
-            {
-                last = last == null ? Point(x, 0) : Point(x, 0, last);
-            }
-        }
-
-        static GameObject WorkerPrefab()
-        {
-            var go = EngineHost.MakePrefab(new GameObject("worker"));
-            go.AddComponent<SpriteRenderer>();
-            go.AddComponent<Animator>();
-            go.AddComponent<WorkerEntity>();
-            return go;
+            ExampleLevel.Child(go, "particles").AddComponent<ParticleSystemRenderer>();
+            AddEffects(go.AddComponent<T>());
         }
 
         /// <summary>
@@ -117,17 +83,12 @@ namespace Game.Tests
             return component;
         }
 
-        static MainBuilding Main(int level, GameObject prefab = null, float x = 0)
+        static MainBuilding MainBuildingOfLevel(int level, GameObject prefab = null, float x = 0)
         {
             var main = Make<MainBuilding>("main", x, level + 2);
             main.level = level;
-            main.workerPrefab = prefab ?? WorkerPrefab();
+            main.workerPrefab = prefab ?? ExampleLevel.WorkerPrefab();
             return main;
-        }
-
-        static void Give(params Resource[] resources)
-        {
-            TestWorld.kernel.GetComponent<ResourceManager>().Publish(new PushResourcesCmd { resources = resources });
         }
 
         static void Work(ITaskTarget target)
@@ -151,9 +112,9 @@ namespace Game.Tests
             World(() =>
             {
                 Road(0, 2, 4);
-                var prefab = WorkerPrefab();
+                var prefab = ExampleLevel.WorkerPrefab();
                 placed = Object.Instantiate(prefab).GetComponent<WorkerEntity>();
-                main = Main(1, prefab, 2);
+                main = MainBuildingOfLevel(1, prefab, 2);
                 house = Make<LivingBuilding>("house", 4, 3, 3);
                 house.level = 2;
                 house.workerPrefab = prefab;
@@ -178,7 +139,7 @@ namespace Game.Tests
             World(() =>
             {
                 Road(0);
-                Main(1);
+                MainBuildingOfLevel(1);
             });
             var spells = Service<SpellService>();
 
@@ -202,7 +163,7 @@ namespace Game.Tests
             World(() =>
             {
                 Road(0, 2);
-                Main(1);
+                MainBuildingOfLevel(1);
                 bush = Make<ResourceMapEntity>("berrybush", 2);
             });
             var worker = Object.FindObjectOfType<WorkerEntity>();
@@ -217,9 +178,8 @@ namespace Game.Tests
             Assert.Equal(2f, worker.GetInteractionSpeed());
 
             Assert.True(Service<TaskService>().TryPushTask(bush));
-            var resources = Service<ResourceManager>();
-            Assert.True(EngineHost.RunUntil(() => resources.GetCount(Resource.eType.FOOD) > 0, 10));
-            Assert.Equal(3, resources.GetCount(Resource.eType.FOOD));
+            Assert.True(EngineHost.RunUntil(() => Stock(Resource.eType.FOOD) > 0, 10));
+            Assert.Equal(3, Stock(Resource.eType.FOOD));
 
             spells.StopSpell(eSpellType.RUN_FAST);
             Assert.Equal(2f, worker.GetRunSpeed());
@@ -233,12 +193,12 @@ namespace Game.Tests
             World(() =>
             {
                 Road(0, 2);
-                Main(1);
+                MainBuildingOfLevel(1);
                 well = Make<ResourceRepairable>("well", 2, 3);
             });
-            var finished = 0;
-            uFrameKernel.EventAggregator.GetEvent<GoalEventCmd>().Subscribe(x => finished++);
-            Give(new Resource(Resource.eType.MATERIALS, 1), new Resource(Resource.eType.GOLD, 1));
+            var finished = Events<GoalEventCmd>();
+            Give(Resource.eType.MATERIALS, 1);
+            Give(Resource.eType.GOLD, 1);
             Assert.Equal(new[] { true, false, false }, States(well));
 
             Work(well);
@@ -246,13 +206,13 @@ namespace Game.Tests
             Assert.Equal(new[] { false, true, false }, States(well));
             Assert.Equal(Resource.eType.GOLD, well.GetRequire().Single().Type);
             Assert.Equal(3f, well.GetInteractCount());
-            Assert.Equal(0, finished);
+            Assert.Empty(finished);
 
             Work(well);
             Assert.Equal(new[] { false, false, true }, States(well));
-            Assert.Equal(1, finished);
+            Assert.Single(finished);
             Assert.False(well.IsWorkAvailable());
-            Assert.Equal(0, Service<ResourceManager>().GetCount(Resource.eType.GOLD));
+            Assert.Equal(0, Stock(Resource.eType.GOLD));
             Assert.Empty(EngineHost.exceptions);
         }
 
@@ -265,20 +225,19 @@ namespace Game.Tests
             World(() =>
             {
                 Road(0, 2, 4, 6);
-                Main(1);
+                MainBuildingOfLevel(1);
                 well = Make<ResourceRepairable>("well", 2, 2);
                 well.gameObject.tag = "Well";
                 fire = Make<FireEntity>("fire", 4, 2);
                 house = Make<IronHouse>("ironhouse", 6, 2);
             });
-            var hints = 0;
-            uFrameKernel.EventAggregator.GetEvent<ShowHintCmd>().Subscribe(x => hints++);
+            var hints = Events<ShowHintCmd>();
             var tasks = Service<TaskService>();
-            Give(new Resource(Resource.eType.MATERIALS, 3));
+            Give(Resource.eType.MATERIALS, 3);
 
             fire.OnInputDown();
             Assert.Null(tasks.GetTaskForTarget(fire));
-            Assert.Equal(1, hints);
+            Assert.Single(hints);
 
             Work(well);
             fire.OnInputDown();
@@ -287,10 +246,10 @@ namespace Game.Tests
             Assert.Equal(new[] { false, true }, States(fire));
 
             house.OnInputEnter();
-            Assert.Equal(1, hints);
+            Assert.Single(hints);
             Work(house);
             house.OnInputEnter();
-            Assert.Equal(2, hints);
+            Assert.Equal(2, hints.Count);
             Assert.Empty(EngineHost.exceptions);
         }
 
@@ -305,8 +264,8 @@ namespace Game.Tests
             World(() =>
             {
                 Road(0, 2, 4);
-                var prefab = WorkerPrefab();
-                Main(2, prefab);
+                var prefab = ExampleLevel.WorkerPrefab();
+                MainBuildingOfLevel(2, prefab);
                 wayOut = Make<SimpleExit>("way-out", 2, 2);
                 enter = Make<DungeonEnter>("enter", 4, 3);
                 Point(4, -20, Point(2, -20, Point(0, -20)));
@@ -328,7 +287,7 @@ namespace Game.Tests
             Assert.Equal(2, camp.GetWorkers().Count);
 
             Work(bush);
-            Assert.True(EngineHost.RunUntil(() => Service<ResourceManager>().GetCount(Resource.eType.FOOD) == 2, 5));
+            Assert.True(EngineHost.RunUntil(() => Stock(Resource.eType.FOOD) == 2, 5));
 
             exit.OnInputDown();
             Assert.True(EngineHost.RunUntil(() => location.GetLocation() == LocationService.ELocation.ReturnMainLocation, 10));
@@ -352,8 +311,8 @@ namespace Game.Tests
             World(() =>
             {
                 Road(0);
-                prefab = WorkerPrefab();
-                Main(0, prefab);
+                prefab = ExampleLevel.WorkerPrefab();
+                MainBuildingOfLevel(0, prefab);
                 Point(2, -20, Point(0, -20));
                 camp = Make<UniversalBuildingWithExit>("camp", 0, 2, 0, -20);
                 camp.workerPrefab = prefab;
@@ -366,7 +325,7 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => Service<WorkerManager>().GetAllWorkers().Count == 1, 2));
             Assert.False(camp.IsWorkAvailable());
 
-            Give(new Resource(Resource.eType.FOOD, 1));
+            Give(Resource.eType.FOOD, 1);
             Work(stones);
             Assert.Equal(1, camp.level);
             Assert.Equal(new[] { false, true }, States(camp));
@@ -385,7 +344,7 @@ namespace Game.Tests
             World(() =>
             {
                 Road(0, 2, 4);
-                Main(1);
+                MainBuildingOfLevel(1);
                 plain = Make<BombEntity>("bomb", 2, 2);
                 worked = Make<BombEntity>("bomb", 4, 2);
                 late = Make<BombEntity>("bomb", 6, 2);
@@ -421,7 +380,7 @@ namespace Game.Tests
                 template.AddComponent<Button>();
                 TestWorld.kernel.AddComponent<InteractButtonService>().original = template.AddComponent<UIInteractButton>();
                 Road(0, 2);
-                Main(1);
+                MainBuildingOfLevel(1);
                 catcher = Make<CatcherEntity>("catcher", 2, 2);
                 catcher.uiStates = pictures;
             });
@@ -429,7 +388,7 @@ namespace Game.Tests
             var tasks = Service<TaskService>();
             Assert.Same(pictures[0], button.GetComponent<Image>().sprite);
             Assert.False(button.GetComponent<Button>().interactable);
-            Give(new Resource(Resource.eType.FOOD, 1));
+            Give(Resource.eType.FOOD, 1);
             Assert.True(button.GetComponent<Button>().interactable);
 
             button.GetComponent<Button>().onClick.Invoke();
@@ -441,7 +400,7 @@ namespace Game.Tests
             Assert.Same(pictures[1], button.GetComponent<Image>().sprite);
 
             button.GetComponent<Button>().onClick.Invoke();
-            Assert.True(EngineHost.RunUntil(() => Service<ResourceManager>().GetCount(Resource.eType.FOOD) == 1, 15));
+            Assert.True(EngineHost.RunUntil(() => Stock(Resource.eType.FOOD) == 1, 15));
             Assert.Equal(CatcherEntity.eState.EMPTY, catcher.currentState);
             Assert.Empty(EngineHost.exceptions);
         }
@@ -454,15 +413,14 @@ namespace Game.Tests
             {
                 Effect<FXEntity>("fx-resources-gold");
                 Road(0, 2, 4);
-                Main(1);
+                MainBuildingOfLevel(1);
                 first = Make<EquipmentEntity>("thermometer", 2);
                 second = Make<EquipmentEntity>("thermometer", 4);
                 first.equipmentType = second.equipmentType = EquipmentService.eEquipmentType.THERMOMETER;
             });
             UserProfileManager.GetInstance().GetCurrentProfile().storage.Remove("equipment_THERMOMETER");
-            var changes = new System.Collections.Generic.List<ChangeEquipmentEvent>();
+            var changes = Events<ChangeEquipmentEvent>();
             var points = 0f;
-            uFrameKernel.EventAggregator.GetEvent<ChangeEquipmentEvent>().Subscribe(changes.Add);
             uFrameKernel.EventAggregator.GetEvent<PushPointsEvent>().Subscribe(x => points += x.points);
             var equipment = Service<EquipmentService>();
 
@@ -494,7 +452,7 @@ namespace Game.Tests
                     EngineHost.AddResource("SimpleResources/" + name, prefab);
                 }
                 Road(0);
-                Main(0);
+                MainBuildingOfLevel(0);
                 plain = Make<Foundation>("foundation", 3);
                 iron = Make<IronFoundation>("ironfoundation", 5);
                 plain.states = iron.states = new Transform[0];
@@ -517,7 +475,7 @@ namespace Game.Tests
             {
                 Effect<FXLightblink>("fx-lightblink");
                 Road(0);
-                Main(0);
+                MainBuildingOfLevel(0);
                 new GameObject("support").AddComponent<LightBlinkSupport>();
                 roof = new GameObject("roof");
                 roof.AddComponent<SpriteRenderer>();
@@ -562,7 +520,7 @@ namespace Game.Tests
             {
                 Effect<FXEntity>("fx-ice_block");
                 Road(0, 2);
-                Main(1);
+                MainBuildingOfLevel(1);
                 tree = Make<ResourceMapEntity>("tree", 2);
                 ice = Prepared<IceItem>("ice", x => x.lockTarget = tree);
             });
@@ -595,7 +553,7 @@ namespace Game.Tests
                 }
                 bar.AddComponent<Image>();
                 Road(0);
-                Main(0);
+                MainBuildingOfLevel(0);
                 fish = Prepared<GoldFishEntity>("goldfish", x =>
                 {
                     x.openState = new GameObject("open");

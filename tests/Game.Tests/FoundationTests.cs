@@ -70,8 +70,7 @@ namespace Game.Tests
                 main.loop = false;
                 main.duration = 2f;
                 particles.AddComponent<ParticleSystemRenderer>();
-                var service = TestWorld.kernel.GetComponent<FXService>();
-                service.originals = service.originals.Concat(new[] { prefab.AddComponent<FXEntity>() }).ToArray();
+                TestWorld.AddEffects(prefab.AddComponent<FXEntity>());
             });
 
             uFrameKernel.Instance.Publish(new PlayFXCmd { fxName = "fx-dust", position = new Vector3(3, 4, -5), timeout = 1f });

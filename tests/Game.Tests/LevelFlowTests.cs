@@ -1,43 +1,22 @@
 using System.Collections.Generic;
 using System.Linq;
+using Example;
 using GartaLin;
 using GartaLin.Classes;
-using GartaLin.Classes.Path;
 using GartaLin.Cutscenes;
 using GartaLin.Services;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
-using uFrame.Kernel;
-using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Game.Tests.TestWorld;
 
 namespace Game.Tests
 {
     public class LevelFlowTests
     {
-        static T Service<T>() where T : class
-        {
-            return TestWorld.Service<T>();
-        }
-
-        static void Publish(object message)
-        {
-            uFrameKernel.EventAggregator.Publish(message);
-        }
-
-        /// <summary>
-        /// Every message of type T published from now on.
-        /// </summary>
-        static List<T> Listen<T>()
-        {
-            var list = new List<T>();
-            uFrameKernel.EventAggregator.GetEvent<T>().Subscribe(x => list.Add(x));
-            return list;
-        }
-
         static GameObject Spot(string name, float x, float y = 0)
         {
             var go = new GameObject(name);
@@ -59,34 +38,10 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Path points at the given x on the line y, each linked to the previous one.
-        /// </summary>
-        static PathPoint[] Lane(float y, params float[] xs)
-        {
-            var points = new List<PathPoint>();
-            foreach (var x in xs)
-            {
-                var p = Spot("point", x, y).AddComponent<PathPoint>();
-                p.links = points.Take(points.Count > 0 ? 1 : 0).Select(_ => points.Last()).ToArray();
-                points.Add(p);
-            }
-            return points.ToArray();
-        }
-
-        static void Road(params float[] xs)
-        {
-            Lane(0, xs);
-        }
-
-        /// <summary>
         /// A main building at x whose level spawns that many workers.
         /// </summary>
         static MainBuilding Home(float x, int workers)
         {
-            var prefab = EngineHost.MakePrefab(new GameObject("worker"));
-            prefab.AddComponent<SpriteRenderer>();
-            prefab.AddComponent<Animator>();
-            prefab.AddComponent<WorkerEntity>();
             var main = Spot("main", x);
             for (int i = 0; i < workers + 2; i++)
             {
@@ -94,7 +49,7 @@ namespace Game.Tests
             }
             var building = main.AddComponent<MainBuilding>();
             building.level = workers;
-            building.workerPrefab = prefab;
+            building.workerPrefab = ExampleLevel.WorkerPrefab();
             return building;
         }
 
@@ -106,20 +61,6 @@ namespace Game.Tests
                 new GameObject(state).transform.SetParent(bridge.transform);
             }
             return bridge;
-        }
-
-        static void AddFx(params string[] names)
-        {
-            var service = TestWorld.kernel.GetComponent<FXService>();
-            service.originals = service.originals.Concat(names.Select(name =>
-            {
-                var go = EngineHost.MakePrefab(new GameObject(name));
-                var particles = new GameObject("particles");
-                particles.transform.SetParent(go.transform);
-                particles.AddComponent<ParticleSystem>();
-                particles.AddComponent<ParticleSystemRenderer>();
-                return go.AddComponent<FXEntity>();
-            })).ToArray();
         }
 
         /// <summary>
@@ -151,11 +92,6 @@ namespace Game.Tests
             return Service<GoalService>().currentUIGoals.Select(x => x.GetComponentInChildren<Text>().text).ToArray();
         }
 
-        static void Push(Resource.eType type, int count)
-        {
-            Publish(new PushResourcesCmd { resources = new[] { new Resource(type, count) } });
-        }
-
         static void Finished(string guid)
         {
             Publish(new GoalEventCmd { ev = "TASK_FINISHED", data = new object[] { guid } });
@@ -175,21 +111,21 @@ namespace Game.Tests
         public void GoalsShowCompleteRevealAndWinTheLevel()
         {
             LoadLevel2();
-            var wins = Listen<LevelGameWin>();
+            var wins = Events<LevelGameWin>();
             Assert.Equal(2, Service<LevelSettingsService>().currentLevel);
             Assert.Equal(new[] { "Collect food: 0/2", "Give the signal" }, Entries());
             Assert.False(GameObject.Find("goals-panel").transform.GetChild(0).gameObject.activeSelf);
 
             // A resource goal fills from the stock; met, its entry goes and its hidden follow-up shows.
-            Push(Resource.eType.FOOD, 1);
+            Give(Resource.eType.FOOD, 1);
             Assert.Equal(new[] { "Collect food: 1/2", "Give the signal" }, Entries());
-            Push(Resource.eType.FOOD, 1);
+            Give(Resource.eType.FOOD, 1);
             Assert.True(EngineHost.RunUntil(() => Entries().SequenceEqual(new[] { "Give the signal", "Collect gold: 0/3" }), 10));
 
             // An event goal completes from its (case-blind) event and keeps its entry, marked done.
             Publish(new GoalEventCmd { ev = "SIGNAL", data = new object[0] });
             Assert.Equal(Color.green, Service<GoalService>().currentUIGoals[0].GetComponentInChildren<Text>().color);
-            Push(Resource.eType.GOLD, 3);
+            Give(Resource.eType.GOLD, 3);
             Assert.True(EngineHost.RunUntil(() => Entries().Contains("Clear the way"), 10));
 
             // Each listed guid counts once, however often it finishes; the last goal wins the level.
@@ -206,7 +142,7 @@ namespace Game.Tests
         public void HiddenGoalMetBeforeItShowsStillRevealsItsFollowUp()
         {
             LoadLevel2();
-            Push(Resource.eType.GOLD, 3);
+            Give(Resource.eType.GOLD, 3);
             Assert.True(EngineHost.RunUntil(() => Entries().Contains("Clear the way"), 10));
             Assert.Equal(new[] { "Collect food: 0/2", "Give the signal", "Clear the way" }, Entries());
         }
@@ -224,7 +160,7 @@ namespace Game.Tests
             var attention = Service<AttentionService>();
             Assert.Equal(new[] { stones }, attention.targets);
 
-            Push(Resource.eType.FOOD, 1);
+            Give(Resource.eType.FOOD, 1);
             Assert.True(Service<TaskService>().TryPushTask(stones));
             Assert.Empty(attention.targets);
 
@@ -272,7 +208,7 @@ namespace Game.Tests
             EngineHost.RunSeconds(3);
             var workers = Object.FindObjectsOfType<WorkerEntity>();
             Assert.Equal(2, workers.Length);
-            var finish = Listen<HeroAnimationWinFinish>();
+            var finish = Events<HeroAnimationWinFinish>();
 
             Publish(new LevelGameWin());
             EngineHost.Step(3);
@@ -286,7 +222,7 @@ namespace Game.Tests
             if (cutscene == "none")
             {
                 Assert.True(EngineHost.RunUntil(() => workers.All(w => w.isLevelWinMode && X(w) > 5.9f), 10));
-                Assert.False(workers.Any(Dancing));
+                Assert.DoesNotContain(workers, Dancing);
             }
             if (cutscene == "trolley")
             {
@@ -308,7 +244,7 @@ namespace Game.Tests
             GameObject[] cups = null;
             TestWorld.Load(() =>
             {
-                AddFx("fx-flash-big");
+                AddEffects(ExampleLevel.Fx("fx-flash-big"));
                 Road(0, 2, 4, 6);
                 Home(0, 2);
                 Make<WorkerEntity>("hero", 2).workerType = WorkerEntity.eWorkerType.MAINHERO;
@@ -385,11 +321,11 @@ namespace Game.Tests
             List<PlayFXCmd> fx = null;
             TestWorld.Load(() =>
             {
-                goalEvents = Listen<GoalEventCmd>();
-                dialogues = Listen<ShowDialogueCmd>();
-                texts = Listen<ShowFloatText>();
-                updates = Listen<GoalUpdateAttentionCmd>();
-                fx = Listen<PlayFXCmd>();
+                goalEvents = Events<GoalEventCmd>();
+                dialogues = Events<ShowDialogueCmd>();
+                texts = Events<ShowFloatText>();
+                updates = Events<GoalUpdateAttentionCmd>();
+                fx = Events<PlayFXCmd>();
                 Road(0, 2, 4, 6);
                 Home(0, 0);
                 tree = Make<ResourceMapEntity>("tree", 4, "tree-1");
@@ -498,9 +434,9 @@ namespace Game.Tests
             List<AchievementCounterEvent> achievements = null;
             TestWorld.Load(() =>
             {
-                goalEvents = Listen<GoalEventCmd>();
-                achievements = Listen<AchievementCounterEvent>();
-                AddFx("fx-barrier-big-hit", "fx-barrier-big-fin");
+                goalEvents = Events<GoalEventCmd>();
+                achievements = Events<AchievementCounterEvent>();
+                AddEffects(ExampleLevel.Fx("fx-barrier-big-hit"), ExampleLevel.Fx("fx-barrier-big-fin"));
                 Road(0, 2, 4, 6, 8, 10, 12);
                 Home(0, 0);
                 gate = Spot("gate", 20);
@@ -573,7 +509,7 @@ namespace Game.Tests
             GameObject cap = null;
             TestWorld.Load(() =>
             {
-                AddFx("fx-barrier-big-hit");
+                AddEffects(ExampleLevel.Fx("fx-barrier-big-hit"));
                 Road(0, 2);
                 Home(0, 0);
                 messageTrigger = Make<ResourceMapEntity>("tree", 40, "tree-1", 40);

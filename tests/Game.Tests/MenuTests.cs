@@ -1,8 +1,8 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Example;
 using GartaLin;
 using GartaLin.Classes;
 using GartaLin.Components;
@@ -14,22 +14,12 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Game.Tests.TestWorld;
 
 namespace Game.Tests
 {
     public class MenuTests
     {
-        // A fresh profile folder (UserProfileManager keeps it under the XDG data folder, which must
-        // exist) and no manager or options loaded yet.
-        static string Profiles()
-        {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"))).FullName);
-            UserProfileManager.instance = null;
-            UserProfileManager.storage = new Hashtable();
-            OptionsManager.isLoaded = false;
-            return UserProfileManager.GetSaveDirectory();
-        }
-
         static UserProfileManager Reopen()
         {
             UserProfileManager.instance = null;
@@ -75,7 +65,7 @@ namespace Game.Tests
         public void MainMenuOpensThroughInitWithItsStartRules()
         {
             MenuScenes();
-            Profiles();
+            FreshProfiles();
             AudioListener.volume = 1f;
             UserProfileManager.storage["volume"] = 0.5f;
 
@@ -110,7 +100,7 @@ namespace Game.Tests
         public void MainMenuButtonsDoTheirPart()
         {
             var loads = MenuScenes();
-            Profiles();
+            FreshProfiles();
             SceneManager.LoadScene("init");
             EngineHost.Step(3);
             var menu = Object.FindObjectOfType<MainMenuController>();
@@ -155,7 +145,7 @@ namespace Game.Tests
         [Fact]
         public void ProfilesAreCreatedSelectedFoundRemovedAndLoadedFromDisk()
         {
-            var dir = Profiles();
+            var dir = FreshProfiles();
             var manager = UserProfileManager.GetInstance();
             Assert.Null(manager.GetCurrentProfile(false));
             manager.CreateProfile("Anna");
@@ -185,7 +175,7 @@ namespace Game.Tests
         [Fact]
         public void BrokenProfilesFilesAreHandledAsTheCommentsSay()
         {
-            var dir = Profiles();
+            var dir = FreshProfiles();
             UserProfileManager.GetInstance().CreateProfile("Anna");
             UserProfileManager.storage["volume"] = 0.5f;
             UserProfileManager.GetInstance().Save();
@@ -214,7 +204,7 @@ namespace Game.Tests
         // The resource bar in a level scene: five slots, the last two being the extra ones.
         static UIResourceManager ResourceBar(string level)
         {
-            Profiles();
+            FreshProfiles();
             UIResourceManager bar = null;
             TestWorld.Load(() =>
             {
@@ -222,10 +212,10 @@ namespace Game.Tests
                 go.SetActive(false);
                 for (int i = 0; i < 5; i++)
                 {
-                    var slot = Child(go, "slot" + i);
-                    Child(slot, "Image").AddComponent<Image>();
-                    Child(slot, "Text").AddComponent<Text>();
-                    Child(Child(slot, "fx-stars-bonus"), "stars").AddComponent<ParticleSystem>();
+                    var slot = ExampleLevel.Child(go, "slot" + i);
+                    ExampleLevel.Child(slot, "Image").AddComponent<Image>();
+                    ExampleLevel.Child(slot, "Text").AddComponent<Text>();
+                    ExampleLevel.Child(ExampleLevel.Child(slot, "fx-stars-bonus"), "stars").AddComponent<ParticleSystem>();
                 }
                 bar = go.AddComponent<UIResourceManager>();
                 bar.normal = new GameObject("normal");
@@ -236,21 +226,9 @@ namespace Game.Tests
             return bar;
         }
 
-        static GameObject Child(GameObject parent, string name)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform);
-            return go;
-        }
-
         static Transform Slot(UIResourceManager bar, int i) { return bar.transform.GetChild(i); }
 
         static Text SlotText(UIResourceManager bar, int i) { return Slot(bar, i).Find("Text").GetComponent<Text>(); }
-
-        static void Push(Resource.eType type, int count)
-        {
-            uFrameKernel.Instance.Publish(new PushResourcesCmd { resources = new[] { new Resource(type, count) } });
-        }
 
         [Fact]
         public void ResourceBarShowsStockFlashesAndTakesExtraSlots()
@@ -264,8 +242,8 @@ namespace Game.Tests
             Assert.False(Slot(bar, 4).gameObject.activeSelf);
 
             // A gain shows the new stock with a bounce in the slot's own colour.
-            Push(Resource.eType.FOOD, 5);
-            Push(Resource.eType.SECRET, 2);
+            Give(Resource.eType.FOOD, 5);
+            Give(Resource.eType.SECRET, 2);
             EngineHost.Step(3);
             Assert.Equal("5", SlotText(bar, 0).text);
             Assert.Equal("2", SlotText(bar, 3).text);
@@ -273,7 +251,7 @@ namespace Game.Tests
             Assert.Equal(Color.white, SlotText(bar, 0).color);
 
             // A spend flashes red and back.
-            uFrameKernel.Instance.Publish(new PopResourcesCmd { resources = new[] { new Resource(Resource.eType.FOOD, 2) } });
+            Publish(new PopResourcesCmd { resources = new[] { new Resource(Resource.eType.FOOD, 2) } });
             Assert.Equal("3", SlotText(bar, 0).text);
             EngineHost.RunSeconds(0.3f);
             Assert.Equal(Color.red, SlotText(bar, 0).color);
@@ -283,8 +261,8 @@ namespace Game.Tests
             Assert.True(Vector3.Distance(Vector3.one, Slot(bar, 0).localScale) < 0.001f);
 
             // Reaching the maximum flashes the slot of that type.
-            uFrameKernel.Container.Resolve<ResourceManager>().maxCount = 4;
-            Push(Resource.eType.GOLD, 10);
+            Service<ResourceManager>().maxCount = 4;
+            Give(Resource.eType.GOLD, 10);
             EngineHost.RunSeconds(0.3f);
             Assert.Equal("4", SlotText(bar, 1).text);
             Assert.Equal(Color.red, SlotText(bar, 1).color);
@@ -387,7 +365,7 @@ namespace Game.Tests
                 var kernel = new GameObject("kernel");
                 kernel.AddComponent<uFrameKernel>();
                 kernel.AddComponent<InputService>();
-                var camera = Child(kernel, "camera");
+                var camera = ExampleLevel.Child(kernel, "camera");
                 camera.tag = "MainCamera";
                 camera.AddComponent<Camera>();
                 fullImage = new GameObject("full");
@@ -408,7 +386,7 @@ namespace Game.Tests
                     foreach (var side in new[] { -1, 1 })
                     {
                         if (i + side < 0 || i + side > 9) continue;
-                        var slot = Child(pieces[i].gameObject, "slot");
+                        var slot = ExampleLevel.Child(pieces[i].gameObject, "slot");
                         slot.transform.localPosition = new Vector3(side, 0, 0);
                         slot.AddComponent<JigsawPartSlot>().slotObject = pieces[i + side];
                     }
@@ -438,7 +416,7 @@ namespace Game.Tests
         [Fact]
         public void JigsawPiecesShowDragAsGroupsSnapAndAreSavedAndLoaded()
         {
-            Profiles();
+            FreshProfiles();
             var profile = UserProfileManager.GetInstance().GetCurrentProfile(true);
             foreach (var name in new[] { "p0", "p1", "p3" })
             {
@@ -470,7 +448,7 @@ namespace Game.Tests
         [Fact]
         public void TenJoinedPiecesCompleteThePuzzleAndFadeInTheFullImage()
         {
-            Profiles();
+            FreshProfiles();
             var profile = UserProfileManager.GetInstance().GetCurrentProfile(true);
             var names = Enumerable.Range(0, 10).Select(i => "p" + i).ToArray();
             foreach (var name in names)

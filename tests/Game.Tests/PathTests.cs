@@ -8,11 +8,10 @@ using GartaLin.Classes;
 using GartaLin.Classes.CharacterActions;
 using GartaLin.Classes.Path;
 using GartaLin.Services;
-using uFrame.Kernel;
-using UniRx;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Game.Tests.TestWorld;
 
 namespace Game.Tests
 {
@@ -40,37 +39,12 @@ namespace Game.Tests
         {
             TestWorld.Load(() =>
             {
-                PathPoint last = null;
-                for (float x = 0; x <= 8; x += 2)
-                {
-                    last = Point(x, 0, last);
-                }
+                Road(0, 2, 4, 6, 8);
                 var main = Building("main", 0).AddComponent<MainBuilding>();
                 main.level = 1;
                 main.workerPrefab = WorkerPrefab();
                 build();
             });
-        }
-
-        static PathPoint Point(float x, float y, params PathPoint[] links)
-        {
-            var p = new GameObject("point").AddComponent<PathPoint>();
-            p.transform.position = new Vector3(x, y, 0);
-            p.links = links.Where(l => l != null).ToArray();
-            return p;
-        }
-
-        static PathPoint PointAt(float x)
-        {
-            return Object.FindObjectsOfType<PathPoint>().Single(p => p.transform.position.x == x && p.transform.position.y == 0);
-        }
-
-        static GameObject Block(float x)
-        {
-            var rock = new GameObject("rock");
-            rock.transform.position = new Vector3(x, 0.2f, 0);
-            PointAt(x).objectLinks = new[] { rock };
-            return rock;
         }
 
         static GameObject Building(string name, float x)
@@ -83,16 +57,17 @@ namespace Game.Tests
             return go;
         }
 
+        /// <summary>
+        /// The example's worker with the animator states a ladder climb plays.
+        /// </summary>
         static GameObject WorkerPrefab()
         {
-            var go = EngineHost.MakePrefab(new GameObject("worker"));
-            go.AddComponent<SpriteRenderer>();
-            var animator = go.AddComponent<Animator>();
+            var go = ExampleLevel.WorkerPrefab();
+            var animator = go.GetComponent<Animator>();
             animator.AddState("Idle");
             animator.AddState("LadderUp", 0.5f, "ladder");
             animator.AddState("LadderDown", 0.5f, "ladder");
             animator.AddState("LadderBagUpFlip", 0.5f, "ladder");
-            go.AddComponent<WorkerEntity>();
             return go;
         }
 
@@ -109,14 +84,7 @@ namespace Game.Tests
 
         static WorkerEntity Worker()
         {
-            return TestWorld.Service<WorkerManager>().GetAllWorkers().Single();
-        }
-
-        static List<T> Events<T>()
-        {
-            var list = new List<T>();
-            uFrameKernel.EventAggregator.GetEvent<T>().Subscribe(x => list.Add(x));
-            return list;
+            return Service<WorkerManager>().GetAllWorkers().Single();
         }
 
         static void Walk(WorkerEntity worker, params BrainTask[] tasks)
@@ -172,7 +140,7 @@ namespace Game.Tests
             Func<Path> request = () =>
             {
                 var ev = new PathRequestEvent { from = new Vector3(0, 0.5f, 0), to = new Vector3(8, 0.5f, 0) };
-                uFrameKernel.EventAggregator.Publish(ev);
+                Publish(ev);
                 return ev.result;
             };
 
@@ -203,11 +171,11 @@ namespace Game.Tests
                 PointAt(4).objectLinks = new[] { far.gameObject };
                 tree = Target<ResourceMapEntity>("tree", 8);
             });
-            uFrameKernel.EventAggregator.Publish(new PushResourcesCmd { resources = new[] { new Resource(Resource.eType.FOOD, 2) } });
+            Give(Resource.eType.FOOD, 2);
             var arrows = Events<ShowArrowCmd>();
             var errors = Events<ShowErrorPathCmd>();
             var changes = Events<EventPathChanged>();
-            var tasks = TestWorld.Service<TaskService>();
+            var tasks = Service<TaskService>();
 
             ExampleLevel.Click(tree.gameObject);
             Assert.Null(tasks.GetTaskForTarget(tree));
@@ -301,7 +269,7 @@ namespace Game.Tests
                 dog = Object.Instantiate(prefab, new Vector3(4, 0.5f, 0), Quaternion.identity).GetComponent<DogEntity>();
             });
             UnityEngine.Random.InitState(4);
-            var service = TestWorld.Service<PathService>();
+            var service = Service<PathService>();
             var points = Enumerable.Range(0, 40).Select(i => service.GetRandomDogPoint(new Vector3(0, 0.5f, 0))).Distinct();
             Assert.Equal(new[] { PointAt(2).gameObject, PointAt(4).gameObject }, points.OrderBy(p => p.transform.position.x));
 
@@ -335,7 +303,7 @@ namespace Game.Tests
                 thief = Target<CharacterObstacle>("tree", 4);
                 thief.multipleTargets = new[] { blocked, free };
             });
-            var service = TestWorld.Service<PathService>();
+            var service = Service<PathService>();
             Assert.True(service.PathIsValidAndUnblocked(thief.gameObject, blocked));
             Assert.False(service.PathIsValidAndUnblockedInclusive(thief.gameObject, blocked));
 

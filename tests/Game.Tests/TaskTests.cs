@@ -1,18 +1,15 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Example;
 using GartaLin;
 using GartaLin.Classes;
-using GartaLin.Classes.Path;
 using GartaLin.Components;
 using GartaLin.Services;
-using uFrame.Kernel;
-using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Game.Tests.TestWorld;
 
 namespace Game.Tests
 {
@@ -22,23 +19,6 @@ namespace Game.Tests
     /// </summary>
     public class TaskTests
     {
-        static List<T> Events<T>()
-        {
-            var list = new List<T>();
-            uFrameKernel.EventAggregator.GetEvent<T>().Subscribe(x => list.Add(x));
-            return list;
-        }
-
-        static int Stock(Resource.eType type)
-        {
-            return TestWorld.Service<ResourceManager>().GetCount(type);
-        }
-
-        static void Give(Resource.eType type, int count)
-        {
-            uFrameKernel.EventAggregator.Publish(new PushResourcesCmd { resources = new[] { new Resource(type, count) } });
-        }
-
         /// <summary>
         /// The example's kernel in scene "level_1" with path points every 2 units from 0 to 12, and
         /// whatever build adds, run until the level has started.
@@ -47,41 +27,9 @@ namespace Game.Tests
         {
             TestWorld.Load(() =>
             {
-                PathPoint last = null;
-                for (float x = 0; x <= 12; x += 2)
-                {
-                    last = Point(x, last);
-                }
+                Road(0, 2, 4, 6, 8, 10, 12);
                 build();
             });
-        }
-
-        static PathPoint Point(float x, PathPoint link)
-        {
-            var p = new GameObject("point").AddComponent<PathPoint>();
-            p.transform.position = new Vector3(x, 0, 0);
-            p.links = link == null ? new PathPoint[0] : new[] { link };
-            return p;
-        }
-
-        /// <summary>
-        /// Puts a plain object (no task target) on the point at x, blocking routes through it.
-        /// </summary>
-        static GameObject Block(float x)
-        {
-            var rock = new GameObject("rock");
-            rock.transform.position = new Vector3(x, 0.2f, 0);
-            Object.FindObjectsOfType<PathPoint>().Single(p => p.transform.position.x == x).objectLinks = new[] { rock };
-            return rock;
-        }
-
-        static GameObject WorkerPrefab()
-        {
-            var go = EngineHost.MakePrefab(new GameObject("worker"));
-            go.AddComponent<SpriteRenderer>();
-            go.AddComponent<Animator>();
-            go.AddComponent<WorkerEntity>();
-            return go;
         }
 
         /// <summary>
@@ -99,7 +47,7 @@ namespace Game.Tests
             building.level = 1;
             if (building is LivingBuilding)
             {
-                (building as LivingBuilding).workerPrefab = WorkerPrefab();
+                (building as LivingBuilding).workerPrefab = ExampleLevel.WorkerPrefab();
             }
             return building;
         }
@@ -139,14 +87,14 @@ namespace Game.Tests
 
             Click(stones);
 
-            var task = TestWorld.Service<TaskService>().GetTaskForTarget(stones);
+            var task = Service<TaskService>().GetTaskForTarget(stones);
             Assert.NotNull(task);
             Assert.Equal(0, Stock(Resource.eType.FOOD));
             Assert.Equal("-", shown.Single().prefix);
             Assert.Contains(Object.FindObjectsOfType<FloatResourceEntity>(), x => x.GetComponentInChildren<Text>().text == "-1");
 
             Assert.True(EngineHost.RunUntil(() => task.status == Task.eTaskStatus.RUNNING, 10));
-            var worker = TestWorld.Service<WorkerManager>().GetWorkersForTask(task).Single();
+            var worker = Service<WorkerManager>().GetWorkersForTask(task).Single();
             Assert.Same(house, worker.home);
             EngineHost.RunSeconds(1.5f);
             var bar = Object.FindObjectOfType<TimebarEntity>();
@@ -182,7 +130,7 @@ namespace Game.Tests
             {
                 hints.Clear();
                 Click(target);
-                Assert.Null(TestWorld.Service<TaskService>().GetTaskForTarget(target));
+                Assert.Null(Service<TaskService>().GetTaskForTarget(target));
                 return hints.Last().overrideHeader;
             };
 
@@ -191,7 +139,7 @@ namespace Game.Tests
             Assert.Same(stones, errors.Last().target);
 
             tree.transform.position = new Vector3(12, 0.5f, 0);
-            var free = TestWorld.Service<WorkerManager>().GetAllWorkers().Single(w => w.home == house);
+            var free = Service<WorkerManager>().GetAllWorkers().Single(w => w.home == house);
             free.workerStatus = WorkerEntity.eWorkerStatus.BUSY;
             Assert.Equal("The way is blocked", refusal(tree));
             Assert.Same(rock, blocked.Single().path.GetBlockerObject());
@@ -223,7 +171,7 @@ namespace Game.Tests
 
             Click(stones);
             Click(stones);
-            var task = TestWorld.Service<TaskService>().GetTaskForTarget(stones);
+            var task = Service<TaskService>().GetTaskForTarget(stones);
             Assert.Equal(Task.eTaskStatus.PREPARING, task.status);
             Assert.Equal(0, Stock(Resource.eType.FOOD));
 
@@ -231,9 +179,9 @@ namespace Game.Tests
             Click(stones);
             Assert.Equal(Task.eTaskStatus.CANCELLED, task.status);
             Assert.Equal(1, Stock(Resource.eType.FOOD));
-            Assert.Null(TestWorld.Service<TaskService>().GetTaskForTarget(stones));
+            Assert.Null(Service<TaskService>().GetTaskForTarget(stones));
             Assert.Empty(Object.FindObjectsOfType<TaskMarkerEntity>());
-            var worker = TestWorld.Service<WorkerManager>().GetAllWorkers().Single();
+            var worker = Service<WorkerManager>().GetAllWorkers().Single();
             Assert.True(EngineHost.RunUntil(() => worker.transform.position.x < 0.1f && !worker.mover.IsHaveTarget(), 10));
             Assert.True(stones.gameObject.activeSelf);
             Assert.Empty(EngineHost.exceptions);
@@ -259,7 +207,7 @@ namespace Game.Tests
             tree.workerCount = 2;
 
             Click(tree);
-            var tasks = TestWorld.Service<TaskService>().GetTasksForTarget(tree);
+            var tasks = Service<TaskService>().GetTasksForTarget(tree);
             Assert.Equal(new[] { 0, 1 }, tasks.Select(t => t.slotIndex));
             Assert.True(EngineHost.RunUntil(() => tasks.Any(t => t.status == Task.eTaskStatus.WAITING_OTHERS), 10));
             Assert.Contains(tasks, t => t.status == Task.eTaskStatus.PREPARING);
@@ -274,7 +222,7 @@ namespace Game.Tests
             Give(Resource.eType.GOLD, 1);
             Click(bridge);
             Assert.Equal(2, bridge.GetWorkerCount());
-            Assert.True(EngineHost.RunUntil(() => TestWorld.Service<TaskService>().GetTaskForTarget(bridge) == null, 20));
+            Assert.True(EngineHost.RunUntil(() => Service<TaskService>().GetTaskForTarget(bridge) == null, 20));
             Assert.Equal(2, bridge.level);
             Assert.Single(scores);
             Assert.Empty(EngineHost.exceptions);
@@ -295,7 +243,7 @@ namespace Game.Tests
                 stone.workerCount = workers;
                 stone.interactCount = 12;
                 Click(stone);
-                var task = TestWorld.Service<TaskService>().GetTaskForTarget(stone);
+                var task = Service<TaskService>().GetTaskForTarget(stone);
                 Assert.True(EngineHost.RunUntil(() => task.status == Task.eTaskStatus.RUNNING, 10));
                 var start = Time.time;
                 Assert.True(EngineHost.RunUntil(() => !stone.gameObject.activeSelf, 20));
@@ -318,9 +266,9 @@ namespace Game.Tests
             });
 
             Click(bush);
-            var task = TestWorld.Service<TaskService>().GetTaskForTarget(bush);
+            var task = Service<TaskService>().GetTaskForTarget(bush);
             EngineHost.RunSeconds(1);
-            var worker = TestWorld.Service<WorkerManager>().GetWorkersForTask(task).Single();
+            var worker = Service<WorkerManager>().GetWorkersForTask(task).Single();
             bush.Disable();
             EngineHost.Step();
 
@@ -344,9 +292,9 @@ namespace Game.Tests
             Give(Resource.eType.FOOD, 1);
 
             Click(stones);
-            var task = TestWorld.Service<TaskService>().GetTaskForTarget(stones);
+            var task = Service<TaskService>().GetTaskForTarget(stones);
             EngineHost.RunSeconds(1);
-            var worker = TestWorld.Service<WorkerManager>().GetWorkersForTask(task).Single();
+            var worker = Service<WorkerManager>().GetWorkersForTask(task).Single();
             worker.StartScary();
 
             Assert.Equal(Task.eTaskStatus.CANCELLED, task.status);
@@ -362,8 +310,7 @@ namespace Game.Tests
         [Fact]
         public void ScoreAndCountersAddUpAndAWinLeavesRecords()
         {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "g5-" + Guid.NewGuid().ToString("N"))).FullName);
-            UserProfileManager.instance = null;
+            FreshProfiles();
             ResourceMapEntity bush = null;
             World(() =>
             {
@@ -373,17 +320,17 @@ namespace Game.Tests
 
             Click(bush);
             Assert.True(EngineHost.RunUntil(() => !bush.gameObject.activeSelf, 15));
-            uFrameKernel.EventAggregator.Publish(new PushPointsEvent { points = 1000f });
-            uFrameKernel.EventAggregator.Publish(new AchievementCounterEvent { ev = "BOMB_REMOVED" });
-            uFrameKernel.EventAggregator.Publish(new AchievementCounterEvent { ev = "BOMB_REMOVED", count = 2 });
-            Assert.Equal(1010, TestWorld.Service<ScoreService>().score);
+            Publish(new PushPointsEvent { points = 1000f });
+            Publish(new AchievementCounterEvent { ev = "BOMB_REMOVED" });
+            Publish(new AchievementCounterEvent { ev = "BOMB_REMOVED", count = 2 });
+            Assert.Equal(1010, Service<ScoreService>().score);
             var profile = UserProfileManager.GetInstance().GetCurrentProfile();
             Assert.Equal(1, profile.GetCounter("TASK_CREATED"));
             Assert.Equal(3, profile.GetCounter("BOMB_REMOVED"));
             Assert.False(profile.IsLevelPassed(1));
 
             var time = (int)Math.Round(Time.time);
-            uFrameKernel.EventAggregator.Publish(new LevelGameWin());
+            Publish(new LevelGameWin());
 
             profile = new UserProfileManager().GetCurrentProfile();
             Assert.True(profile.IsLevelPassed(1));
@@ -400,16 +347,16 @@ namespace Game.Tests
             {
                 Building<MainBuilding>("main", 0);
                 stones = Target<ResourceMapEntity>("stones", 6);
-                Object.FindObjectsOfType<PathPoint>().Single(p => p.transform.position.x == 6).objectLinks = new[] { stones.gameObject };
+                PointAt(6).objectLinks = new[] { stones.gameObject };
                 tree = Target<ResourceMapEntity>("tree", 10);
             });
             Give(Resource.eType.FOOD, 1);
 
             Click(stones);
             Click(tree);
-            var order = TestWorld.Service<TaskService>().GetTaskForTarget(tree);
+            var order = Service<TaskService>().GetTaskForTarget(tree);
             Assert.Equal(Task.eTaskStatus.RUNNING, order.status);
-            var marker = Object.FindObjectsOfType<TaskMarkerEntity>().Single(m => m.target == tree);
+            var marker = Object.FindObjectsOfType<TaskMarkerEntity>().Single(m => ReferenceEquals(m.target, tree));
             Assert.False(marker.isNormal);
             Assert.Equal(1, marker.index);
 
@@ -426,7 +373,7 @@ namespace Game.Tests
             World(() => { });
             var changes = Events<EventResourcesChanged>();
             var full = Events<EventMaxResourcesReached>();
-            var manager = TestWorld.Service<ResourceManager>();
+            var manager = Service<ResourceManager>();
             Give(Resource.eType.GOLD, 3);
             Give(Resource.eType.GOLD, 2);
             Assert.Equal(5, changes.Last().Count);
@@ -449,13 +396,13 @@ namespace Game.Tests
                 Building<MainBuilding>("main", 0);
                 bush = Target<ResourceMapEntity>("berrybush", 4);
             });
-            var input = TestWorld.Service<InputService>();
+            var input = Service<InputService>();
             var hints = Events<ShowHintCmd>();
             var hidden = Events<HideHintCmd>();
 
             input.Push("cutscene");
             Click(bush);
-            Assert.Null(TestWorld.Service<TaskService>().GetTaskForTarget(bush));
+            Assert.Null(Service<TaskService>().GetTaskForTarget(bush));
             Assert.Empty(hints);
             Assert.Equal("cutscene", input.GetCurrentFrame());
             input.Pop();
@@ -464,7 +411,7 @@ namespace Game.Tests
             Click(bush);
             Assert.Same(bush, hints.Single().target);
             Assert.Same(bush.gameObject, input.GetObjectUnderMouse());
-            Assert.NotNull(TestWorld.Service<TaskService>().GetTaskForTarget(bush));
+            Assert.NotNull(Service<TaskService>().GetTaskForTarget(bush));
             hidden.Clear();
             EngineHost.SetPointer(Camera.main.WorldToScreenPoint(new Vector3(8, 5, 0)));
             EngineHost.Step();

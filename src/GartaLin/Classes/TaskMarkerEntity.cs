@@ -1,4 +1,3 @@
-using GartaLin.Interfaces;
 using UnityEngine.UI;
 
 namespace GartaLin.Classes

@@ -1,4 +1,3 @@
-using GartaLin.Interfaces;
 using UnityEngine;
 
 namespace GartaLin.Classes

@@ -10,8 +10,6 @@ namespace GartaLin.Components
     {
         public bool isHighlightingEnabled = true;
 
-        public float additionalValue;
-
         public void PunchHighlight()
         {
             if (isHighlightingEnabled)
@@ -22,7 +20,7 @@ namespace GartaLin.Components
 
         public void SetHighlightAdditionalValue(float value)
         {
-            additionalValue = isHighlightingEnabled ? value : 0f;
+            float additionalValue = isHighlightingEnabled ? value : 0f;
             SpriteRenderer[] renderers = GetComponentsInChildren<SpriteRenderer>();
             for (int i = 0; i < renderers.Length; i++)
             {

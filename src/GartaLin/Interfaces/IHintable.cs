@@ -1,4 +1,3 @@
-using GartaLin.Services;
 using UnityEngine;
 
 namespace GartaLin.Interfaces
@@ -8,12 +7,6 @@ namespace GartaLin.Interfaces
     /// </summary>
     public interface IHintable
     {
-        GameObject GetGameObject();
-        string GetHeader();
-        string GetDescription();
-        Vector3 GetHintPosition();
         Vector3 GetProgressBarPosition();
-        eHintType GetHintType();
-        float GetHintScale();
     }
 }

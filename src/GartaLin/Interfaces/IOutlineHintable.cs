@@ -1,10 +1,6 @@
-using UnityEngine;
-
 namespace GartaLin.Interfaces
 {
     public interface IOutlineHintable
     {
-        Vector3 GetOutlineHintPosition();
-        eAvailableStatus IsOutlineAvailable();
     }
 }

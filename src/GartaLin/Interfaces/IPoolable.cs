@@ -2,8 +2,5 @@ namespace GartaLin.Interfaces
 {
     public interface IPoolable
     {
-        string GetPoolName();
-        void OnPoolFetch();
-        void OnPoolRelease();
     }
 }

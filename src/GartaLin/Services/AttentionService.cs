@@ -50,12 +50,9 @@ namespace GartaLin.Services
 
         static void Mark(IHintable target, float value)
         {
-            var component = target as Component;
-            if (component != null)
-            {
-                component.SendMessage("SetHighlightAdditionalValue", value, SendMessageOptions.DontRequireReceiver);
-                component.SendMessage("PunchHighlight", SendMessageOptions.DontRequireReceiver);
-            }
+            var component = (Component)target;
+            component.SendMessage("SetHighlightAdditionalValue", value, SendMessageOptions.DontRequireReceiver);
+            component.SendMessage("PunchHighlight", SendMessageOptions.DontRequireReceiver);
         }
     }
 }

@@ -5,7 +5,6 @@ namespace GartaLin.Services
 {
     public class ChangeEquipmentEvent
     {
-        public EquipmentService.eEquipmentType equipmentType;
         public bool isNew;
     }
 
@@ -39,7 +38,7 @@ namespace GartaLin.Services
         {
             UserProfileManager.GetInstance().GetCurrentProfile().storage["equipment_" + type] = true;
             current = type;
-            Publish(new ChangeEquipmentEvent { equipmentType = type, isNew = isNew });
+            Publish(new ChangeEquipmentEvent { isNew = isNew });
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UniRx;
 using uFrame.Kernel;
-using UnityEngine;
 
 namespace GartaLin.Services
 {
@@ -52,7 +51,10 @@ namespace GartaLin.Services
             });
             this.OnEvent<PushResourcesCmd>().Subscribe(x =>
             {
-                Push(x.resources);
+                foreach (var resource in x.resources)
+                {
+                    Change(resource.Type, resource.Count);
+                }
                 // Only goods the player earned count for achievements, not refunds.
                 if (x.isPlayerAchievement)
                 {
@@ -69,14 +71,6 @@ namespace GartaLin.Services
                     Change(resource.Type, -resource.Count);
                 }
             });
-        }
-
-        private void Push(Resource[] resources)
-        {
-            foreach (var resource in resources)
-            {
-                Change(resource.Type, resource.Count);
-            }
         }
 
         private void Change(Resource.eType type, int delta)

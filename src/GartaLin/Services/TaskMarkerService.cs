@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using GartaLin.Classes;
-using GartaLin.Interfaces;
 using UniRx;
 using uFrame.IOC;
 using uFrame.Kernel;

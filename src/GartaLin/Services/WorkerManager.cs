@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using GartaLin.Classes;
-using GartaLin.Interfaces;
 using UniRx;
 using uFrame.Kernel;
 
@@ -81,7 +80,7 @@ namespace GartaLin.Services
             {
                 var request = new PathRequestEvent() { from = worker.gameObject, to = target.GetGameObject() };
                 Publish(request);
-                if (request.result != null && request.result.IsValid() && !request.result.IsBlocked() && request.result.GetLength() < length)
+                if (request.result.IsValid() && !request.result.IsBlocked() && request.result.GetLength() < length)
                 {
                     nearest = worker;
                     length = request.result.GetLength();

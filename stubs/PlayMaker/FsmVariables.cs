@@ -37,6 +37,11 @@ namespace HutongGames.PlayMaker
 
     public class FsmString : NamedVariable<string>
     {
+        public FsmString()
+        {
+            Value = string.Empty;
+        }
+
         public static implicit operator FsmString(string value)
         {
             return new FsmString { Value = value };

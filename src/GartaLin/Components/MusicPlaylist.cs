@@ -34,12 +34,6 @@ namespace GartaLin.Components
 			
 		}
 
-		// Starts the playlist's next track whenever the current one has ended.
-		public void Update()
-		{
-			Services.SoundManager.GetInstance().Update();
-		}
-
 		private void SetupLevelMusic()
 		{
 			IniSectionAccessor section = ConfigDatabase.instance.GetSection("music", "level_" + uFrame.Kernel.uFrameKernel.Container.Resolve<Services.LevelSettingsService>().currentLevel);

@@ -7,43 +7,34 @@ namespace GartaLin.Services
     /// Plays sounds by key from Resources/Sounds through reused AudioPoolable objects, and the
     /// music playlist from Resources/Music.
     /// </summary>
-    public class SoundManager
+    public class SoundManager : MonoBehaviour
     {
         private static SoundManager instance;
 
-        private GameObject root;
         private List<AudioPoolable> sounds = new List<AudioPoolable>();
         private AudioSource music;
         private string[] tracks = new string[0];
         private int trackIndex;
 
+        /// <summary>
+        /// The manager lives on its own object across scene loads; it is made again if that object
+        /// was destroyed.
+        /// </summary>
         public static SoundManager GetInstance()
         {
             if (instance == null)
             {
-                instance = new SoundManager();
+                var root = new GameObject("SoundManager");
+                DontDestroyOnLoad(root);
+                instance = root.AddComponent<SoundManager>();
+                instance.music = root.AddComponent<AudioSource>();
             }
             return instance;
         }
 
-        /// <summary>
-        /// The holder object lives across scene loads; it is made again if it was destroyed.
-        /// </summary>
-        private GameObject GetRoot()
-        {
-            if (root == null)
-            {
-                root = new GameObject("SoundManager");
-                Object.DontDestroyOnLoad(root);
-                music = root.AddComponent<AudioSource>();
-                sounds.Clear();
-            }
-            return root;
-        }
-
         public AudioPoolable PlaySound(string key, bool loop = false, float time = -1f)
         {
-            return PlaySound(GetRoot().transform.position, key, loop, time);
+            return PlaySound(transform.position, key, loop, time);
         }
 
         /// <summary>
@@ -51,12 +42,11 @@ namespace GartaLin.Services
         /// </summary>
         public AudioPoolable PlaySound(Vector3 position, string key, bool loop = false, float time = -1f)
         {
-            GetRoot();
             AudioPoolable sound = sounds.Find(x => !x.gameObject.activeSelf);
             if (sound == null)
             {
                 var go = new GameObject("sound");
-                go.transform.parent = root.transform;
+                go.transform.parent = transform;
                 sound = go.AddComponent<AudioPoolable>();
                 sounds.Add(sound);
             }
@@ -67,18 +57,17 @@ namespace GartaLin.Services
 
         public void PlayMusic(string[] tracks)
         {
-            GetRoot();
             this.tracks = tracks;
             trackIndex = 0;
             music.Stop();
         }
 
         /// <summary>
-        /// Starts the next track of the playlist when nothing is playing.
+        /// Starts the next track of the playlist when nothing is playing; the engine calls it
+        /// every frame.
         /// </summary>
         public void Update()
         {
-            GetRoot();
             if (!music.isPlaying && tracks.Length > 0)
             {
                 music.clip = Resources.Load<AudioClip>("Music/" + tracks[trackIndex % tracks.Length]);
@@ -89,7 +78,6 @@ namespace GartaLin.Services
 
         public void MusicRandomOffset()
         {
-            GetRoot();
             if (music.clip != null)
             {
                 music.time = Random.Range(0f, music.clip.length);

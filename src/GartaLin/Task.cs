@@ -28,6 +28,8 @@ namespace GartaLin
         public eTaskStatus status = eTaskStatus.NONE;
         public bool isLead;
 
+        private bool isTaken;
+
         /// <summary>
         /// A task that is not pending is an order queued behind blockers: it waits as RUNNING while
         /// its target shows the order marker (FREE).
@@ -53,13 +55,21 @@ namespace GartaLin
             }
         }
 
+        /// <summary>
+        /// A task a worker has taken stays with it: its RUNNING means worked, not an order whose
+        /// path has cleared.
+        /// </summary>
         public void Pending()
         {
-            SetStatus(eTaskStatus.PENDING);
+            if (!isTaken)
+            {
+                SetStatus(eTaskStatus.PENDING);
+            }
         }
 
         public void Preparing()
         {
+            isTaken = true;
             SetStatus(eTaskStatus.PREPARING);
         }
 

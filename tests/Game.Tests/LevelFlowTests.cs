@@ -250,7 +250,7 @@ namespace Game.Tests
                 Make<WorkerEntity>("hero", 2).workerType = WorkerEntity.eWorkerType.MAINHERO;
                 if (scene == "03")
                 {
-                    var cutscene03 = Make<Cutscene03>("cutscene", 6, "stones-1");
+                    var cutscene03 = Make<Cutscene03>("stones", 6, "stones-1");
                     cups = new[] { "left", "left-throw", "right", "right-throw", "gold" }
                         .Select(x => Make<ResourceMapEntity>(x, x.StartsWith("left") ? 4 : 6).gameObject).ToArray();
                     foreach (var i in new[] { 1, 3, 4 })
@@ -280,7 +280,11 @@ namespace Game.Tests
 
             if (scene == "03")
             {
+                // The click takes the cost (food:1) once and leaves no task for the queue.
+                Give(Resource.eType.FOOD, 2);
                 cutscene.OnInputDown();
+                Assert.Equal(1, Stock(Resource.eType.FOOD));
+                Assert.Null(Service<TaskService>().GetTaskForTarget(cutscene));
             }
             else
             {

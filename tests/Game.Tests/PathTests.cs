@@ -226,6 +226,12 @@ namespace Game.Tests
             });
             var worker = Worker();
             worker.SetCarrying(new[] { new Resource(Resource.eType.MATERIALS, 1) });
+            // The worker wears skin 1: the climb plays on that animator layer.
+            foreach (var state in new[] { "Idle", "LadderUp", "LadderDown", "LadderBagUpFlip" })
+            {
+                worker.animator.AddState(state, 0.5f, state == "Idle" ? "" : "ladder", 1);
+            }
+            worker.SetSkinIndex(1);
             bool climbed = false, atTop = false;
 
             worker.ResetBrain();
@@ -233,7 +239,7 @@ namespace Game.Tests
             worker.brain.PushTask(new CharacterTaskMoveTo(top, 0, true));
             Assert.True(EngineHost.RunUntil(() =>
             {
-                if (worker.isOnLadder && worker.animator.GetCurrentAnimatorStateInfo(0).IsName("LadderBagUpFlip"))
+                if (worker.isOnLadder && worker.animator.GetCurrentAnimatorStateInfo(1).IsName("LadderBagUpFlip"))
                 {
                     climbed = true;
                 }
@@ -247,7 +253,7 @@ namespace Game.Tests
             Assert.True(climbed);
             Assert.True(atTop);
             Assert.False(worker.isOnLadder);
-            Assert.True(worker.animator.GetCurrentAnimatorStateInfo(0).IsName("Idle"));
+            Assert.True(worker.animator.GetCurrentAnimatorStateInfo(1).IsName("Idle"));
             Assert.True(Vector2.Distance(worker.transform.position, top.transform.position) < 0.1f);
             Assert.Empty(EngineHost.exceptions);
         }

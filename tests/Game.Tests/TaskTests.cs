@@ -340,6 +340,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AJobFinishingWhileAnotherIsWorkedLeavesThatOneToItsWorker()
+        {
+            ResourceMapEntity bush = null, tree = null;
+            World(() =>
+            {
+                Building<MainBuilding>("main", 0);
+                Building<LivingBuilding>("house", 12);
+                Building<LivingBuilding>("hut", 6);
+                bush = Target<ResourceMapEntity>("berrybush", 2);
+                tree = Target<ResourceMapEntity>("tree", 10);
+            });
+
+            Click(tree);
+            Click(bush);
+            var task = Service<TaskService>().GetTaskForTarget(tree);
+            Assert.True(EngineHost.RunUntil(() => Stock(Resource.eType.FOOD) == 2, 20));
+            Assert.True(EngineHost.RunUntil(() => Stock(Resource.eType.MATERIALS) > 0, 20));
+            EngineHost.RunSeconds(10);
+            Assert.Equal(2, Stock(Resource.eType.MATERIALS));
+            Assert.Equal(Task.eTaskStatus.FINISHED, task.status);
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
         public void OrderBehindABlockerWaitsWithItsMarkerUntilThePathClears()
         {
             ResourceMapEntity stones = null, tree = null;

@@ -30,7 +30,7 @@ namespace GartaLin.Classes
             {
                 // Everything happens only if the task service accepts the task; otherwise the
                 // click does nothing.
-                if (uFrameKernel.Container.Resolve<TaskService>().TryPushTask(this))
+                if (uFrameKernel.Container.Resolve<TaskService>().TryPushTask(this, true))
                 {
                     Publish(new PopResourcesCmd {resources = GetRequire()});
                     Publish(new HideHintCmd {target=this});

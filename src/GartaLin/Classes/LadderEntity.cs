@@ -58,11 +58,9 @@ namespace GartaLin.Classes
         {
             var currentLayer = 0;
             var weight = float.MinValue;
-            // Starting from float.MinValue, the comparison is never true, so currentLayer always
-            // stays 0.
             for (var i = 0; i < mover.animator.layerCount; i++)
             {
-                if (weight > mover.animator.GetLayerWeight(i))
+                if (weight <= mover.animator.GetLayerWeight(i))
                 {
                     weight = mover.animator.GetLayerWeight(i);
                     currentLayer = i;
@@ -149,7 +147,7 @@ namespace GartaLin.Classes
             var weight = float.MinValue;
             for (var i = 0; i < worker.mover.animator.layerCount; i++)
             {
-                if (weight > worker.mover.animator.GetLayerWeight(i))
+                if (weight <= worker.mover.animator.GetLayerWeight(i))
                 {
                     weight = worker.mover.animator.GetLayerWeight(i);
                     currentLayer = i;

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using GartaLin.Classes;
 using UniRx;
 using uFrame.IOC;
@@ -28,17 +27,12 @@ namespace GartaLin.Services
         public PoolService poolService;
         public FloatResourceEntity original;
         public float time = 1.5f;
-        List<FloatResourceEntity> entities = new List<FloatResourceEntity>();
 
         public override void Setup()
         {
             base.Setup();
             poolService.Register(original, 1);
             this.OnEvent<ShowFloatResources>().Subscribe(x => ShowResources(x.resources, x.position, x.color, x.prefix));
-            this.OnEvent<SceneLoaderEvent>().Where(x => x.State == SceneState.Unloaded).Subscribe(x =>
-            {
-                entities.Clear();
-            });
         }
 
         public void ShowResources(Resource[] resources, Vector3 position, Color color, string prefix)
@@ -54,13 +48,11 @@ namespace GartaLin.Services
                                   "oncompletetarget", this.gameObject,
                                   "oncomplete", "OnCompleteAnimation",
                                   "oncompleteparams", entity));
-                entities.Add(entity);
             }
         }
 
         public void OnCompleteAnimation(object entity)
         {
-            entities.Remove(entity as FloatResourceEntity);
             poolService.Release(entity as FloatResourceEntity);
         }
     }

@@ -158,8 +158,10 @@ namespace Game.Tests
             Assert.Empty(EngineHost.exceptions);
         }
 
-        [Fact]
-        public void SecondClickAfterAPauseCancelsAndRefunds()
+        /// <summary>
+        /// The main building with its one worker at x = 0 and stones at x = 8, their food paid for.
+        /// </summary>
+        static ResourceMapEntity PaidStonesBesideMainBuilding()
         {
             ResourceMapEntity stones = null;
             World(() =>
@@ -168,6 +170,13 @@ namespace Game.Tests
                 stones = Target<ResourceMapEntity>("stones", 8);
             });
             Give(Resource.eType.FOOD, 1);
+            return stones;
+        }
+
+        [Fact]
+        public void SecondClickAfterAPauseCancelsAndRefunds()
+        {
+            var stones = PaidStonesBesideMainBuilding();
 
             Click(stones);
             Click(stones);
@@ -283,13 +292,7 @@ namespace Game.Tests
         [Fact]
         public void ScaredWorkerDropsItsJobAndFleesHome()
         {
-            ResourceMapEntity stones = null;
-            World(() =>
-            {
-                Building<MainBuilding>("main", 0);
-                stones = Target<ResourceMapEntity>("stones", 8);
-            });
-            Give(Resource.eType.FOOD, 1);
+            var stones = PaidStonesBesideMainBuilding();
 
             Click(stones);
             var task = Service<TaskService>().GetTaskForTarget(stones);

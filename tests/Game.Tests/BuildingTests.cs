@@ -303,6 +303,60 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void DungeonExitStaysClosedUntilItsLastGoalObjectIsDone()
+        {
+            DungeonEnter enter = null;
+            DungeonExit exit = null;
+            ResourceMapEntity stones = null;
+            World(() =>
+            {
+                Road(0, 2);
+                MainBuildingOfLevel(1);
+                enter = Make<DungeonEnter>("enter", 2, 3);
+                Point(4, -20, Point(2, -20, Point(0, -20)));
+                Make<UniversalBuilding>("camp", 0, 1, 0, -20).workerPrefab = ExampleLevel.WorkerPrefab();
+                Make<ResourceRepairable>("well", 2, 1, 0, -20);
+                stones = Make<ResourceMapEntity>("stones", 2, 0, 0, -20);
+                stones.guid = "stones-1";
+                exit = Make<DungeonExit>("exit", 4, 2, 0, -20);
+            }, "level_1");
+            var location = Service<LocationService>();
+            Assert.Equal(new[] { true, false }, States(exit));
+
+            enter.OnInputDown();
+            Assert.True(EngineHost.RunUntil(() => location.GetLocation() == LocationService.ELocation.AdditionalLocation, 10));
+            Assert.Equal(new[] { true, false }, States(exit));
+            Give(Resource.eType.FOOD, 1);
+            Work(stones);
+            Assert.Equal(new[] { false, true }, States(exit));
+
+            exit.OnInputDown();
+            Assert.True(EngineHost.RunUntil(() => location.GetLocation() == LocationService.ELocation.ReturnMainLocation, 10));
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void HouseUpgradedByItsOwnWorkerCountsItOnce()
+        {
+            LivingBuilding house = null;
+            World(() =>
+            {
+                Road(0, 2);
+                MainBuildingOfLevel(0);
+                house = Make<LivingBuilding>("house", 2, 3, 3);
+                house.level = 1;
+                house.workerPrefab = ExampleLevel.WorkerPrefab();
+            });
+            var slots = house.GetComponentsInChildren<UIClipSlot>(true);
+
+            house.OnInputDown();
+            Assert.True(EngineHost.RunUntil(() => house.level == 2, 20));
+            Assert.True(EngineHost.RunUntil(() => Object.FindObjectsOfType<WorkerEntity>().All(w => w.IsFree() && !w.GetComponent<SpriteRenderer>().enabled), 20));
+            Assert.Equal(new[] { true, true, false }, slots.Select(s => s.gameObject.activeSelf));
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
         public void CampWithExitOpensWhenItsGoalsAreDoneAndSendsCopiesBack()
         {
             UniversalBuildingWithExit camp = null;

@@ -142,7 +142,10 @@ namespace GartaLin.Classes
 
         public void EnterWorker(WorkerEntity worker)
         {
-            workers.Add(worker);
+            if (workers.IndexOf(worker) < 0)
+            {
+                workers.Add(worker);
+            }
             if (allworkers.IndexOf(worker) < 0)
             {
                 allworkers.Add(worker);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using GartaLin.Classes;
@@ -112,7 +113,7 @@ namespace GartaLin.Services
             this.OnEvent<SceneLoaderEvent>().Where(x => x.State == SceneState.Loaded).Subscribe(x =>
             {
                 points = new List<PathPoint>(FindObjectsOfType<PathPoint>());
-                Publish(new EventPathLoaded());
+                StartCoroutine(PathLoaded());
             });
 
             this.OnEvent<PathRequestEvent>().Subscribe(x => { x.result = Request(x.from, x.to, -1, false); });
@@ -133,6 +134,16 @@ namespace GartaLin.Services
                 }
                 Publish(new EventPathChanged());
             });
+        }
+
+        /// <summary>
+        /// The path is reported loaded one frame later, once every handler of the scene load (goal
+        /// lists among them) has run.
+        /// </summary>
+        IEnumerator PathLoaded()
+        {
+            yield return null;
+            Publish(new EventPathLoaded());
         }
 
         public Path PathRequest(GameObject from, GameObject to)

@@ -1,6 +1,19 @@
+using GartaLin.Classes;
+using UnityEngine;
+
 namespace GartaLin
 {
+    /// <summary>
+    /// Sets the sound volume now and in the shared settings that OptionsManager reads.
+    /// </summary>
     public class UIOptionsWindow : UIWindow<UIOptionsWindow>
     {
+        public void SetVolume(float volume)
+        {
+            var profileManager = UserProfileManager.GetInstance();
+            AudioListener.volume = volume;
+            UserProfileManager.storage["volume"] = volume;
+            profileManager.Save();
+        }
     }
 }

@@ -1,4 +1,6 @@
-// Stand-in for the Unity engine: Application (quit recorded, level loading by name) and Screen.
+// Stand-in for the Unity engine: Application (quit recorded, level loading by name, StreamingAssets beside the build) and Screen.
+using System;
+using System.IO;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -8,6 +10,7 @@ namespace UnityEngine
         // Set by Quit(); the host reads it.
         public static bool quitRequested;
 
+        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
         public static string loadedLevelName { get { return SceneManager.GetActiveScene().name; } }
         public static void LoadLevel(string name) { SceneManager.LoadScene(name); }
         public static void Quit() { quitRequested = true; }

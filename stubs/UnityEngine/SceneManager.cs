@@ -15,10 +15,12 @@ namespace UnityEngine.SceneManagement
         internal static readonly Dictionary<string, Action> builds = new Dictionary<string, Action>();
         internal static string active = "";
         static string pending;
+        static bool building;
 
         public static Scene GetActiveScene() { return new Scene { name = active }; }
 
-        // Inside a frame the load happens at the end of that frame; outside (from the host) at once.
+        // Inside a frame the load happens at the end of that frame; outside (from the host) at once;
+        // asked while a scene is being built, once that build has finished.
         public static void LoadScene(string sceneName)
         {
             pending = sceneName;
@@ -27,7 +29,7 @@ namespace UnityEngine.SceneManagement
 
         internal static void LoadPending()
         {
-            if (pending == null) return;
+            if (pending == null || building) return;
             var name = pending;
             pending = null;
             if (!builds.TryGetValue(name, out var build))
@@ -37,7 +39,10 @@ namespace UnityEngine.SceneManagement
             }
             foreach (var g in World.objects.Where(g => g.transform.parent == null && !g.dontDestroyOnLoad && !g.isPrefab).ToList()) World.DestroyNow(g);
             active = name;
+            building = true;
             build();
+            building = false;
+            LoadPending();
         }
 
         internal static void Clear()

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the UI classes (Canvas, Image, Text, Button, CanvasGroup, LayoutElement, CanvasScaler); nothing is laid out or drawn.
+// Stand-in for the Unity engine: the UI classes (Canvas, Image, Text, InputField, Button, CanvasGroup, LayoutElement, CanvasScaler); nothing is laid out or drawn.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -65,6 +65,12 @@ namespace UnityEngine.UI
     }
 
     public class Text : Graphic
+    {
+        public string text = "";
+    }
+
+    // The host types by setting text.
+    public class InputField : MonoBehaviour
     {
         public string text = "";
     }

@@ -28,6 +28,7 @@ namespace Game.Tests
         }
 
         // Scenes of the menu flow: init holds the preloader, the other scenes only note their load.
+        // The menu's controller comes first, so its load of init waits until the menu is built.
         static List<string> MenuScenes()
         {
             EngineHost.Reset();
@@ -35,7 +36,8 @@ namespace Game.Tests
             EngineHost.RegisterScene("init", () => new GameObject("preloader").AddComponent<PreloaderService>());
             EngineHost.RegisterScene("mainmenu", () =>
             {
-                new GameObject("create").AddComponent<UIProfileCreateWindow>();
+                new GameObject("menu").AddComponent<MainMenuController>();
+                new GameObject("create").AddComponent<UIProfileCreateWindow>().nameField = new GameObject("name").AddComponent<InputField>();
                 new GameObject("options").AddComponent<UIOptionsWindow>();
                 new GameObject("wallpapers").AddComponent<UIWallpapersWindow>();
                 new GameObject("modes").AddComponent<UIModeSelectWindow>();
@@ -47,7 +49,6 @@ namespace Game.Tests
                 window.noButton = new GameObject("no").AddComponent<Button>();
                 prompt.SetActive(true);
                 new GameObject("profile").AddComponent<Text>().gameObject.AddComponent<UIProfileDisplay>();
-                new GameObject("menu").AddComponent<MainMenuController>();
             });
             foreach (var scene in new[] { "globalmap", "comics1", "titles" })
             {
@@ -139,6 +140,49 @@ namespace Game.Tests
             menu.Credits();
             EngineHost.Step(2);
             Assert.Equal(new[] { "titles" }, loads);
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void MenuWindowsCreateTheProfileAndSaveVolumeAndModeAndSetTheWallpaper()
+        {
+            MenuScenes();
+            FreshProfiles();
+            // Init, which the menu's controller asks for, replaces the menu once it is wholly built.
+            SceneManager.LoadScene("mainmenu");
+            Assert.True(UIOptionsWindow.instance == null);
+            EngineHost.Step(3);
+            var menu = Object.FindObjectOfType<MainMenuController>();
+
+            var create = UIProfileCreateWindow.instance;
+            create.nameField.text = "Anna";
+            create.Create();
+            Assert.False(create.gameObject.activeSelf);
+            Assert.Equal("Anna", ProfileText());
+
+            menu.Options();
+            UIOptionsWindow.instance.SetVolume(0.3f);
+            Assert.Equal(0.3f, AudioListener.volume);
+            menu.ChangeDifficulty();
+            UIModeSelectWindow.instance.SelectMode((int)eGameMode.EXPERT);
+            Assert.False(UIModeSelectWindow.instance.gameObject.activeSelf);
+
+            menu.Wallpapers();
+            var console = System.Console.Out;
+            var log = new StringWriter();
+            System.Console.SetOut(log);
+            UIWallpapersWindow.instance.SetWallpaper("sunset.jpg");
+            System.Console.SetOut(console);
+            Assert.Contains("sunset.jpg", log.ToString());
+
+            // What a new process finds.
+            AudioListener.volume = 1f;
+            var profile = Reopen().GetCurrentProfile(false);
+            OptionsManager.LoadOptions();
+            Assert.Equal(0.3f, AudioListener.volume);
+            Assert.Equal("Anna", profile.name);
+            Assert.True(profile.selected);
+            Assert.Equal(eGameMode.EXPERT, profile.GetGameMode());
             Assert.Empty(EngineHost.exceptions);
         }
 

@@ -10,6 +10,7 @@ namespace GartaLin
     {
         public void SetVolume(float volume)
         {
+            // The manager loads the shared settings first, so the volume is not lost to that load.
             var profileManager = UserProfileManager.GetInstance();
             AudioListener.volume = volume;
             UserProfileManager.storage["volume"] = volume;

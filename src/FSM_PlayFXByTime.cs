@@ -13,6 +13,7 @@ public class FSM_PlayFXByTime : HutongGames.PlayMaker.FsmStateAction
 {
     //----members-----------------
     private Entity entity;
+    private float timeout;
 
     //------------
     public HutongGames.PlayMaker.FsmGameObject go = new HutongGames.PlayMaker.FsmGameObject();
@@ -36,10 +37,10 @@ public class FSM_PlayFXByTime : HutongGames.PlayMaker.FsmStateAction
             return;
         }
 
-        // Counts down the FsmFloat itself, so a shared variable changes too.
-        time.Value -= Time.deltaTime;
+        // Counts down a copy taken on entry, so each entry waits the full time.
+        timeout -= Time.deltaTime;
             
-        if (time.Value < 0 )
+        if (timeout < 0 )
         {
             // A zero vector means "use the entity position", so the world origin cannot be picked.
             // (0,0,0) gives the entity position; (0,0.01,0) is used as given.
@@ -54,6 +55,7 @@ public class FSM_PlayFXByTime : HutongGames.PlayMaker.FsmStateAction
 
     public override void OnEnter()
     {
+        timeout = time.Value;
         if (go.Value != null)
         {
             entity = go.Value.GetComponent<Entity>();

@@ -13,6 +13,7 @@ public class FSM_PlaySound : HutongGames.PlayMaker.FsmStateAction
     public HutongGames.PlayMaker.FsmFloat time = new HutongGames.PlayMaker.FsmFloat();
     public HutongGames.PlayMaker.FsmString soundName = new HutongGames.PlayMaker.FsmString();
     public HutongGames.PlayMaker.FsmVector3 soundPosition = new HutongGames.PlayMaker.FsmVector3();
+    private float timeout;
 
 
     public override void Reset()
@@ -26,10 +27,10 @@ public class FSM_PlaySound : HutongGames.PlayMaker.FsmStateAction
     {
         
 
-        // Counts down the FsmFloat itself; a time of 0 plays on the first update.
-        time.Value -= Time.deltaTime;
+        // Counts down a copy taken on entry; a time of 0 plays on the first update.
+        timeout -= Time.deltaTime;
             
-        if (time.Value < 0 )
+        if (timeout < 0 )
         {
             SoundManager.GetInstance().PlaySound(soundName.Value, false, -1f);
             Finish();
@@ -40,7 +41,7 @@ public class FSM_PlaySound : HutongGames.PlayMaker.FsmStateAction
 
     public override void OnEnter()
     {
-
+        timeout = time.Value;
     }
 
 }

@@ -9,6 +9,7 @@ using HutongGames.PlayMaker;
 public class FSM_ShakeScreen : HutongGames.PlayMaker.FsmStateAction
 {
     public HutongGames.PlayMaker.FsmFloat Delay = new HutongGames.PlayMaker.FsmFloat("Delay");
+    private float timeout;
 
     public override void Reset()
     {
@@ -18,10 +19,10 @@ public class FSM_ShakeScreen : HutongGames.PlayMaker.FsmStateAction
 
     public override void OnUpdate()
     {
-        if (Delay.Value>0)
+        if (timeout>0)
         {
-            // Counts down the variable itself, so entering the state again shakes at once.
-            Delay.Value -= Time.deltaTime;
+            // Counts down a copy taken on entry, so entering the state again waits again.
+            timeout -= Time.deltaTime;
         }
         else
         {
@@ -33,7 +34,7 @@ public class FSM_ShakeScreen : HutongGames.PlayMaker.FsmStateAction
 
     public override void OnEnter()
     {
-        
+        timeout = Delay.Value;
     }
 
 }

@@ -5,12 +5,13 @@ using HutongGames.PlayMaker;
 /// Sends SendMessageSetState with idx to go once time runs out, then finishes.
 /// </summary>
 [UIHint(UIHint.Variable)]
-[Tooltip("Custom actions")]
+[HutongGames.PlayMaker.Tooltip("Custom actions")]
 public class Fsm_ChangeStateByTime : HutongGames.PlayMaker.FsmStateAction
 {
     public FsmGameObject go = new FsmGameObject();
     public FsmFloat time = new FsmFloat();
     public FsmInt idx = new FsmInt();
+    private float timeout;
 
     public override void Awake()
     {
@@ -37,6 +38,11 @@ public class Fsm_ChangeStateByTime : HutongGames.PlayMaker.FsmStateAction
 
 
 
+    public override void OnEnter()
+    {
+        timeout = time.Value;
+    }
+
     public override void OnUpdate()
     {
         if (go.Value == null)
@@ -44,11 +50,11 @@ public class Fsm_ChangeStateByTime : HutongGames.PlayMaker.FsmStateAction
             return;
         }
 
-        // Counts down the FsmFloat itself, so a shared variable changes too.
-        time.Value -= Time.deltaTime;
+        // Counts down a copy taken on entry, so each entry waits the full time.
+        timeout -= Time.deltaTime;
             
         // Strictly below zero: a time of 0 fires on the first update.
-        if (time.Value < 0 )
+        if (timeout < 0 )
         {
             go.Value.SendMessage("SendMessageSetState", idx.Value, SendMessageOptions.DontRequireReceiver);
             Finish();

@@ -34,6 +34,7 @@ namespace GartaLin
             for (int i = 0; i < images.Length; i++)
             {
                 images[i].material = Object.Instantiate(images[i].material);
+                if (images[i].sprite == null) continue;
                 Rect rect = images[i].sprite.textureRect;
                 int width = images[i].sprite.texture.width;
                 int height = images[i].sprite.texture.height;
@@ -117,6 +118,10 @@ namespace GartaLin
                 }
                 timeout -= Time.deltaTime;
                 yield return null;
+            }
+            for (int i = 0; i < materials.Length; i++)
+            {
+                materials[i].SetFloat("_HighlightVisibility", 0f);
             }
         }
         

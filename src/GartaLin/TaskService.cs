@@ -794,8 +794,7 @@ namespace GartaLin
             Publish(p);
             Path path = p.result;
 
-            // Throws if the path request left no result.
-            return path.GetBlockerObject();
+            return path != null ? path.GetBlockerObject() : null;
         }
         
         public Path GetPathToTarget(ITaskTarget target)

@@ -50,9 +50,9 @@ namespace GartaLin
            {
                foreach (var resource in x.resources)
                {
-                   int index = (int)resource.Type;
-                   // Types outside the slot range and zero or negative counts are ignored, so only
-                   // real gains flash.
+                   int index = System.Array.FindIndex(uiSlots, slot => slot.rType == resource.Type);
+                   // Types without a slot and zero or negative counts are ignored, so only real
+                   // gains flash.
                    if (index > -1 && index < uiSlots.Length && resource.Count > 0)
                    {
                        // Punching to the default colour gives a scale bounce with no visible
@@ -66,7 +66,7 @@ namespace GartaLin
            {
                foreach (var resource in x.resources)
                {
-                   int index = (int)resource.Type;
+                   int index = System.Array.FindIndex(uiSlots, slot => slot.rType == resource.Type);
                    if (index > -1 && index < uiSlots.Length && resource.Count > 0)
                    {
                        // Spending a resource flashes its slot red.

@@ -153,6 +153,15 @@ namespace Game.Tests
             Assert.False(spells.IsSpellRunning(eSpellType.BONUS_WORKER));
             Assert.Single(Object.FindObjectsOfType<WorkerEntity>());
             Assert.Single(Service<WorkerManager>().GetAllWorkers());
+
+            // A worker that comes with a level while the spell is on stays after it.
+            spells.StartSpell(eSpellType.BONUS_WORKER);
+            var bonus = Service<WorkerManager>().GetAllWorkers().Last();
+            Object.FindObjectOfType<MainBuilding>().LevelUp();
+            var levelWorker = Service<WorkerManager>().GetAllWorkers().Last();
+            EngineHost.RunSeconds(31);
+            Assert.False(bonus.gameObject.activeSelf);
+            Assert.True(levelWorker.gameObject.activeSelf);
             Assert.Empty(EngineHost.exceptions);
         }
 

@@ -2,6 +2,7 @@ using System.Linq;
 using Example;
 using GartaLin;
 using GartaLin.Classes;
+using GartaLin.Components;
 using GartaLin.Services;
 using uFrame.Kernel;
 using UnityEngine;
@@ -108,7 +109,8 @@ namespace Game.Tests
         [Fact]
         public void FloatingTextRisesAndReturnsToPool()
         {
-            TestWorld.Load(null);
+            TestWorld.Load(() => TestWorld.kernel.GetComponentInChildren<InterfaceCamera>().UiFade =
+                new GameObject("fade").AddComponent<CanvasGroup>().gameObject.AddComponent<UIFade>());
 
             uFrameKernel.Instance.Publish(new ShowFloatText { text = "+5", position = new Vector3(1, 2, 0), time = 1f });
             var text = Object.FindObjectsOfType<FloatTextEntity>().Single();
@@ -125,6 +127,16 @@ namespace Game.Tests
             uFrameKernel.Instance.Publish(new ShowFloatText { text = "-1", position = Vector3.zero, time = 1f });
             Assert.True(text.gameObject.activeSelf);
             Assert.Equal("-1", text.GetComponentInChildren<Text>().text);
+
+            // A location switch takes it back at once; its tween does not return it a second time.
+            uFrameKernel.Instance.Publish(new SwitchLocationCmd());
+            Assert.False(text.gameObject.activeSelf);
+            uFrameKernel.Instance.Publish(new ShowFloatText { text = "a", position = Vector3.zero, time = 1f, punch = true });
+            EngineHost.RunSeconds(1.5f);
+            uFrameKernel.Instance.Publish(new ShowFloatText { text = "b", position = Vector3.zero, time = 1f });
+            uFrameKernel.Instance.Publish(new ShowFloatText { text = "c", position = Vector3.zero, time = 1f });
+            EngineHost.RunSeconds(0.5f);
+            Assert.Equal(2, Object.FindObjectsOfType<FloatTextEntity>().Length);
             Assert.Empty(EngineHost.exceptions);
         }
 

@@ -345,11 +345,11 @@ namespace Game.Tests
                     new FSM_ShowFlyingText { gameObject = tree.gameObject, text = "goal.signal", deltaPosition = new Vector2(1, -1) },
                     new FSM_UpdateGoals { Delay = 0.5f },
                     new FSM_PlayFXByTime { go = tree.gameObject, time = 0.3f, fxName = "fx-main-building" },
-                    new FSM_PlaySound { soundName = "bell" },
+                    new FSM_PlaySound { soundName = "bell", time = 0.1f },
                     new FSM_ShakeScreen { Delay = 0.2f },
                     new FSM_DisableObjectWithNotification(),
                     new FSM_EnableObject { gameObject = tree.gameObject },
-                    new Fsm_ChangeStateByTime { go = bridges[0].gameObject, time = 0.1f, idx = 1 },
+                    new Fsm_ChangeStateByTime { go = bridges[0].gameObject, time = 0.3f, idx = 1 },
                     new FSM_ChangeStateWithoutCallback { go = bridges[1].gameObject, idx = 2 },
                     new FSM_MoveCharacter { go = Spot("target", 6) },
                 };
@@ -358,7 +358,8 @@ namespace Game.Tests
                 {
                     fsm.AddState(i.ToString(), actions[i]).AddTransition(Fsm.FinishedEvent, (i + 1).ToString());
                 }
-                fsm.AddState("12").AddTransition("ON_GO_TO_MAIN_LOCATION", "main");
+                fsm.AddState("12").AddTransition("ON_GO_TO_MAIN_LOCATION", "main").AddTransition("AGAIN", "again");
+                fsm.AddState("again", new FSM_ResetGlobalVariable { variable = counter }).AddTransition(Fsm.FinishedEvent, "4");
                 fsm.AddState("main");
             });
             Assert.Equal(0, counter.Value);
@@ -382,6 +383,18 @@ namespace Game.Tests
             Assert.Equal(new[] { 1, 2 }, bridges.Select(x => x.level));
             Assert.Contains(goalEvents, x => x.ev == "TASK_FINISHED");
             Assert.Equal(6, X(actor), 1);
+
+            // Entered again, the variable is reset and each timed action waits its time once more.
+            counter.Value = 5;
+            actor.GetComponent<PlayMakerFSM>().SendEvent("AGAIN");
+            Assert.Equal(0, counter.Value);
+            foreach (var wait in new[] { ("5", 0.3f), ("6", 0.1f), ("9", 0.2f), ("11", 0.3f) })
+            {
+                var start = Time.time;
+                Assert.True(EngineHost.RunUntil(() => state.ActiveStateName == wait.Item1, 1));
+                Assert.True(Time.time - start > wait.Item2 - 0.05f, wait.Item1);
+            }
+            Assert.True(EngineHost.RunUntil(() => state.ActiveStateName == "12", 10));
 
             Publish(new GoToMainLocationCmd());
             Assert.Equal("main", state.ActiveStateName);
@@ -538,7 +551,10 @@ namespace Game.Tests
                     c[types[i]] = Character(types[i], 0, fields[i], y);
                 }
             });
-            EngineHost.RunSeconds(7);
+            // An animator event while the cap is broken, before any blocker, is taken quietly.
+            EngineHost.RunSeconds(1);
+            c["CharacterKnight15"].SendMessage("OnAnimatorEvent", "hit");
+            EngineHost.RunSeconds(6);
             Assert.False(cap.activeSelf);
             Assert.True(iceTrigger.gameObject.activeSelf);
             Assert.All(c.Values, x => Assert.Equal(4, X(x), 0));

@@ -240,28 +240,46 @@ namespace Game.Tests
         [Fact]
         public void VeryBigStoneWorkEndsSoonerWithAnotherWorker()
         {
-            Func<int, float> duration = workers =>
+            VeryBigStone stone = null;
+            Func<int, float> work = workers =>
             {
-                VeryBigStone stone = null;
-                World(() =>
-                {
-                    Building<MainBuilding>("main", 0);
-                    Building<LivingBuilding>("house", 8);
-                    stone = Target<VeryBigStone>("tree", 4);
-                });
                 stone.workerCount = workers;
                 stone.interactCount = 12;
                 Click(stone);
                 var task = Service<TaskService>().GetTaskForTarget(stone);
                 Assert.True(EngineHost.RunUntil(() => task.status == Task.eTaskStatus.RUNNING, 10));
                 var start = Time.time;
-                Assert.True(EngineHost.RunUntil(() => !stone.gameObject.activeSelf, 20));
+                Assert.True(EngineHost.RunUntil(() => task.status == Task.eTaskStatus.FINISHED, 20));
                 Assert.Empty(EngineHost.exceptions);
                 return Time.time - start;
+            };
+            Action build = () =>
+            {
+                Building<MainBuilding>("main", 0);
+                Building<LivingBuilding>("house", 8);
+                Building<LivingBuilding>("house", 10);
+                Building<LivingBuilding>("house", 12);
+                stone = Target<VeryBigStone>("tree", 4);
+            };
+            Func<int, float> duration = workers =>
+            {
+                World(build);
+                return work(workers);
             };
 
             Assert.InRange(duration(1), 11.5f, 13f);
             Assert.InRange(duration(2), 6.5f, 8f);
+            Assert.False(stone.gameObject.activeSelf);
+            // Four workers take more off than the work needs, so it ends as they start.
+            Assert.InRange(duration(4), 0f, 0.5f);
+
+            // A stone that stays is worked again as the first time, with the same entry points.
+            World(build);
+            stone.deactivateOnFinished = false;
+            Assert.InRange(work(2), 6.5f, 8f);
+            Assert.InRange(work(2), 6.5f, 8f);
+            stone.enterPoints = new Vector3[3];
+            Assert.False(stone.HaveEntryPoint(5));
         }
 
         [Fact]

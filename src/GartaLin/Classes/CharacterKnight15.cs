@@ -30,9 +30,11 @@ namespace GartaLin.Classes
         public override void OnAnimatorEvent(string ev)
         {
             base.OnAnimatorEvent(ev);
-            // currentTask is null until the first blocker is reached, so an animator event before
-            // then throws.
-            this.currentTask.OnWorkerAnimatorEvent(ev);
+            // currentTask is null until the first blocker is reached.
+            if (this.currentTask != null)
+            {
+                this.currentTask.OnWorkerAnimatorEvent(ev);
+            }
         }
 
         public void Hit()

@@ -102,13 +102,11 @@ namespace GartaLin.Classes
                 // beginning instead of continuing.
                 pSystems[i].Stop(true);
                 pSystems[i].Play(true);
+            }
 
-                // Sits inside the loop, so the camera receives one Shake per child particle
-                // system.
-                if (shakeCamera)
-                {
-                    Camera.main.SendMessage("Shake", SendMessageOptions.DontRequireReceiver);
-                }
+            if (shakeCamera)
+            {
+                Camera.main.SendMessage("Shake", SendMessageOptions.DontRequireReceiver);
             }
         }
 

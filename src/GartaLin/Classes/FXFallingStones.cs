@@ -14,8 +14,9 @@ namespace GartaLin.Classes
         public float TimeOffset;
         private readonly Timer timer = new Timer(15);
 
-        public void Awake()
+        public override void Awake()
         {
+            base.Awake();
             // TimeOffset shifts the first burst so several instances with the same 15-second
             // period do not fire together.
             timer.Append(TimeOffset);

@@ -27,6 +27,7 @@ namespace GartaLin.Classes
         protected int maxSlotValue;
 
         protected bool isAdditionalWorkerActive = false;
+        protected WorkerEntity bonusWorker;
 
         public int skinIdx;
 
@@ -59,9 +60,10 @@ namespace GartaLin.Classes
             {
                 if (x.spellType == eSpellType.BONUS_WORKER && workerType == WorkerEntity.eWorkerType.WORKER)
                 {
-                    // The bonus worker is appended to allworkers, and the stop handler removes
-                    // allworkers.Last(), assuming no worker was added between.
+                    // The bonus worker is kept, so the stop handler removes it even when workers
+                    // were added since.
                     CreateWorker(allworkers.Count);
+                    bonusWorker = allworkers.Last();
                     isAdditionalWorkerActive = true;
                 }
             });
@@ -70,7 +72,7 @@ namespace GartaLin.Classes
             {
                 if (x.spellType == eSpellType.BONUS_WORKER && workerType == WorkerEntity.eWorkerType.WORKER)
                 {
-                    StartCoroutine(RemoveWorker(allworkers.Last()));
+                    StartCoroutine(RemoveWorker(bonusWorker));
                     isAdditionalWorkerActive = false;
                 }
             });

@@ -31,9 +31,8 @@ namespace GartaLin.Classes
             if (idx >= 3)
             {
                 int index = idx - 3;
-                // Bounds are checked against enterPoints, not _specialEnterPoints; a zero vector
-                // means the point is unset.
-                if (index >= 0 && index < enterPoints.Length)
+                // A zero vector means the point is unset.
+                if (index >= 0 && index < _specialEnterPoints.Length)
                     return _specialEnterPoints[index] != Vector3.zero;
                 else
                     return false;
@@ -70,6 +69,17 @@ namespace GartaLin.Classes
         public void AssignedWorker()
         {
             _assignedWorkerCount += 1;
+        }
+
+        public override void OnTaskStatus(Task.eTaskStatus taskStatus)
+        {
+            base.OnTaskStatus(taskStatus);
+            // A new order counts its workers and their entry points from the start again.
+            if (taskStatus == Task.eTaskStatus.PENDING)
+            {
+                _currentCountWorker = 0;
+                _assignedWorkerCount = 0;
+            }
         }
     }
 }

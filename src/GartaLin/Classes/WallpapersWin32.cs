@@ -37,7 +37,7 @@ namespace GartaLin.Classes
 				File.Copy(filePath, text);
 				// The Desktop key values pick the layout: tiling needs TileWallpaper 1, centered
 				// and stretched need 0.
-				RegistryKey registryKey = Registry.CurrentUser.OpenSubKey("Control Panel\\Desktop", writable: true);
+				using RegistryKey registryKey = Registry.CurrentUser.OpenSubKey("Control Panel\\Desktop", writable: true);
 				switch (style)
 				{
 				case Style.Stretched:

@@ -23,7 +23,7 @@ namespace GartaLin.Components
 
         public void SwitchLocation(SwitchLocationCmd cmd)
         {
-            // Direction follows the last area reached; _state changes only after the fade-in wait.
+            // Direction follows the last area asked for; _state changes as the fade-in starts.
             switch(_state)
             {
                 case LocationService.ELocation.MainLocation:
@@ -37,12 +37,12 @@ namespace GartaLin.Components
 
         public IEnumerator GoToMainLocation(SwitchLocationCmd cmd)
         {
+            _state = LocationService.ELocation.MainLocation;
             UiFade.FadeIn(cmd.FadeIn);
             
             yield return new WaitForSeconds(cmd.FadeIn);
-            // The area and the 20-unit jump change only once the screen is fully faded in, so the
-            // move is never visible.
-            _state = LocationService.ELocation.MainLocation;
+            // The 20-unit jump happens only once the screen is fully faded in, so the move is
+            // never visible.
             // The main area sits 20 units above the additional one; MainCamera uses the same step.
             transform.position += Vector3.up * 20;
             yield return new WaitForSeconds(cmd.Fade);
@@ -53,10 +53,10 @@ namespace GartaLin.Components
 
         public IEnumerator GoToAdditionalLocation(SwitchLocationCmd cmd)
         {
+            _state = LocationService.ELocation.AdditionalLocation;
             UiFade.FadeIn(cmd.FadeIn);
 
             yield return new WaitForSeconds(cmd.FadeIn);
-            _state = LocationService.ELocation.AdditionalLocation;
             transform.position += Vector3.down * 20;
             yield return new WaitForSeconds(cmd.Fade);
             UiFade.FadeOut(cmd.FadeOut);

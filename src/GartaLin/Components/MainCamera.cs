@@ -76,10 +76,10 @@ namespace GartaLin.Components
 
         public IEnumerator GoToMainLocation(SwitchLocationCmd cmd)
         {            
+            _state = LocationService.ELocation.MainLocation;
             // Waits the same FadeIn as InterfaceCamera so the world jumps while the screen is
             // covered; no fade is driven here.
             yield return new WaitForSeconds(cmd.FadeIn);
-            _state = LocationService.ELocation.MainLocation;
             // Same 20-unit step as InterfaceCamera so both cameras land on the same area.
             transform.position += Vector3.up * 20;
             yield return new WaitForSeconds(cmd.Fade);
@@ -89,8 +89,8 @@ namespace GartaLin.Components
 
         public IEnumerator GoToAdditionalLocation(SwitchLocationCmd cmd)
         {
-            yield return new WaitForSeconds(cmd.FadeIn);
             _state = LocationService.ELocation.AdditionalLocation;
+            yield return new WaitForSeconds(cmd.FadeIn);
             transform.position += Vector3.down * 20;
             yield return new WaitForSeconds(cmd.Fade);
             

@@ -35,6 +35,7 @@ namespace GartaLin.Services
                 // Each call removes entities[0], so the loop shrinks the list until it is empty.
                 while (entities.Count > 0)
                 {
+                    iTween.Stop(entities[0].gameObject);
                     OnCompleteAnimationText(entities[0]);
                 }
             });

@@ -94,11 +94,11 @@ namespace Assets.Game.Classes
             }
 
             // Corners run bottom-left, top-left, top-right, bottom-right, so the distance from
-            // corner 1 to 3 is the bar diagonal and slightly longer than its width.
-            var distance = Vector2.Distance(corners[1], corners[3]);
+            // corner 1 to 2 is the bar width.
+            var distance = Vector2.Distance(corners[1], corners[2]);
 
             var w = Mathf.Lerp(0f, distance, image.fillAmount);
-            // For example, with fill 0.5 and a diagonal of 4 the target is 2 units right of the
+            // For example, with fill 0.5 and a width of 4 the target is 2 units right of the
             // left edge, at mid height.
             var mpos = new Vector3(corners[0].x + w, (corners[0].y + corners[1].y) / 2f, 0);
 

@@ -36,7 +36,7 @@ namespace GartaLin.Classes.CharacterActions
             }
             timeout -= Time.deltaTime * character.GetInteractionSpeed();
             
-            return (timeout - ((_target.GetCurrentCountWorker() - 1) * 5))/ maxTimeoutSum <= 0 || !_target.GetGameObject().activeSelf;
+            return timeout - ((_target.GetCurrentCountWorker() - 1) * 5) <= 0 || !_target.GetGameObject().activeSelf;
         }
 
         public override void Start()

@@ -21,6 +21,7 @@ namespace HutongGames.PlayMaker.Actions
 
         public override void OnEnter()
         {
+            renderer = null;
             if (fsmGameObject.Value != null)
             {
                 renderer = fsmGameObject.Value.GetComponent<SpriteRenderer>();

@@ -6,13 +6,13 @@ namespace HutongGames.PlayMaker.Actions
         public FsmInt variable;
 
 
-        public override void Awake()
+        public override void OnEnter()
         {
-            base.Awake();
+            base.OnEnter();
 
-            // Zeroed once when the FSM initialises, not on each state entry.
+            // Zeroed on each state entry.
             variable.Value = 0;
-
+            Finish();
         }
     }
 }

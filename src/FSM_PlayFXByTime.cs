@@ -56,6 +56,7 @@ public class FSM_PlayFXByTime : HutongGames.PlayMaker.FsmStateAction
     public override void OnEnter()
     {
         timeout = time.Value;
+        entity = null;
         if (go.Value != null)
         {
             entity = go.Value.GetComponent<Entity>();

@@ -5,7 +5,7 @@ using HutongGames.PlayMaker;
 /// On the first update, sends SendMessageSetStateWithoutTaskCallback with idx to go, then finishes.
 /// </summary>
 [UIHint(UIHint.Variable)]
-[Tooltip("Custom actions")]
+[HutongGames.PlayMaker.Tooltip("Custom actions")]
 public class FSM_ChangeStateWithoutCallback : HutongGames.PlayMaker.FsmStateAction
 {
     public FsmGameObject go = new FsmGameObject();

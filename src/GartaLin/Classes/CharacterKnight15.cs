@@ -54,7 +54,7 @@ namespace GartaLin.Classes
             this.mover.LookAt(base.transform.position + Vector3.down);
             this.brain.PushTask(new CharacterTaskTimeout(0.8f));
             this.brain.PushTask(new CharacterFunctionTask(delegate (CharacterEntity x) {
-               ((Component)this).GetComponent<Animator>().SetBool("action", true);
+               GetComponent<Animator>().SetBool("action", true);
             }));
             this.brain.PushTask(new CharacterTaskTimeout(1f));
             this.brain.PushTask(new CharacterFunctionTask(delegate (CharacterEntity x) {
@@ -62,7 +62,7 @@ namespace GartaLin.Classes
             }));
             this.brain.PushTask(new CharacterTaskTimeout(0.3f));
             this.brain.PushTask(new CharacterFunctionTask(delegate (CharacterEntity x) {
-                ((Component)this).GetComponent<Animator>().SetBool("action", false);
+                GetComponent<Animator>().SetBool("action", false);
             }));
             // Blockers are gathered when the path loads; blockers added later are not included in
             // the queue.
@@ -90,14 +90,14 @@ namespace GartaLin.Classes
                                 this.currentTask = target;
                             }));
                             this.brain.PushTask(new CharacterFunctionTask(delegate (CharacterEntity x) {
-                                ((Component)this).GetComponent<Animator>().SetBool("action", true);
+                                GetComponent<Animator>().SetBool("action", true);
                             }));
                             // Holds the queue until Skip clears isWaiting.
                             this.brain.PushTask(new CharacterTaskWaitCondition(delegate (CharacterEntity x) {
                                 return !this.isWaiting;
                             }));
                             this.brain.PushTask(new CharacterFunctionTask(delegate (CharacterEntity x) {
-                               ((Component)this).GetComponent<Animator>().SetBool("action", false);
+                               GetComponent<Animator>().SetBool("action", false);
                             }));
                             // Assumes the blocker's ITaskTarget is a ResourceMapEntity; any other
                             // type would give null here.

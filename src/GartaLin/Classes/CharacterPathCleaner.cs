@@ -52,13 +52,13 @@ namespace GartaLin.Classes
                                 this.currentTask = target;
                             }));
                             this.brain.PushTask(new CharacterFunctionTask(delegate (CharacterEntity x) {
-                               ((Component)this).GetComponent<Animator>().SetBool("action", true);
+                               GetComponent<Animator>().SetBool("action", true);
                             }));
                             // The work time scales with the interaction count: 2 interactions give
                             // 6 seconds.
                             this.brain.PushTask(new CharacterTaskTimeout(target.GetInteractCount() * 3f));
                             this.brain.PushTask(new CharacterFunctionTask(delegate (CharacterEntity x) {
-                               ((Component)this).GetComponent<Animator>().SetBool("action", false);
+                               GetComponent<Animator>().SetBool("action", false);
                             }));
                             // Casting to ResourceMapEntity assumes every blocker is one; otherwise
                             // the call fails on null.

@@ -156,7 +156,7 @@ namespace GartaLin.Classes
                             }));
                             brain.PushTask(new CharacterFunctionTask(x =>
                             {
-                                ((object)_target as ResourceMapEntity).SimulateTaskComplete();
+                                (_target as ResourceMapEntity).SimulateTaskComplete();
                             }));
                         }
                     }

@@ -107,7 +107,7 @@ namespace GartaLin.Classes
 
         protected virtual void CreateWorker(int i)
         {
-            var worker = (GameObject)Instantiate(
+            var worker = Instantiate(
                 workerPrefab,
                 GetEntryPoint(),
                 Quaternion.identity);

@@ -120,7 +120,7 @@ namespace GartaLin.Classes
             // Workers of another type get rising slots 1, 2, 3...; same-type copies all take slot
             // 0. The counter never resets.
             int numSlot = ((workerType != prefabWorker.workerType) ? ++_numSlot : 0);
-            var newWorkerGO = (GameObject)GameObject.Instantiate(go, GetEntryPoint(numSlot), Quaternion.identity);
+            var newWorkerGO = GameObject.Instantiate(go, GetEntryPoint(numSlot), Quaternion.identity);
             // Needs an object named "root" in the scene, or this throws.
             newWorkerGO.transform.parent = GameObject.Find("root").transform;
             WorkerEntity entity = newWorkerGO.GetComponent<WorkerEntity>();

@@ -559,7 +559,7 @@ namespace GartaLin.Classes
         {
             try
             {
-                animator.SetFloat("idle_type", (float)UnityEngine.Random.Range(0, idleCount));
+                animator.SetFloat("idle_type", UnityEngine.Random.Range(0, idleCount));
                 animator.SetTrigger("idle");
             }
             catch (Exception) { }

@@ -37,7 +37,7 @@ namespace GartaLin.Components
 		private void SetupLevelMusic()
 		{
 			IniSectionAccessor section = ConfigDatabase.instance.GetSection("music", "level_" + uFrame.Kernel.uFrameKernel.Container.Resolve<Services.LevelSettingsService>().currentLevel);
-			string trackString = ((IniSectionAccessor)section).GetString("tracks", string.Empty);
+			string trackString = section.GetString("tracks", string.Empty);
 			if (!string.IsNullOrEmpty(trackString))
 			{
 				// "a, ,b" yields two tracks, "a" and "b": entries are trimmed and empties dropped.

@@ -13,7 +13,7 @@ namespace GartaLin.Services
 
         public UIInteractButton GetButtonInstance(MonoBehaviour target)
         {
-            var go = (GameObject)Instantiate(original.gameObject);
+            var go = Instantiate(original.gameObject);
             go.transform.SetParent(original.transform.parent, false);
             go.transform.position = target.transform.position;
             var button = go.GetComponent<UIInteractButton>();

@@ -39,7 +39,7 @@ namespace GartaLin.Classes.CharacterActions
             defaultVirtualSortingLayer = character.sortingLayer;
 
             // The task is taken at Start, so the current task has to be set before this step runs.
-            task = (character as CharacterEntity).GetCurrentTask();
+            task = character.GetCurrentTask();
             currentInteractCount = task.target.GetInteractCount();
             timeout = currentInteractCount;
             maxTimeout = timeout;

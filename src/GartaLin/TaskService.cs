@@ -512,9 +512,7 @@ namespace GartaLin
         
         public bool CheckRequireResources(ITaskTarget target)
         {
-            bool result = resourceManager.HasResources(target.GetRequire());
-
-            return result;
+            return resourceManager.HasResources(target.GetRequire());
         }
 
         public bool CheckRequireWorkers(ITaskTarget target)
@@ -810,9 +808,7 @@ namespace GartaLin
                 to = target.GetGameObject()
             };
             Publish(p);
-            Path path = p.result;
-
-            return path;
+            return p.result;
         }
 
         /// <summary>

@@ -17,8 +17,6 @@ namespace GartaLin.Classes
     /// </summary>
     public class CharacterEgyptian : CharacterEntity
     {
-        private static CharacterTaskWaitCondition.ConditionTask wc;
-        private static CharacterTaskWaitCondition.ConditionTask wd;
         public ResourceMapEntity triggerTarget;
         public List<GameObject> targets = new List<GameObject>();
         public GameObject WaitPoint;

@@ -23,21 +23,20 @@ namespace GartaLin.Classes
         {
             base.Awake();
             var animator = GetComponent<Animator>();
-            var r1 =
-                OnEvent<PauseEvent>().Subscribe(x =>
+            OnEvent<PauseEvent>().Subscribe(x =>
+            {
+                if (animator != null)
                 {
-                    if (animator != null)
-                    {
-                        if (x.flag)
-                            animator.speed = 0;
-                        else
-                            animator.speed = 1;
-                    }
-                });
+                    if (x.flag)
+                        animator.speed = 0;
+                    else
+                        animator.speed = 1;
+                }
+            });
 
             // Path requests only make sense once the path data exists, so the whole route is built
             // on the path-loaded event.
-            var r2 = OnEvent<EventPathLoaded>().Subscribe(x => { OnPathLoaded(); });
+            OnEvent<EventPathLoaded>().Subscribe(x => { OnPathLoaded(); });
 
             if (skipTriggers != null && skipTriggers.Length > 0)
                 for (var i = 0; i < skipTriggers.Length; i++)
@@ -46,7 +45,7 @@ namespace GartaLin.Classes
                     // Each skip trigger gets its own subscription; a task created on that
                     // trigger's object ends the current wait, so the cleaner only finishes a
                     // blocker when told to.
-                    var r3 = OnEvent<EventTaskCreated>().Where(x => x.target.GetGameObject() == skipTrigger)
+                    OnEvent<EventTaskCreated>().Where(x => x.target.GetGameObject() == skipTrigger)
                         .Subscribe(x => { Skip(); });
                 }
         }

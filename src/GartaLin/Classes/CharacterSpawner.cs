@@ -26,7 +26,7 @@ namespace GartaLin.Classes
             {
                 // With a trigger, the action waits until a task is created on the trigger's
                 // object; each such event queues the sequence again.
-                var r1 = OnEvent<EventTaskCreated>().Where(x => x.target.GetGameObject() == triggerTarget.GetGameObject())
+                OnEvent<EventTaskCreated>().Where(x => x.target.GetGameObject() == triggerTarget.GetGameObject())
                     .Subscribe(x => { StartAction(); });
             }
             else

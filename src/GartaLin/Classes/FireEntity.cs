@@ -20,11 +20,10 @@ namespace GartaLin.Classes
                 {
                     // Otherwise the well is punched and highlighted and a red requirement hint is
                     // shown.
-                    var go = well;
-                    if (go != null)
+                    if (well != null)
                     {
-                        go.SendMessage("PunchHighlight", SendMessageOptions.RequireReceiver);
-                        iTween.PunchScale(go, iTween.Hash("amount", Vector3.one * 0.1f));
+                        well.SendMessage("PunchHighlight", SendMessageOptions.RequireReceiver);
+                        iTween.PunchScale(well, iTween.Hash("amount", Vector3.one * 0.1f));
                     }
                     Publish(new GartaLin.Services.ShowHintCmd{
                         target = GetComponent<Interfaces.IHintable>(),

@@ -59,13 +59,10 @@ namespace GartaLin.Classes
             isDragging = true;
             MoveUp();
             var inputService = uFrameKernel.Container.Resolve<InputService>();
-            var time = 0f;
-            var originalPosition = transform.position;
             var offset = inputService.GetPointerPosition() - transform.position;
             while (inputService.GetIsInputDown())
             {
                 UpdatePosition(inputService.GetPointerPosition() - offset);
-                time += Time.deltaTime;
                 yield return null;
             }
             // Clamping, snapping and saving run only after the pointer is released, so a drag that

@@ -19,10 +19,9 @@ namespace GartaLin.Classes
         public override void OnPathLoaded()
         {
             base.OnPathLoaded();
-            var pathService = uFrameKernel.Container.Resolve<PathService>();
-            var task = new RequestAnnouncedPointsCmd() { target = gameObject };
-            Publish(task);
-            attachedPoints = task.result;
+            var request = new RequestAnnouncedPointsCmd() { target = gameObject };
+            Publish(request);
+            attachedPoints = request.result;
         }
 
         public PathPoint GetOppositePoint(PathPoint point)

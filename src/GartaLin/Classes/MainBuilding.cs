@@ -1,4 +1,3 @@
-using System.Linq;
 using GartaLin.Services;
 using uFrame.Kernel;
 using UniRx;
@@ -24,8 +23,6 @@ namespace GartaLin.Classes
         protected override void CreateWorker(int i)
         {
             base.CreateWorker(i);
-            var worker = allworkers.Last();
-
             var taskService = uFrameKernel.Container.Resolve<TaskService>();
             var dungeonEnter = FindObjectOfType<DungeonEnter>();
             if (dungeonEnter)

@@ -121,10 +121,7 @@ namespace GartaLin.Classes
             if (i < 1)
                 return true;
 
-            bool res;
-
-            res = storage.ContainsKey(MODE_PREFIX("world_unlocked_" + i));
-            return res;
+            return storage.ContainsKey(MODE_PREFIX("world_unlocked_" + i));
         }
 
         public eGameMode GetGameMode()

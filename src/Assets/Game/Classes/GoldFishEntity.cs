@@ -100,9 +100,7 @@ namespace Assets.Game.Classes
             var w = Mathf.Lerp(0f, distance, image.fillAmount);
             // For example, with fill 0.5 and a width of 4 the target is 2 units right of the
             // left edge, at mid height.
-            var mpos = new Vector3(corners[0].x + w, (corners[0].y + corners[1].y) / 2f, 0);
-
-            var position = mpos;
+            var position = new Vector3(corners[0].x + w, (corners[0].y + corners[1].y) / 2f, 0);
 
             var beginPosition = trail.transform.position;
 

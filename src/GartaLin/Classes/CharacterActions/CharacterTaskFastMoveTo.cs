@@ -5,7 +5,6 @@ namespace GartaLin.Classes.CharacterActions
 {
     public class CharacterTaskFastMoveTo : CharacterTaskMoveTo
     {
-        private readonly GameObject _gameObject;
         private readonly float _speed;
 
         public CharacterTaskFastMoveTo(GameObject gameObject, float speed, int slotIdx = 0) : base(gameObject, slotIdx)

@@ -29,9 +29,7 @@ namespace GartaLin.Classes.CharacterActions
                 // Subtracting 5 to 15 seconds makes the next wave come at a random point, about 0
                 // to 10 seconds later.
                 sumTime -= Random.Range(5, 15f);
-                var a = character.GetComponent<Animator>();
-
-                a.SetTrigger("hello");
+                character.GetComponent<Animator>().SetTrigger("hello");
             }
             timeout -= Time.deltaTime;
             if (timeout < 0)

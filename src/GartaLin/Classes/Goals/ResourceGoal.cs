@@ -41,14 +41,12 @@ namespace GartaLin.Classes.Goals
                 count = resource.Count;
             }
 
-            var raw = header;
-
             var dictionary = new Dictionary<string, string>();
             dictionary.Add("current", count.ToString());
             dictionary.Add("target", resource.Count.ToString());
 
             // The localized header fills its current and target placeholders from these values.
-            return Template._(raw, dictionary);
+            return Template._(header, dictionary);
         }
 
         /// <summary>

@@ -177,10 +177,10 @@ namespace GartaLin
                     
                     if (task.status == Task.eTaskStatus.PENDING)
                     {
-                        WorkerEntity.eWorkerType eWorkerType = task.target.GetWorkerType();
-                        if (workerManager.IsHaveFreeWorker(eWorkerType))
+                        WorkerEntity.eWorkerType workerType = task.target.GetWorkerType();
+                        if (workerManager.IsHaveFreeWorker(workerType))
                         {
-                            WorkerEntity freeWorker = workerManager.GetNearestFreeWorker(eWorkerType, task.target);
+                            WorkerEntity freeWorker = workerManager.GetNearestFreeWorker(workerType, task.target);
                             if (freeWorker != null)
                             {
                                 freeWorker.StartTask(task);
@@ -240,10 +240,10 @@ namespace GartaLin
                 return false;
             }
             
-            eAvailableStatus pathSAvailableStatus = GetPathAvailableStatus(taskTarget);
+            eAvailableStatus pathAvailableStatus = GetPathAvailableStatus(taskTarget);
             // ORDER means the path is blocked by at most two blockers that already have live
             // tasks; it is refused if the target disallows queued orders.
-            if (pathSAvailableStatus == eAvailableStatus.UNAVAILABLE || (pathSAvailableStatus == eAvailableStatus.ORDER && !taskTarget.CanOrderTask()))
+            if (pathAvailableStatus == eAvailableStatus.UNAVAILABLE || (pathAvailableStatus == eAvailableStatus.ORDER && !taskTarget.CanOrderTask()))
             {
                 Path path = GetPathToTarget(taskTarget);
                 
@@ -285,7 +285,7 @@ namespace GartaLin
                 return false;
             }
 
-            if (pathSAvailableStatus == eAvailableStatus.ORDER)
+            if (pathAvailableStatus == eAvailableStatus.ORDER)
             {
                 isPending = false;
             }

@@ -35,18 +35,18 @@ namespace GartaLin.Classes
             }
             // Null entries are skipped; targets without a ResourceRepairable get no damage and no
             // fin effect.
-            foreach (GameObject obj2 in this.targets)
+            foreach (GameObject target in this.targets)
             {
-                if (obj2 != null)
+                if (target != null)
                 {
-                    ResourceRepairable component = obj2.GetComponent<ResourceRepairable>();
-                    if (component != null)
+                    ResourceRepairable repairable = target.GetComponent<ResourceRepairable>();
+                    if (repairable != null)
                     {
-                        component.LevelDown();
-                        GartaLin.Services.PlayFXCmd cmd1 = new GartaLin.Services.PlayFXCmd();
-                        cmd1.position = component.GetFXPosition();
-                        cmd1.fxName = "fx-barrier-big-fin";
-                        this.Publish(cmd1);
+                        repairable.LevelDown();
+                        GartaLin.Services.PlayFXCmd finCmd = new GartaLin.Services.PlayFXCmd();
+                        finCmd.position = repairable.GetFXPosition();
+                        finCmd.fxName = "fx-barrier-big-fin";
+                        this.Publish(finCmd);
                     }
                 }
             }
@@ -58,11 +58,11 @@ namespace GartaLin.Classes
             base.KernelLoaded();
             // Doors are snapped open with a zero-length crossfade so they are already open when
             // the level starts.
-            foreach (GameObject obj2 in this.doors)
+            foreach (GameObject door in this.doors)
             {
-                if (obj2 != null)
+                if (door != null)
                 {
-                    obj2.GetComponent<Animator>().CrossFadeInFixedTime("Open", 0f);
+                    door.GetComponent<Animator>().CrossFadeInFixedTime("Open", 0f);
                 }
             }
             this.mover.LookAt(base.transform.position + Vector3.down);
@@ -84,11 +84,11 @@ namespace GartaLin.Classes
             // once the object is inactive.
             this.brain.PushTask(new CharacterTaskMoveTo(this.exitTarget, 0, true));
             this.brain.PushTask(new CharacterFunctionTask(delegate (CharacterEntity x) {
-                foreach (GameObject obj2 in this.doors)
+                foreach (GameObject door in this.doors)
                 {
-                    if (obj2 != null)
+                    if (door != null)
                     {
-                        obj2.GetComponent<Animator>().CrossFadeInFixedTime("Close", 0f);
+                        door.GetComponent<Animator>().CrossFadeInFixedTime("Close", 0f);
                     }
                 }
                 base.gameObject.SetActive(false);

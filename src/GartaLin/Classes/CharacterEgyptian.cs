@@ -68,8 +68,8 @@ namespace GartaLin.Classes
             }
             // A building as the first target switches to upgrade mode, in which only targets[0] is
             // used.
-            ProducingBuilding component = targets[0].GetComponent<ProducingBuilding>();
-            if (component != null)
+            ProducingBuilding producingBuilding = targets[0].GetComponent<ProducingBuilding>();
+            if (producingBuilding != null)
             {
                 PathRequestEvent ev = new PathRequestEvent();
                 ev.@from = base.gameObject;
@@ -100,19 +100,19 @@ namespace GartaLin.Classes
             {
                 // Only the first active target is checked for a blocked path; later targets just
                 // wait for their own path.
-                bool flag = true;
-                foreach (GameObject obj2 in this.targets)
+                bool isFirstTarget = true;
+                foreach (GameObject target in this.targets)
                 {
-                    if ((obj2 != null) && obj2.activeSelf)
+                    if ((target != null) && target.activeSelf)
                     {
-                        // The flag stays true past inactive or null entries, so the check applies
-                        // to the first usable target.
-                        if (flag)
+                        // isFirstTarget stays true past inactive or null entries, so the check
+                        // applies to the first usable target.
+                        if (isFirstTarget)
                         {
                             {
                                 PathRequestEvent ev = new PathRequestEvent();
                                 ev.@from = base.gameObject;
-                                ev.to = obj2;
+                                ev.to = target;
                                 this.Publish<PathRequestEvent>(ev);
                                 if ((ev.result != null) && ev.result.IsBlocked() && (WaitPoint != null))
                                 {
@@ -121,11 +121,11 @@ namespace GartaLin.Classes
                                         return !x.mover.IsMoving();
                                     }));
                                 }
-                                flag = false;
+                                isFirstTarget = false;
                             }
                         }
-                        this.brain.PushTask(new CharacterTaskWaitForPath(obj2));
-                        ITaskTarget taskTarget = obj2.GetComponent<ITaskTarget>();
+                        this.brain.PushTask(new CharacterTaskWaitForPath(target));
+                        ITaskTarget taskTarget = target.GetComponent<ITaskTarget>();
                         // Each target adds its own pre-task and task steps to this brain, after
                         // the path wait.
                         taskTarget.SetupPreTask(this.brain);

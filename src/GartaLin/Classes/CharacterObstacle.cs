@@ -90,14 +90,14 @@ namespace GartaLin.Classes
             // is reachable, which makes it retry later.
             if (((this.multipleTargets != null) && (this.multipleTargets.Length > 0)))
             {
-                PathService service = uFrame.Kernel.uFrameKernel.Container.Resolve<PathService>(null, false);
+                PathService pathService = uFrame.Kernel.uFrameKernel.Container.Resolve<PathService>(null, false);
                 System.Random rnd = new System.Random();
-                GameObject[] collection = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.OrderBy(this.multipleTargets, x => rnd.Next()));
-                for (int i = 0; i < collection.Length; i++)
+                GameObject[] shuffledTargets = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.OrderBy(this.multipleTargets, x => rnd.Next()));
+                for (int i = 0; i < shuffledTargets.Length; i++)
                 {
-                    if (service.PathIsValidAndUnblockedInclusive(base.gameObject, collection[i]))
+                    if (pathService.PathIsValidAndUnblockedInclusive(base.gameObject, shuffledTargets[i]))
                     {
-                        return collection[i];
+                        return shuffledTargets[i];
                     }
                 }
                 return null;

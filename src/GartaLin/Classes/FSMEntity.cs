@@ -18,19 +18,19 @@ namespace GartaLin.Classes
             {
                 // Looked up on each event rather than cached, so an FSM added after Awake is still
                 // found; objects without one are ignored.
-                var m_Fsm = GetComponent<PlayMakerFSM>();
-                if (m_Fsm != null)
+                var fsm = GetComponent<PlayMakerFSM>();
+                if (fsm != null)
                 {
-                    m_Fsm.SendEvent("ON_GAME_STARTED");
+                    fsm.SendEvent("ON_GAME_STARTED");
                 }
             });
 
             this.OnEvent<GoToMainLocationCmd>().Subscribe(x =>
             {
-                var m_Fsm = GetComponent<PlayMakerFSM>();
-                if (m_Fsm != null)
+                var fsm = GetComponent<PlayMakerFSM>();
+                if (fsm != null)
                 {
-                    m_Fsm.SendEvent("ON_GO_TO_MAIN_LOCATION");
+                    fsm.SendEvent("ON_GO_TO_MAIN_LOCATION");
                 }
             });
         }

@@ -31,24 +31,24 @@ namespace GartaLin.Classes
                 resProto += "_very_big";
             }
 
-            var gameObject = Instantiate(Resources.Load("SimpleResources/" + resProto)) as GameObject;
+            var go = Instantiate(Resources.Load("SimpleResources/" + resProto)) as GameObject;
 
 
             // Sent before reparenting so the new object initializes itself first.
-            gameObject.SendMessage("OnSceneLoaded");
+            go.SendMessage("OnSceneLoaded");
 
             // Placed as a sibling at the foundation's position.
-            gameObject.transform.parent = transform.parent;
-            gameObject.transform.position = transform.position;
+            go.transform.parent = transform.parent;
+            go.transform.position = transform.position;
 
-            iTween.PunchScale(gameObject, iTween.Hash("amount", Vector3.one * 0.3f));
+            iTween.PunchScale(go, iTween.Hash("amount", Vector3.one * 0.3f));
 
-            gameObject.gameObject.SendMessage("PunchHighlight", SendMessageOptions.DontRequireReceiver);
+            go.SendMessage("PunchHighlight", SendMessageOptions.DontRequireReceiver);
 
             Publish(new PlayFXCmd { fxName = "fx-barrier-small-fin", position = transform.position });
             toggleFx(true);
 
-            return gameObject;
+            return go;
         }
     }
 

@@ -154,7 +154,7 @@ namespace GartaLin.Classes
             }
             if (worker.mover.animator.HasState(currentLayer, Animator.StringToHash("LadderUp")) && worker.mover.animator.HasState(currentLayer, Animator.StringToHash("LadderDown")))
             {
-                var haveBug = worker.mover.animator.GetFloat("have_bag") > 0.01;
+                var haveBag = worker.mover.animator.GetFloat("have_bag") > 0.01;
                 var direction = point.transform.position - worker.GetPosition();
                 direction.Normalize();
                 var dot = Vector3.Dot(direction, Vector3.up);
@@ -163,7 +163,7 @@ namespace GartaLin.Classes
                 {
                     if (dot > 0)
                     {
-                        if (haveBug)
+                        if (haveBag)
                         {
                             worker.mover.animator.CrossFade("LadderBagUp", 0, currentLayer);
                         }
@@ -174,7 +174,7 @@ namespace GartaLin.Classes
                     }
                     else
                     {
-                        if (haveBug)
+                        if (haveBag)
                         {
                             worker.mover.animator.CrossFade("LadderBagDown", 0, currentLayer);
                         }
@@ -188,7 +188,7 @@ namespace GartaLin.Classes
                 {
                     if (dot > 0)
                     {
-                        if (haveBug)
+                        if (haveBag)
                         {
                             worker.mover.animator.CrossFade("LadderBagUpFlip", 0, currentLayer);
                         }
@@ -199,7 +199,7 @@ namespace GartaLin.Classes
                     }
                     else
                     {
-                        if (haveBug)
+                        if (haveBag)
                         {
                             worker.mover.animator.CrossFade("LadderBagDownFlip", 0, currentLayer);
                         }

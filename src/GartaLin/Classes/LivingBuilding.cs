@@ -43,7 +43,7 @@ namespace GartaLin.Classes
             base.OnLevelInitialize();
             // Counts existing workers of this prefab's type and creates only the shortfall up to
             // the level, so saved or placed workers are not duplicated.
-            for (int i = FindObjectsOfType<WorkerEntity>().Where(x => x.workerType == workerPrefab.GetComponent<WorkerEntity>().workerType && (x.home == null || x.home == this)).Count(), j = 0; j < level - i; j++)
+            for (int existingCount = FindObjectsOfType<WorkerEntity>().Where(x => x.workerType == workerPrefab.GetComponent<WorkerEntity>().workerType && (x.home == null || x.home == this)).Count(), j = 0; j < level - existingCount; j++)
             {
                 CreateWorker(j);
             }

@@ -142,7 +142,7 @@ namespace GartaLin.Classes
             if (level < maxLevel)
                 return;
 
-            float latestCickDelay = Time.realtimeSinceStartup - latestClickTime;
+            float clickDelay = Time.realtimeSinceStartup - latestClickTime;
 
             TaskService taskService = uFrameKernel.Container.Resolve<TaskService>();
             Task task = taskService.GetTaskForTarget(this);
@@ -161,7 +161,7 @@ namespace GartaLin.Classes
                 }
 
             }
-            else if (latestCickDelay > 0.4f)
+            else if (clickDelay > 0.4f)
             {
                 OnInputDownAlternate();
             }
@@ -191,8 +191,8 @@ namespace GartaLin.Classes
             // worker is removed.
             if (taskStatus == Task.eTaskStatus.RUNNING)
             {
-                LocationService mService = uFrameKernel.Container.Resolve<LocationService>();
-                mService.GoToMainLocation();
+                LocationService locationService = uFrameKernel.Container.Resolve<LocationService>();
+                locationService.GoToMainLocation();
                 Publish(new GoalEventCmd() { ev = "TASK_FINISHED", data = new object[] { guid } });
                 Publish(new RemoveWorkersCmd());
             }

@@ -33,8 +33,8 @@ namespace GartaLin.Classes
 			bool result = false;
 			try
 			{
-				string text = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetTempFileName() + ".jpg");
-				File.Copy(filePath, text);
+				string tempPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetTempFileName() + ".jpg");
+				File.Copy(filePath, tempPath);
 				// The Desktop key values pick the layout: tiling needs TileWallpaper 1, centered
 				// and stretched need 0.
 				using RegistryKey registryKey = Registry.CurrentUser.OpenSubKey("Control Panel\\Desktop", writable: true);
@@ -55,12 +55,12 @@ namespace GartaLin.Classes
 				}
 				// The flags write the change to the user profile and tell running programs about
 				// it, so it applies right away.
-				SystemParametersInfo(SPI_SETDESKWALLPAPER, 0u, text, SPIF_UPDATEINIFILE | SPIF_SENDWININICHANGE);
+				SystemParametersInfo(SPI_SETDESKWALLPAPER, 0u, tempPath, SPIF_UPDATEINIFILE | SPIF_SENDWININICHANGE);
 				result = true;
 			}
-			catch (Exception message)
+			catch (Exception ex)
 			{
-				Debug.Log(message);
+				Debug.Log(ex);
 			}
 			return result;
 		}

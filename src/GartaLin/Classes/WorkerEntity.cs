@@ -42,7 +42,7 @@ namespace GartaLin.Classes
             PANDA
         }
 
-        private bool isScaried = false;
+        private bool isScared = false;
 
         private const float footstepSoundTimeoutMax = 8f;
 
@@ -389,12 +389,12 @@ namespace GartaLin.Classes
 
         public virtual void StartScary()
         {            
-            if (isScaried == false)
+            if (isScared == false)
             {
                 if (currentTask != null)
                 {
                     // A task that is already waiting for others, running, finished or cancelled
-                    // blocks the scare entirely: the method returns before setting isScaried, so
+                    // blocks the scare entirely: the method returns before setting isScared, so
                     // the worker keeps working and can be scared again later.
                     if (currentTask.status != Task.eTaskStatus.WAITING_OTHERS
                         && currentTask.status != Task.eTaskStatus.RUNNING
@@ -411,7 +411,7 @@ namespace GartaLin.Classes
                     }
                 }
 
-                isScaried = true;
+                isScared = true;
                 if (scaryIndicator != null)
                     scaryIndicator.enabled = true;
 
@@ -427,13 +427,13 @@ namespace GartaLin.Classes
                 if (IsCarryingAnything())
                     brain.PushTask(new CharacterReturnResourcesTask());
                 brain.PushTask(new CharacterTaskReturnHome());
-                // Runs last in the queue, so isScaried stays true and the indicator stays lit
+                // Runs last in the queue, so isScared stays true and the indicator stays lit
                 // until the worker has reached home; StartScary ignores repeat calls until then.
                 brain.PushTask(new CharacterFunctionTask(character => 
                 {
                     var worker = character as WorkerEntity;
                     worker.workerStatus = eWorkerStatus.FREE;
-                    worker.isScaried = false;                   
+                    worker.isScared = false;                   
                     if (worker.scaryIndicator != null)
                         worker.scaryIndicator.enabled = false;      
                 }));
@@ -918,7 +918,7 @@ namespace GartaLin.Classes
 
         public bool CanBeScared()
         {
-            if (isScaried)
+            if (isScared)
                 return false;
 
             if (currentTask != null)

@@ -81,10 +81,10 @@ namespace GartaLin.Services
         
         void ShowMarker(ITaskTarget target)
         {
-            TimebarEntity npl = poolService.Fetch(original.name) as TimebarEntity;
-            npl.transform.position = target.GetProgressBarPosition();
-            npl.target = target;
-            objects.Add(npl);
+            TimebarEntity bar = poolService.Fetch(original.name) as TimebarEntity;
+            bar.transform.position = target.GetProgressBarPosition();
+            bar.target = target;
+            objects.Add(bar);
         }
 
         /// <summary>

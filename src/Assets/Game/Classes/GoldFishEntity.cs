@@ -106,14 +106,14 @@ namespace Assets.Game.Classes
 
             var moving = true;
 
-            var timeout = 0f;
+            var elapsed = 0f;
 
             while (moving)
             {
-                timeout += Time.deltaTime;
+                elapsed += Time.deltaTime;
                 // The elapsed time is used directly as the Lerp factor, so the flight always takes
                 // about 1 s whatever the distance.
-                trail.transform.position = Vector3.Lerp(beginPosition, position, timeout);
+                trail.transform.position = Vector3.Lerp(beginPosition, position, elapsed);
                 yield return null;
                 // Arrival means within about 0.22 units, since 0.05 is a squared distance.
                 if ((trail.transform.position - position).sqrMagnitude < 0.05f)

@@ -36,7 +36,7 @@ namespace GartaLin.Classes.Goals
 
             // The incoming name is lowercased before comparing, so the configured event must be
             // written in lowercase to ever match.
-            if (this.@ev == ev.ToLower())
+            if (this.ev == ev.ToLower())
             {
                 isComplete = true;
             }

@@ -7,13 +7,13 @@ using UnityEngine;
 namespace GartaLin.Classes.Goals
 {
     /// <summary>
-    /// Goal met when an event has arrived for each listed guid; dGuids keeps the ones still pending
-    /// for highlighting.
+    /// Goal met when an event has arrived for each listed guid; pendingGuids keeps the ones still to
+    /// come, for highlighting.
     /// </summary>
     public class TaskFinishedGoal : BaseGoal
     {
         string[] guids;
-        List<string> dGuids;
+        List<string> pendingGuids;
         int count;
         string ev;
         public TaskFinishedGoal(IniSectionAccessor accessor)
@@ -23,7 +23,7 @@ namespace GartaLin.Classes.Goals
             // An empty param list makes the goal complete from the start.
             count = guids.Length;
             ev = accessor.GetString("event");
-            dGuids = new List<string>(guids);
+            pendingGuids = new List<string>(guids);
         }
 
         public override bool IsComplete()
@@ -43,10 +43,10 @@ namespace GartaLin.Classes.Goals
             if (this.ev == ev.ToLower())
             {
                 // The guid comes from data[0]; other payloads are ignored.
-                if (data.Length > 0 && data[0] is string && dGuids.Contains(data[0] as string))
+                if (data.Length > 0 && data[0] is string && pendingGuids.Contains(data[0] as string))
                 {
                     count--;
-                    dGuids.Remove(data[0] as string);
+                    pendingGuids.Remove(data[0] as string);
                 }
             }
         }
@@ -60,9 +60,9 @@ namespace GartaLin.Classes.Goals
             // Highlights only guids not yet finished, so finished objects stop being highlighted.
             for (var i = 0; i < resourceMapEntities.Length; i++)
             {
-                for (var j = 0; j < dGuids.Count; j++)
+                for (var j = 0; j < pendingGuids.Count; j++)
                 {
-                    if (resourceMapEntities[i].guid == dGuids[j])
+                    if (resourceMapEntities[i].guid == pendingGuids[j])
                     {
                         targets.Add(resourceMapEntities[i].gameObject);
                     }

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: the host's handle on the simulated world (reset, frames, scenes, prefabs, pointer).
 //
 // Frame order (Step): Time advances by frameTime; Start on behaviours that have not started (a Start returning
-// IEnumerator runs as a coroutine); Update; due Invokes; coroutines (null, WaitForSeconds, WaitWhile/WaitUntil,
+// IEnumerator runs as a coroutine); Update; due Invokes; coroutines (null, WaitForSeconds, WaitWhile,
 // nested); LateUpdate; WaitForEndOfFrame coroutines; due Destroy calls; a SceneManager.LoadScene asked for
 // during the frame.
 // Prefabs: EngineHost.MakePrefab(go) marks a root GameObject (and so all its children) as a template, outside

@@ -34,8 +34,7 @@ namespace UnityEngine
             Object asset;
             if (type == typeof(Object) || type == typeof(GameObject))
             {
-                var go = EngineHost.MakePrefab(new GameObject(Path.GetFileName(path)));
-                asset = go;
+                asset = EngineHost.MakePrefab(new GameObject(Path.GetFileName(path)));
             }
             else
             {

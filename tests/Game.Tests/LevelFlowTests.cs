@@ -30,9 +30,9 @@ namespace Game.Tests
             go.AddComponent<SpriteRenderer>();
             go.AddComponent<Animator>();
             var t = go.AddComponent<T>();
-            if (t is Entity)
+            if (t is Entity entity)
             {
-                (t as Entity).guid = guid;
+                entity.guid = guid;
             }
             return t;
         }
@@ -442,7 +442,7 @@ namespace Game.Tests
         [Fact]
         public void ScriptedCharactersWalkTheirRoutes()
         {
-            var c = new Dictionary<string, Component>();
+            var characters = new Dictionary<string, Component>();
             GameObject gate = null, patrolGate = null, fire = null, door = null;
             ResourceMapEntity tree = null, bush = null;
             ResourceRepairable bridge = null;
@@ -467,46 +467,46 @@ namespace Game.Tests
                 bridge = Bridge(26);
                 bridge.level = 1;
                 farm = Make<ProducingBuilding>("farm", 10);
-                c["follower"] = Character("CharacterPathFollower", 2, new { targets = new[] { Spot("a", 6) }, questEventOnFinish = "signal" });
-                var fsm = c["follower"].gameObject.AddComponent<PlayMakerFSM>().Fsm;
+                characters["follower"] = Character("CharacterPathFollower", 2, new { targets = new[] { Spot("a", 6) }, questEventOnFinish = "signal" });
+                var fsm = characters["follower"].gameObject.AddComponent<PlayMakerFSM>().Fsm;
                 fsm.AddState("idle").AddTransition("PATH_REACHED", "reached");
                 fsm.AddState("reached");
-                c["runaway"] = Character("CharacterPathRunaway", 2, new { targets = new[] { Spot("b", 8) }, trigger = gate, Hide = true });
-                c["taker"] = Character("CharacterPathTakeAndFollower", 2, new { interactionTarget = tree.gameObject, targets = new[] { Spot("c", 10) } });
-                c["spawner"] = Character("CharacterSpawner", 2, new { activationTarget = fire, exitTarget = Spot("d", 12), useGatheringAnimation = true });
-                c["indian"] = Character("CharacterIndian", 4, new { });
-                c["deer"] = Character("CharacterDeer", 2, new { target = Spot("e", 8) });
-                c["egyptian"] = Character("CharacterEgyptian", 2, new { triggerTarget = bush, targets = new List<GameObject> { farm.gameObject } });
-                c["breaker"] = Character("CharacterBreakAndRun", 4, new { targets = new[] { bridge.gameObject }, doors = new[] { door }, exitTarget = Spot("f", 12) });
-                c["patrol"] = Character("CharacterPatrolRunaway", 2, new { patrolTargets = new[] { Spot("g", 2), Spot("h", 6) }, exitTarget = Spot("i", 12), trigger = patrolGate, patrolTimeout = 1f });
-                c["obstacle"] = Character("CharacterObstacle", 12, new { target = Spot("j", 8), waitTimeMin = 0.5f, waitTimeMax = 0.5f });
+                characters["runaway"] = Character("CharacterPathRunaway", 2, new { targets = new[] { Spot("b", 8) }, trigger = gate, Hide = true });
+                characters["taker"] = Character("CharacterPathTakeAndFollower", 2, new { interactionTarget = tree.gameObject, targets = new[] { Spot("c", 10) } });
+                characters["spawner"] = Character("CharacterSpawner", 2, new { activationTarget = fire, exitTarget = Spot("d", 12), useGatheringAnimation = true });
+                characters["indian"] = Character("CharacterIndian", 4, new { });
+                characters["deer"] = Character("CharacterDeer", 2, new { target = Spot("e", 8) });
+                characters["egyptian"] = Character("CharacterEgyptian", 2, new { triggerTarget = bush, targets = new List<GameObject> { farm.gameObject } });
+                characters["breaker"] = Character("CharacterBreakAndRun", 4, new { targets = new[] { bridge.gameObject }, doors = new[] { door }, exitTarget = Spot("f", 12) });
+                characters["patrol"] = Character("CharacterPatrolRunaway", 2, new { patrolTargets = new[] { Spot("g", 2), Spot("h", 6) }, exitTarget = Spot("i", 12), trigger = patrolGate, patrolTimeout = 1f });
+                characters["obstacle"] = Character("CharacterObstacle", 12, new { target = Spot("j", 8), waitTimeMin = 0.5f, waitTimeMax = 0.5f });
             });
             var farmLevel = farm.level;
             EngineHost.RunSeconds(5);
-            Assert.Equal(2, X(c["runaway"]));
-            Assert.Equal(2, X(c["egyptian"]));
-            Assert.Equal(8, X(c["obstacle"]), 0);
-            Assert.InRange(X(c["patrol"]), 2, 6);
+            Assert.Equal(2, X(characters["runaway"]));
+            Assert.Equal(2, X(characters["egyptian"]));
+            Assert.Equal(8, X(characters["obstacle"]), 0);
+            Assert.InRange(X(characters["patrol"]), 2, 6);
 
             // Released by their triggers, all but four walk their last leg and leave.
             gate.SetActive(false);
             patrolGate.SetActive(false);
             Publish(new EventTaskCompleted { target = bush });
-            Assert.True(EngineHost.RunUntil(() => c.Values.Count(x => x.gameObject.activeSelf) == 4, 20));
+            Assert.True(EngineHost.RunUntil(() => characters.Values.Count(x => x.gameObject.activeSelf) == 4, 20));
             Publish(new LevelGameWin());
-            Assert.True(EngineHost.RunUntil(() => X(c["obstacle"]) > 11.9f, 6));
+            Assert.True(EngineHost.RunUntil(() => X(characters["obstacle"]) > 11.9f, 6));
 
-            Assert.Equal(6, X(c["follower"]), 0);
+            Assert.Equal(6, X(characters["follower"]), 0);
             Assert.Contains(goalEvents, x => x.ev == "signal");
-            Assert.Equal("reached", c["follower"].GetComponent<PlayMakerFSM>().Fsm.ActiveStateName);
-            Assert.Equal(8, X(c["runaway"]), 0);
+            Assert.Equal("reached", characters["follower"].GetComponent<PlayMakerFSM>().Fsm.ActiveStateName);
+            Assert.Equal(8, X(characters["runaway"]), 0);
             Assert.False(tree.gameObject.activeSelf);
-            Assert.Equal(10, X(c["taker"]), 0);
+            Assert.Equal(10, X(characters["taker"]), 0);
             Assert.True(fire.activeSelf);
-            Assert.Equal(0, X(c["indian"]), 0);
+            Assert.Equal(0, X(characters["indian"]), 0);
             Assert.Equal(2, achievements.Count(x => x.ev == "MAN_FREE"));
-            Assert.Equal(8, X(c["deer"]), 0);
-            Assert.Equal(1, c["deer"].GetComponent<Animator>().GetFloat("action"));
+            Assert.Equal(8, X(characters["deer"]), 0);
+            Assert.Equal(1, characters["deer"].GetComponent<Animator>().GetFloat("action"));
             Assert.Equal(farmLevel + 1, farm.level);
             Assert.Equal(0, bridge.level);
             Assert.True(door.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Close"));
@@ -520,7 +520,7 @@ namespace Game.Tests
         [Fact]
         public void PathCleanersWorkTheirBlockersUntilReleased()
         {
-            var c = new Dictionary<string, Component>();
+            var characters = new Dictionary<string, Component>();
             var blockers = new List<ResourceMapEntity>();
             ResourceMapEntity messageTrigger = null, iceTrigger = null;
             GameObject cap = null;
@@ -548,26 +548,26 @@ namespace Game.Tests
                         new { targets, cap },
                         new { targets, skipTriggers = new[] { iceTrigger.gameObject }, deactivateOnStop = new FXEntity[0] },
                     };
-                    c[types[i]] = Character(types[i], 0, fields[i], y);
+                    characters[types[i]] = Character(types[i], 0, fields[i], y);
                 }
             });
             // An animator event while the cap is broken, before any blocker, is taken quietly.
             EngineHost.RunSeconds(1);
-            c["CharacterKnight15"].SendMessage("OnAnimatorEvent", "hit");
+            characters["CharacterKnight15"].SendMessage("OnAnimatorEvent", "hit");
             EngineHost.RunSeconds(6);
             Assert.False(cap.activeSelf);
             Assert.True(iceTrigger.gameObject.activeSelf);
-            Assert.All(c.Values, x => Assert.Equal(4, X(x), 0));
+            Assert.All(characters.Values, x => Assert.Equal(4, X(x), 0));
             Assert.All(blockers, x => Assert.True(x.gameObject.activeSelf));
 
             Publish(new EventTaskCreated { target = messageTrigger });
-            c["CharacterKnight15"].SendMessage("Skip");
+            characters["CharacterKnight15"].SendMessage("Skip");
             Publish(new EventTaskCompleted { target = iceTrigger });
             EngineHost.RunSeconds(3);
             Assert.Equal(new[] { true, false, false, false }, blockers.Select(x => x.gameObject.activeSelf));
 
             // The plain cleaner works three times the blocker's action time, 9 s.
-            Assert.True(EngineHost.RunUntil(() => c.Values.All(x => X(x) > 5.9f), 10));
+            Assert.True(EngineHost.RunUntil(() => characters.Values.All(x => X(x) > 5.9f), 10));
             Assert.False(blockers[0].gameObject.activeSelf);
             Assert.Empty(EngineHost.exceptions);
         }

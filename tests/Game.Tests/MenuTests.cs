@@ -217,7 +217,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BrokenProfilesFilesAreHandledAsTheCommentsSay()
+        public void BrokenProfileFilesAreRenewedLeftAloneOrWiped()
         {
             var dir = FreshProfiles();
             UserProfileManager.GetInstance().CreateProfile("Anna");

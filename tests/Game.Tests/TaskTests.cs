@@ -45,9 +45,9 @@ namespace Game.Tests
             new GameObject("state2").transform.parent = go.transform;
             var building = go.AddComponent<T>();
             building.level = 1;
-            if (building is LivingBuilding)
+            if (building is LivingBuilding living)
             {
-                (building as LivingBuilding).workerPrefab = ExampleLevel.WorkerPrefab();
+                living.workerPrefab = ExampleLevel.WorkerPrefab();
             }
             return building;
         }
